@@ -1,0 +1,910 @@
+// Stand-in for the native imaging engine of ImagXpress9 (see WorkerImports.cs): TIFF files, pages,
+// tags, IPTC data sets, CALS tags, JPEG comments and CAD files. TIFF is read and written with
+// BitMiracle.LibTiff.NET; tags are read from the file's directories by this code. Tags that
+// describe the layout of the pixels are written by the encoder, not copied. There is no CAD
+// engine: a CAD file is viewed by loading it as an image, so only raster files can be viewed.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Text;
+using BitMiracle.LibTiff.Classic;
+
+namespace DorreVik.WinForms.ImagXpress9
+{
+	internal partial class WorkerImports
+	{
+		private const int IptcTag = 33723;
+
+		/// <summary>
+		/// Tags that the TIFF encoder writes itself, or that point into the file they came from.
+		/// </summary>
+		private static readonly int[] EncoderTags =
+		{
+			254, 255, 256, 257, 258, 259, 262, 266, 273, 274, 277, 278, 279, 280, 281, 282, 283, 284,
+			296, 317, 320, 322, 323, 324, 325, 330, 338, 339, 340, 341, 347, 513, 514, 529, 530, 531,
+			532, IptcTag, 34665, 34853
+		};
+
+		/// <summary>
+		/// Keeps LibTiff's warnings about tags it does not know out of the output.
+		/// </summary>
+		private class QuietTiffErrors : TiffErrorHandler
+		{
+			public override void WarningHandler(Tiff tif, string method, string format, params object[] args)
+			{
+			}
+
+			public override void WarningHandlerExt(Tiff tif, object clientData, string method, string format, params object[] args)
+			{
+			}
+		}
+
+		static WorkerImports()
+		{
+			Tiff.SetErrorHandler(new QuietTiffErrors());
+		}
+
+		#region Tag data
+
+		/// <summary>
+		/// The size of one value of a TIFF type (a rational counts as one value); 0 for unknown types.
+		/// </summary>
+		private static int TagTypeSize(int type)
+		{
+			switch (type)
+			{
+				case 1: case 2: case 6: case 7: return 1;
+				case 3: case 8: return 2;
+				case 4: case 9: case 11: return 4;
+				case 5: case 10: case 12: return 8;
+				default: return 0;
+			}
+		}
+
+		/// <summary>
+		/// Reads <paramref name="count"/> values of a TIFF type into an array of the matching CLR type.
+		/// </summary>
+		private static Array TagData(byte[] raw, int offset, int type, int count, bool bigEndian)
+		{
+			bool rational = (type == 5 || type == 10);
+			int size = rational ? 4 : TagTypeSize(type);
+			int length = rational ? count * 2 : count;
+			Array data;
+			switch (type)
+			{
+				case 3: data = new ushort[length]; break;
+				case 4: case 5: data = new uint[length]; break;
+				case 6: data = new sbyte[length]; break;
+				case 8: data = new short[length]; break;
+				case 9: case 10: data = new int[length]; break;
+				case 11: data = new float[length]; break;
+				case 12: data = new double[length]; break;
+				default: data = new byte[length]; break;
+			}
+			for (int i = 0; i < length; i++)
+			{
+				ulong value = 0;
+				for (int b = 0; b < size; b++)
+				{
+					int shift = 8 * (bigEndian ? size - 1 - b : b);
+					value |= (ulong)raw[offset + i * size + b] << shift;
+				}
+				switch (type)
+				{
+					case 3: data.SetValue((ushort)value, i); break;
+					case 4: case 5: data.SetValue((uint)value, i); break;
+					case 6: data.SetValue((sbyte)value, i); break;
+					case 8: data.SetValue((short)value, i); break;
+					case 9: case 10: data.SetValue((int)value, i); break;
+					case 11: data.SetValue(BitConverter.ToSingle(BitConverter.GetBytes((uint)value), 0), i); break;
+					case 12: data.SetValue(BitConverter.Int64BitsToDouble((long)value), i); break;
+					default: data.SetValue((byte)value, i); break;
+				}
+			}
+			return data;
+		}
+
+		/// <summary>
+		/// Reads the tags of directory <paramref name="page"/> of a TIFF file; the IPTC tag becomes data sets.
+		/// </summary>
+		private static void ReadTiffTags(byte[] data, int page, Picture picture)
+		{
+			bool bigEndian = data[0] == 'M';
+			Func<long, int, long> read = (offset, size) => Convert.ToInt64(TagData(data, (int)offset, size == 2 ? 3 : 4, 1, bigEndian).GetValue(0));
+			long directory = read(4, 4);
+			for (int i = 0; i < page; i++)
+			{
+				directory = read(directory + 2 + 12 * read(directory, 2), 4);
+			}
+			long entries = read(directory, 2);
+			for (int i = 0; i < entries; i++)
+			{
+				long entry = directory + 2 + 12 * i;
+				int tag = (int)read(entry, 2);
+				int type = (int)read(entry + 2, 2);
+				int count = (int)read(entry + 4, 4);
+				long size = (long)TagTypeSize(type) * count;
+				long offset = (size <= 4) ? entry + 8 : read(entry + 8, 4);
+				if (size == 0 || offset + size > data.Length)
+				{
+					continue;
+				}
+				if (tag == IptcTag)
+				{
+					picture.Iptc = ReadIptc(data, (int)offset, (int)size);
+				}
+				else
+				{
+					picture.Tags.Add(new ImageXTag(tag, 0, TagData(data, (int)offset, type, count, bigEndian), (TagTypes)type));
+				}
+			}
+		}
+
+		/// <summary>
+		/// Reads IPTC-NAA records: 0x1C, record, data set, 16-bit length, data. Text data sets of
+		/// record 2 become strings.
+		/// </summary>
+		private static List<ImageXIptcData> ReadIptc(byte[] data, int offset, int size)
+		{
+			List<ImageXIptcData> dataSets = new List<ImageXIptcData>();
+			int end = offset + size;
+			while (offset + 5 <= end && data[offset] == 0x1C)
+			{
+				byte record = data[offset + 1];
+				byte dataSet = data[offset + 2];
+				int length = Math.Min(BigEndian16(data, offset + 3), end - offset - 5);
+				object field;
+				if (record == 2 && dataSet != 0)
+				{
+					field = Encoding.UTF8.GetString(data, offset + 5, length);
+				}
+				else
+				{
+					byte[] bytes = new byte[length];
+					Array.Copy(data, offset + 5, bytes, 0, length);
+					field = bytes;
+				}
+				dataSets.Add(new ImageXIptcData(record, dataSet, length, offset + 5, field));
+				offset += 5 + length;
+			}
+			return dataSets;
+		}
+
+		private static byte[] IptcBytes(ImageXIptcData dataSet)
+		{
+			return (dataSet.DataField as byte[]) ?? Encoding.UTF8.GetBytes(Convert.ToString(dataSet.DataField));
+		}
+
+		#endregion
+
+		#region TIFF
+
+		/// <summary>
+		/// Decodes page <paramref name="page"/> of a TIFF file, keeping 1, 4 and 8-bit palette and
+		/// gray images as they are; other images become 24-bit, or 32-bit when they have alpha.
+		/// </summary>
+		private static Result ReadTiff(byte[] data, int page, out Picture picture, out int pages, out string cause)
+		{
+			picture = null;
+			pages = 0;
+			cause = null;
+			using (Tiff tiff = Tiff.ClientOpen("image", "r", new MemoryStream(data), new TiffStream()))
+			{
+				if (tiff == null)
+				{
+					cause = "not a readable TIFF file";
+					return Result.ErrorFileRead;
+				}
+				pages = tiff.NumberOfDirectories();
+				if (page < 0 || page >= pages || !tiff.SetDirectory((short)page))
+				{
+					cause = "no page " + page;
+					return Result.ErrorInvalidOption;
+				}
+
+				int width = tiff.GetField(TiffTag.IMAGEWIDTH)[0].ToInt();
+				int height = tiff.GetField(TiffTag.IMAGELENGTH)[0].ToInt();
+				int bitsPerSample = tiff.GetFieldDefaulted(TiffTag.BITSPERSAMPLE)[0].ToInt();
+				int samples = tiff.GetFieldDefaulted(TiffTag.SAMPLESPERPIXEL)[0].ToInt();
+				FieldValue[] field = tiff.GetField(TiffTag.PHOTOMETRIC);
+				Photometric photometric = (field == null) ? Photometric.MINISWHITE : (Photometric)field[0].ToInt();
+				Bitmap bitmap;
+
+				if (samples == 1 && (bitsPerSample == 1 || bitsPerSample == 4 || bitsPerSample == 8) && !tiff.IsTiled() &&
+					(photometric == Photometric.MINISWHITE || photometric == Photometric.MINISBLACK || photometric == Photometric.PALETTE))
+				{
+					bitmap = new Bitmap(width, height, PixelFormatOf(bitsPerSample));
+					ColorPalette palette = bitmap.Palette;
+					FieldValue[] colorMap = tiff.GetField(TiffTag.COLORMAP);
+					for (int i = 0; i < palette.Entries.Length; i++)
+					{
+						if (photometric == Photometric.PALETTE)
+						{
+							palette.Entries[i] = Color.FromArgb(colorMap[0].ToShortArray()[i] >> 8 & 0xFF, colorMap[1].ToShortArray()[i] >> 8 & 0xFF, colorMap[2].ToShortArray()[i] >> 8 & 0xFF);
+						}
+						else
+						{
+							int gray = i * 255 / (palette.Entries.Length - 1);
+							gray = (photometric == Photometric.MINISWHITE) ? 255 - gray : gray;
+							palette.Entries[i] = Color.FromArgb(gray, gray, gray);
+						}
+					}
+					bitmap.Palette = palette;
+					byte[] line = new byte[tiff.ScanlineSize()];
+					BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, bitmap.PixelFormat);
+					for (int y = 0; y < height; y++)
+					{
+						tiff.ReadScanline(line, y);
+						Marshal.Copy(line, 0, IntPtr.Add(bits.Scan0, y * bits.Stride), Math.Min(line.Length, bits.Stride));
+					}
+					bitmap.UnlockBits(bits);
+				}
+				else
+				{
+					int[] raster = new int[width * height];
+					if (!tiff.ReadRGBAImageOriented(width, height, raster, Orientation.TOPLEFT))
+					{
+						cause = "undecodable TIFF page";
+						return Result.ErrorFileRead;
+					}
+					for (int i = 0; i < raster.Length; i++)
+					{
+						raster[i] = Color.FromArgb(Tiff.GetA(raster[i]), Tiff.GetR(raster[i]), Tiff.GetG(raster[i]), Tiff.GetB(raster[i])).ToArgb();
+					}
+					bitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
+					BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, bitmap.PixelFormat);
+					Marshal.Copy(raster, 0, bits.Scan0, raster.Length);
+					bitmap.UnlockBits(bits);
+					if (samples != 2 && samples != 4)
+					{
+						Bitmap rgb = ConvertTo(bitmap, PixelFormat.Format24bppRgb);
+						bitmap.Dispose();
+						bitmap = rgb;
+					}
+				}
+
+				picture = new Picture { Bitmap = bitmap };
+				FieldValue[] x = tiff.GetField(TiffTag.XRESOLUTION);
+				FieldValue[] y2 = tiff.GetField(TiffTag.YRESOLUTION);
+				float perInch = (tiff.GetFieldDefaulted(TiffTag.RESOLUTIONUNIT)[0].ToInt() == (int)ResUnit.CENTIMETER) ? 2.54f : 1f;
+				picture.Dpi = new SizeF(x == null ? 0 : x[0].ToFloat() * perInch, y2 == null ? 0 : y2[0].ToFloat() * perInch);
+			}
+			ReadTiffTags(data, page, picture);
+			return Result.Ok;
+		}
+
+		/// <summary>
+		/// Writes the pictures as the pages of a TIFF file, LZW compressed, with their resolution,
+		/// tags and IPTC data sets.
+		/// </summary>
+		private static byte[] WriteTiff(List<Picture> pictures)
+		{
+			MemoryStream stream = new MemoryStream();
+			using (Tiff tiff = Tiff.ClientOpen("image", "w", stream, new TiffStream()))
+			{
+				foreach (Picture picture in pictures)
+				{
+					Bitmap bitmap = picture.Bitmap;
+					int bitsPerPixel = Image.GetPixelFormatSize(bitmap.PixelFormat);
+					if (PixelFormatOf(bitsPerPixel) != bitmap.PixelFormat)
+					{
+						bitmap = ConvertTo(bitmap, PixelFormat.Format32bppArgb);
+						bitsPerPixel = 32;
+					}
+					int width = bitmap.Width;
+					int height = bitmap.Height;
+
+					tiff.SetField(TiffTag.IMAGEWIDTH, width);
+					tiff.SetField(TiffTag.IMAGELENGTH, height);
+					tiff.SetField(TiffTag.COMPRESSION, Compression.LZW);
+					tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
+					tiff.SetField(TiffTag.ROWSPERSTRIP, height);
+					if (pictures.Count > 1)
+					{
+						tiff.SetField(TiffTag.SUBFILETYPE, FileType.PAGE);
+					}
+					if (picture.Dpi.Width > 0 && picture.Dpi.Height > 0)
+					{
+						tiff.SetField(TiffTag.XRESOLUTION, picture.Dpi.Width);
+						tiff.SetField(TiffTag.YRESOLUTION, picture.Dpi.Height);
+						tiff.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
+					}
+					if (bitsPerPixel <= 8)
+					{
+						tiff.SetField(TiffTag.BITSPERSAMPLE, bitsPerPixel);
+						tiff.SetField(TiffTag.SAMPLESPERPIXEL, 1);
+						tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.PALETTE);
+						Color[] entries = bitmap.Palette.Entries;
+						ushort[][] map = { new ushort[1 << bitsPerPixel], new ushort[1 << bitsPerPixel], new ushort[1 << bitsPerPixel] };
+						for (int i = 0; i < Math.Min(entries.Length, map[0].Length); i++)
+						{
+							map[0][i] = (ushort)(entries[i].R * 257);
+							map[1][i] = (ushort)(entries[i].G * 257);
+							map[2][i] = (ushort)(entries[i].B * 257);
+						}
+						tiff.SetField(TiffTag.COLORMAP, map[0], map[1], map[2]);
+					}
+					else
+					{
+						tiff.SetField(TiffTag.BITSPERSAMPLE, 8);
+						tiff.SetField(TiffTag.SAMPLESPERPIXEL, bitsPerPixel / 8);
+						tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.RGB);
+						if (bitsPerPixel == 32)
+						{
+							tiff.SetField(TiffTag.EXTRASAMPLES, 1, new short[] { (short)ExtraSample.UNASSALPHA });
+						}
+					}
+					foreach (ImageXTag tag in picture.Tags)
+					{
+						if (Array.IndexOf(EncoderTags, tag.TagNumber) < 0)
+						{
+							WriteTiffTag(tiff, tag);
+						}
+					}
+					if (picture.Iptc.Count > 0)
+					{
+						MemoryStream iptc = new MemoryStream();
+						foreach (ImageXIptcData dataSet in picture.Iptc)
+						{
+							byte[] bytes = IptcBytes(dataSet);
+							iptc.Write(new byte[] { 0x1C, dataSet.Record, dataSet.DataSet }, 0, 3);
+							iptc.Write(BigEndian(bytes.Length, 2), 0, 2);
+							iptc.Write(bytes, 0, bytes.Length);
+						}
+						iptc.SetLength((iptc.Length + 3) / 4 * 4);
+						tiff.SetField(TiffTag.RICHTIFFIPTC, (int)iptc.Length / 4, iptc.ToArray());
+					}
+
+					int rowBytes = (width * bitsPerPixel + 7) / 8;
+					byte[] line = new byte[rowBytes];
+					BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, bitmap.PixelFormat);
+					for (int y = 0; y < height; y++)
+					{
+						Marshal.Copy(IntPtr.Add(bits.Scan0, y * bits.Stride), line, 0, rowBytes);
+						for (int i = 0; bitsPerPixel > 8 && i < rowBytes; i += bitsPerPixel / 8)
+						{
+							byte blue = line[i];
+							line[i] = line[i + 2];
+							line[i + 2] = blue;
+						}
+						tiff.WriteScanline(line, y);
+					}
+					bitmap.UnlockBits(bits);
+					if (bitmap != picture.Bitmap)
+					{
+						bitmap.Dispose();
+					}
+					tiff.WriteDirectory();
+				}
+			}
+			return stream.ToArray();
+		}
+
+		/// <summary>
+		/// Sets a tag of the TIFF directory being written, making it known to LibTiff first when it
+		/// is not. Rationals are handed over as the floats LibTiff takes.
+		/// </summary>
+		private static void WriteTiffTag(Tiff tiff, ImageXTag tag)
+		{
+			TiffTag id = (TiffTag)tag.TagNumber;
+			TiffFieldInfo info = tiff.FindFieldInfo(id, TiffType.ANY);
+			if (info == null)
+			{
+				info = new TiffFieldInfo(id, TiffFieldInfo.Variable, TiffFieldInfo.Variable, (TiffType)tag.TagType, FieldBit.Custom, true, true, "Tag" + tag.TagNumber);
+				tiff.MergeFieldInfo(new TiffFieldInfo[] { info }, 1);
+			}
+
+			Array values = (Array)tag.Data;
+			if (tag.TagType == TagTypes.Rational || tag.TagType == TagTypes.Srational)
+			{
+				float[] fractions = new float[tag.TagElementsCount];
+				for (int i = 0; i < fractions.Length; i++)
+				{
+					fractions[i] = Convert.ToSingle(values.GetValue(2 * i)) / Convert.ToSingle(values.GetValue(2 * i + 1));
+				}
+				values = fractions;
+			}
+
+			if (tag.TagType == TagTypes.Ascii)
+			{
+				tiff.SetField(id, Encoding.ASCII.GetString((byte[])values).TrimEnd('\0'));
+			}
+			else if (info.PassCount)
+			{
+				tiff.SetField(id, tag.TagElementsCount, values);
+			}
+			else if (values.Length == 1)
+			{
+				tiff.SetField(id, values.GetValue(0));
+			}
+			else
+			{
+				tiff.SetField(id, values);
+			}
+		}
+
+		/// <summary>
+		/// Reads every page of a file: every directory of a TIFF file, the one image of others.
+		/// </summary>
+		private static Result ReadPages(string filename, out List<Picture> pictures, out string cause)
+		{
+			pictures = new List<Picture>();
+			cause = "no file " + filename;
+			if (!File.Exists(filename))
+			{
+				return Result.ErrorFileRead;
+			}
+			byte[] data = File.ReadAllBytes(filename);
+			int pages = 1;
+			for (int page = 0; page < pages; page++)
+			{
+				Picture picture;
+				Result result = ReadPicture(data, page, out picture, out pages, out cause);
+				if (result != Result.Ok)
+				{
+					return result;
+				}
+				pictures.Add(picture);
+			}
+			return Result.Ok;
+		}
+
+		/// <summary>
+		/// Reads the pages of a TIFF file, lets <paramref name="edit"/> change them and writes them back
+		/// to <paramref name="destination"/>. The edit returns false when its page number is out of range.
+		/// </summary>
+		private static Result EditTiff(IntPtr image, string call, string source, string destination, bool mustBeTiff, Func<List<Picture>, bool> edit)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			if (buffer == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			List<Picture> pictures;
+			string cause;
+			Result result = ReadPages(source, out pictures, out cause);
+			if (result == Result.Ok && mustBeTiff && FormatOf(File.ReadAllBytes(source)) != "Tif")
+			{
+				result = Result.ErrorUnsupported;
+				cause = "not a TIFF file: " + source;
+			}
+			else if (result == Result.Ok && !edit(pictures))
+			{
+				result = Result.ErrorInvalidOption;
+				cause = "page out of range";
+			}
+			if (result == Result.Ok)
+			{
+				byte[] bytes = WriteTiff(pictures);
+				try
+				{
+					File.WriteAllBytes(destination, bytes);
+				}
+				catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException)
+				{
+					result = Result.ErrorFileWrite;
+					cause = e.Message;
+				}
+			}
+			foreach (Picture picture in pictures)
+			{
+				picture.Bitmap.Dispose();
+			}
+			return (result == Result.Ok) ? result : Fail(buffer.Workspace, result, call, cause);
+		}
+
+		#endregion
+
+		#region Pages
+
+		internal static Result IX_DeletePage(IntPtr image, string filename, int page)
+		{
+			return EditTiff(image, "IX_DeletePage", filename, filename, true, pictures =>
+			{
+				if (page < 0 || page >= pictures.Count)
+				{
+					return false;
+				}
+				pictures[page].Bitmap.Dispose();
+				pictures.RemoveAt(page);
+				return true;
+			});
+		}
+
+		internal static Result IX_InsertPage(IntPtr image, string srcFilename, string dstFilename, int page)
+		{
+			List<Picture> inserted;
+			string cause;
+			Result result = ReadPages(srcFilename, out inserted, out cause);
+			if (result != Result.Ok)
+			{
+				ImageBuffer buffer = Find(Buffers, image);
+				return Fail(buffer == null ? null : buffer.Workspace, result, "IX_InsertPage", cause);
+			}
+			result = EditTiff(image, "IX_InsertPage", dstFilename, dstFilename, true, pictures =>
+			{
+				if (page < 0 || page > pictures.Count)
+				{
+					return false;
+				}
+				pictures.InsertRange(page, inserted);
+				return true;
+			});
+			if (result != Result.Ok)
+			{
+				inserted.ForEach(picture => picture.Bitmap.Dispose());
+			}
+			return result;
+		}
+
+		internal static Result IX_CompactFile(IntPtr image, string srcFilename, string dstFilename)
+		{
+			return EditTiff(image, "IX_CompactFile", srcFilename, dstFilename, false, pictures => true);
+		}
+
+		#endregion
+
+		#region File metadata
+
+		internal static Result IX_MetaGetPicList(IntPtr image, string filename, int page)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			if (buffer == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			if (!File.Exists(filename))
+			{
+				return Fail(buffer.Workspace, Result.ErrorFileRead, "IX_MetaGetPicList", "no file " + filename);
+			}
+			Picture picture;
+			int pages;
+			string cause;
+			Result result = ReadPicture(File.ReadAllBytes(filename), page, out picture, out pages, out cause);
+			if (result != Result.Ok)
+			{
+				return Fail(buffer.Workspace, result, "IX_MetaGetPicList", cause);
+			}
+			picture.Bitmap.Dispose();
+			buffer.Tags = picture.Tags;
+			buffer.Iptc = picture.Iptc;
+			return Result.Ok;
+		}
+
+		internal static Result IX_MetaSetPicList(IntPtr image, string filename, int page)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			if (buffer == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			return EditTiff(image, "IX_MetaSetPicList", filename, filename, true, pictures =>
+			{
+				if (page < 0 || page >= pictures.Count)
+				{
+					return false;
+				}
+				pictures[page].Tags = buffer.Tags.FindAll(tag => tag.TagLevel == 0);
+				pictures[page].Iptc = new List<ImageXIptcData>(buffer.Iptc);
+				return true;
+			});
+		}
+
+		#endregion
+
+		#region Tags
+
+		private static ImageXTag CurrentTag(ImageBuffer buffer)
+		{
+			return (buffer == null || buffer.TagIndex < 0 || buffer.TagIndex >= buffer.Tags.Count) ? null : buffer.Tags[buffer.TagIndex];
+		}
+
+		/// <summary>
+		/// Makes the first tag of level <paramref name="tagLevel"/> current.
+		/// </summary>
+		internal static Result IX_FirstTag(IntPtr image, byte tagLevel)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			if (buffer == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			buffer.TagIndex = buffer.Tags.FindIndex(tag => tag.TagLevel == tagLevel);
+			return (buffer.TagIndex < 0) ? Result.ErrorNoMoreItems : Result.Ok;
+		}
+
+		/// <summary>
+		/// Makes the next tag of the current tag's level current.
+		/// </summary>
+		internal static Result IX_NextTag(IntPtr image)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			ImageXTag current = CurrentTag(buffer);
+			if (current == null)
+			{
+				return Result.ErrorNoMoreItems;
+			}
+			buffer.TagIndex = buffer.Tags.FindIndex(buffer.TagIndex + 1, tag => tag.TagLevel == current.TagLevel);
+			return (buffer.TagIndex < 0) ? Result.ErrorNoMoreItems : Result.Ok;
+		}
+
+		internal static int IX_GetTagNumber(IntPtr image)
+		{
+			ImageXTag current = CurrentTag(Find(Buffers, image));
+			return (current == null) ? 0 : current.TagNumber;
+		}
+
+		internal static int IX_GetTagType(IntPtr image)
+		{
+			ImageXTag current = CurrentTag(Find(Buffers, image));
+			return (current == null) ? 0 : (int)current.TagType;
+		}
+
+		internal static void IX_GetTagDataPtr(IntPtr image, out object data)
+		{
+			ImageXTag current = CurrentTag(Find(Buffers, image));
+			data = (current == null) ? null : current.Data;
+		}
+
+		internal static void IX_DeleteAllTags(IntPtr image)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			if (buffer != null)
+			{
+				buffer.Tags = new List<ImageXTag>();
+				buffer.TagIndex = -1;
+			}
+		}
+
+		internal static void IX_AddTag(IntPtr image, int tagNumber, byte tagLevel, short tagType, int count, object data)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			if (buffer != null)
+			{
+				buffer.Tags.Add(new ImageXTag(tagNumber, tagLevel, data, (TagTypes)tagType));
+			}
+		}
+
+		#endregion
+
+		#region IPTC
+
+		internal static void IX_IPTCDeleteAllDataSet(IntPtr image)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			if (buffer != null)
+			{
+				buffer.Iptc = new List<ImageXIptcData>();
+				buffer.IptcIndex = -1;
+			}
+		}
+
+		internal static void IX_IPTCAddDataSet(IntPtr image, byte record, byte dataSet, int dataSetType, int dataSetLength, object dataField)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			if (buffer != null)
+			{
+				buffer.Iptc.Add(new ImageXIptcData(record, dataSet, dataSetLength, 0, dataField));
+			}
+		}
+
+		internal static Result IX_IPTCFirstDataSet(IntPtr image)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			if (buffer == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			buffer.IptcIndex = 0;
+			return (buffer.Iptc.Count > 0) ? Result.Ok : Result.ErrorNoMoreItems;
+		}
+
+		/// <summary>
+		/// Gives the current data set; its offset is where its data lies in the IPTC block that
+		/// the data sets make.
+		/// </summary>
+		internal static Result IX_IPTCGetDataSet(IntPtr image, out byte record, out byte dataSet, out int length, out int dataOffset, out object data)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			record = 0;
+			dataSet = 0;
+			length = 0;
+			dataOffset = 0;
+			data = null;
+			if (buffer == null || buffer.IptcIndex < 0 || buffer.IptcIndex >= buffer.Iptc.Count)
+			{
+				return Result.ErrorNoMoreItems;
+			}
+			for (int i = 0; i < buffer.IptcIndex; i++)
+			{
+				dataOffset += 5 + IptcBytes(buffer.Iptc[i]).Length;
+			}
+			ImageXIptcData current = buffer.Iptc[buffer.IptcIndex];
+			record = current.Record;
+			dataSet = current.DataSet;
+			length = IptcBytes(current).Length;
+			dataOffset += 5;
+			data = current.DataField;
+			return Result.Ok;
+		}
+
+		internal static Result IX_IPTCNextDataSet(IntPtr image)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			if (buffer == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			buffer.IptcIndex++;
+			return (buffer.IptcIndex < buffer.Iptc.Count) ? Result.Ok : Result.ErrorNoMoreItems;
+		}
+
+		#endregion
+
+		#region CALS
+
+		internal static void IX_CALSAddTag(IntPtr image, string calsId, string calsData)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			if (buffer != null)
+			{
+				buffer.Cals.Add(new ImageCalsTag(calsId, calsData));
+			}
+		}
+
+		internal static Result IX_CALSFirstTag(IntPtr image)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			if (buffer == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			buffer.CalsIndex = 0;
+			return (buffer.Cals.Count > 0) ? Result.Ok : Result.ErrorNoMoreItems;
+		}
+
+		internal static Result IX_CALSGetCurrentTag(IntPtr image, out string calsId, out string calsData)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			calsId = null;
+			calsData = null;
+			if (buffer == null || buffer.CalsIndex < 0 || buffer.CalsIndex >= buffer.Cals.Count)
+			{
+				return Result.ErrorNoMoreItems;
+			}
+			calsId = buffer.Cals[buffer.CalsIndex].CalsId;
+			calsData = buffer.Cals[buffer.CalsIndex].CalsData;
+			return Result.Ok;
+		}
+
+		internal static Result IX_CALSNextTag(IntPtr image)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			if (buffer == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			buffer.CalsIndex++;
+			return (buffer.CalsIndex < buffer.Cals.Count) ? Result.Ok : Result.ErrorNoMoreItems;
+		}
+
+		#endregion
+
+		#region JPEG comments
+
+		internal static Result IX_GetJpgCmtCount(IntPtr image, out int count)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			count = (buffer == null) ? 0 : buffer.Comments.Count;
+			return (buffer == null) ? Result.ErrorInternalFailure : Result.Ok;
+		}
+
+		/// <summary>
+		/// Gives comment <paramref name="index"/> as a BSTR, which the buffer frees with the next one.
+		/// </summary>
+		internal static Result IX_GetJpegCmt(IntPtr image, int index, out IntPtr bstr)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			bstr = IntPtr.Zero;
+			Result result = CommentIndex(buffer, index, buffer == null ? 0 : buffer.Comments.Count, "IX_GetJpegCmt");
+			if (result == Result.Ok)
+			{
+				if (buffer.CommentBstr != IntPtr.Zero)
+				{
+					Marshal.FreeBSTR(buffer.CommentBstr);
+				}
+				buffer.CommentBstr = Marshal.StringToBSTR(buffer.Comments[index]);
+				bstr = buffer.CommentBstr;
+			}
+			return result;
+		}
+
+		internal static Result IX_JpegCmtDelete(IntPtr image, int index)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			Result result = CommentIndex(buffer, index, buffer == null ? 0 : buffer.Comments.Count, "IX_JpegCmtDelete");
+			if (result == Result.Ok)
+			{
+				buffer.Comments.RemoveAt(index);
+			}
+			return result;
+		}
+
+		internal static Result IX_JpegCmtAdd(IntPtr image, int index, string comment)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			Result result = CommentIndex(buffer, index, buffer == null ? 0 : buffer.Comments.Count + 1, "IX_JpegCmtAdd");
+			if (result == Result.Ok)
+			{
+				buffer.Comments.Insert(index, comment);
+			}
+			return result;
+		}
+
+		private static Result CommentIndex(ImageBuffer buffer, int index, int limit, string call)
+		{
+			if (buffer == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			return (index < 0 || index >= limit) ? Fail(buffer.Workspace, Result.ErrorInvalidOption, call, "no comment " + index) : Result.Ok;
+		}
+
+		#endregion
+
+		#region CAD
+
+		internal static Result IX_CadOpen(IntPtr image, string filename)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			if (buffer == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			if (!File.Exists(filename))
+			{
+				return Fail(buffer.Workspace, Result.ErrorFileRead, "IX_CadOpen", "no file " + filename);
+			}
+			buffer.CadFile = filename;
+			return Result.Ok;
+		}
+
+		internal static Result IX_CadOpenWithOptions(IntPtr image, string filename, ref FormatOptionsData internet, ref LoadOptionsData load, ref CadOptionsData cad)
+		{
+			return IX_CadOpen(image, filename);
+		}
+
+		internal static Result IX_CadView(IntPtr image)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			if (buffer == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			if (buffer.CadFile == null)
+			{
+				return Fail(buffer.Workspace, Result.ErrorCadFileOpenNotCalled, "IX_CadView", null);
+			}
+			return IX_LoadFile(image, buffer.CadFile, 0);
+		}
+
+		internal static Result IX_CadViewWithOptions(IntPtr image, ref LoadOptionsData load, ref CadOptionsData cad)
+		{
+			return IX_CadView(image);
+		}
+
+		internal static void IX_CadClose(IntPtr image)
+		{
+			ImageBuffer buffer = Find(Buffers, image);
+			if (buffer != null)
+			{
+				buffer.CadFile = null;
+			}
+		}
+
+		#endregion
+	}
+}

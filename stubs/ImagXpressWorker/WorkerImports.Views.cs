@@ -1,0 +1,1132 @@
+// Stand-in for the native imaging engine of ImagXpress9 (see WorkerImports.cs): the views. It
+// draws the bound image with GDI+ through Graphics.FromHdc, computes zoom, fit, alignment and
+// scrolling itself, and captures with Graphics.CopyFromScreen. It draws no scroll bars and no
+// border, has no floating toolbar, rubberband editor, sprites or medical display, handles no
+// keys, and of the window messages only WM_MOUSEWHEEL. Mono's X11 clipboard holds no images, so
+// the last copied image is also kept in this process and pasted when the clipboard has none.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.Globalization;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+
+namespace DorreVik.WinForms.ImagXpress9
+{
+	internal partial class WorkerImports
+	{
+		private const int WM_MOUSEWHEEL = 0x020A;
+		private const short MouseWheelButton = 8;
+		private static readonly Dictionary<IntPtr, View> Views = new Dictionary<IntPtr, View>();
+		private static Bitmap _copiedImage;
+
+		/// <summary>
+		/// The state of one view.
+		/// </summary>
+		private class View
+		{
+			internal Workspace Workspace;
+			internal IntPtr Window;
+			internal ImageXView.ImageXViewEventsDelegate Events;
+			internal List<int> EnabledEvents = new List<int>();
+			internal bool UserMode;
+			internal bool AutoClose;
+			internal bool ContextMenuEnabled = true;
+			internal int ProcessBufferId;
+			internal int ViewBufferId;
+			internal Color BackColor = SystemColors.Control;
+			internal double Zoom = 1.0;
+			internal AutoResizeType AutoSize = AutoResizeType.CropImage;
+			internal int AspectX = 1;
+			internal int AspectY = 1;
+			internal short AlignH = (short)AlignHorizontal.Center;
+			internal short AlignV = (short)AlignVertical.Center;
+			internal Size Minimum = new Size(1, 1);
+			internal Size Maximum;
+			internal Point Scroll;
+			internal short ScrollBars = (short)System.Windows.Forms.ScrollBars.Both;
+			internal Rectangle Crop;
+			internal bool Update = true;
+			internal bool Antialias = true;
+			internal bool Dithered = true;
+			internal bool Smoothing = true;
+			internal bool PreserveBlack;
+			internal bool AlphaBlend;
+			internal bool Progressive;
+			internal bool WheelCapture;
+			internal short Brightness;
+			internal short Contrast;
+			internal short DisplayMode;
+			internal short Palette;
+			internal short BorderType = (short)ImagXpress9.BorderType.Inset;
+			internal GrayMode GrayMode;
+			internal Dictionary<short, int> PaletteColors = new Dictionary<short, int>();
+			internal IntPtr PaletteFile;
+			internal IntPtr MonitorProfile;
+			internal IntPtr TargetProfile;
+			internal IntPtr PrinterProfile;
+			internal bool Icm;
+			internal bool IcmProofing;
+			internal RenderIntent RenderIntent;
+			internal Dictionary<int, Tool> Tools = new Dictionary<int, Tool>();
+			internal Dictionary<long, int> ToolAttributes = new Dictionary<long, int>();
+			internal Dictionary<MousePointer, IntPtr> Cursors = new Dictionary<MousePointer, IntPtr>();
+			internal Rectangle PrinterTwips;
+			internal ClipboardFormat ClipboardFormat;
+			internal int LastError;
+			internal Size LastClient;
+		}
+
+		#region View helpers
+
+		private static Bitmap ViewBitmap(View view)
+		{
+			ImageBuffer buffer = FindBuffer(view.ViewBufferId);
+			return (buffer == null) ? null : buffer.Bitmap;
+		}
+
+		private static Size ClientSizeOf(View view)
+		{
+			Control control = Control.FromHandle(view.Window);
+			return (control == null) ? view.LastClient : control.ClientSize;
+		}
+
+		/// <summary>
+		/// Lays the view's image out in a client area of <paramref name="client"/>: the part of the
+		/// image shown, the zoom in effect and where the image goes. The scroll position is clamped
+		/// to the scaled image. False when the view shows no image.
+		/// </summary>
+		private static bool Place(View view, Size client, out RectangleF destination, out Rectangle source, out double zoomX, out double zoomY)
+		{
+			Bitmap bitmap = ViewBitmap(view);
+			destination = RectangleF.Empty;
+			source = Rectangle.Empty;
+			zoomX = zoomY = view.Zoom;
+			if (bitmap == null)
+			{
+				return false;
+			}
+
+			source = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
+			if (view.Crop.Width > 0 && view.Crop.Height > 0)
+			{
+				source.Intersect(view.Crop);
+			}
+			double fitX = client.Width / (double)Math.Max(1, source.Width);
+			double fitY = client.Height / (double)Math.Max(1, source.Height);
+			switch (view.AutoSize)
+			{
+				case AutoResizeType.BestFit:
+					zoomX = zoomY = Math.Min(fitX, fitY);
+					break;
+				case AutoResizeType.FitWidth:
+					zoomX = zoomY = fitX;
+					break;
+				case AutoResizeType.FitHeight:
+					zoomX = zoomY = fitY;
+					break;
+				case AutoResizeType.ResizeImage:
+					zoomX = fitX;
+					zoomY = fitY;
+					break;
+			}
+
+			double width = source.Width * zoomX;
+			double height = source.Height * zoomY;
+			view.Scroll.X = (int)Math.Max(0, Math.Min(view.Scroll.X, width - client.Width));
+			view.Scroll.Y = (int)Math.Max(0, Math.Min(view.Scroll.Y, height - client.Height));
+			double x = (width <= client.Width) ? (client.Width - width) * view.AlignH / 2 : -view.Scroll.X;
+			double y = (height <= client.Height) ? (client.Height - height) * view.AlignV / 2 : -view.Scroll.Y;
+			destination = new RectangleF((float)x, (float)y, (float)width, (float)height);
+			return true;
+		}
+
+		private static double EffectiveZoom(View view)
+		{
+			RectangleF destination;
+			Rectangle source;
+			double zoomX, zoomY;
+			Place(view, ClientSizeOf(view), out destination, out source, out zoomX, out zoomY);
+			return zoomX;
+		}
+
+		/// <summary>
+		/// Maps a coordinate between the control and the image: x when <paramref name="horizontal"/>, else y.
+		/// </summary>
+		private static double Translate(View view, double value, bool horizontal, bool toImage)
+		{
+			RectangleF destination;
+			Rectangle source;
+			double zoomX, zoomY;
+			if (!Place(view, ClientSizeOf(view), out destination, out source, out zoomX, out zoomY))
+			{
+				return value;
+			}
+			double zoom = horizontal ? zoomX : zoomY;
+			double origin = horizontal ? destination.X : destination.Y;
+			double start = horizontal ? source.X : source.Y;
+			return toImage ? (value - origin) / zoom + start : (value - start) * zoom + origin;
+		}
+
+		private static Point CursorOf(View view)
+		{
+			Control control = Control.FromHandle(view.Window);
+			return (control == null) ? Point.Empty : control.PointToClient(Control.MousePosition);
+		}
+
+		private static void Invalidate(View view)
+		{
+			Control control = Control.FromHandle(view.Window);
+			if (control != null)
+			{
+				control.Invalidate();
+			}
+		}
+
+		private static void InvalidateViews(int imageId)
+		{
+			List<View> views;
+			lock (Sync)
+			{
+				views = new List<View>(Views.Values);
+			}
+			foreach (View view in views)
+			{
+				if (view.ViewBufferId == imageId)
+				{
+					Invalidate(view);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Hands an event to the view when the view has enabled it, or always when <paramref name="always"/>.
+		/// </summary>
+		private static void Raise(View view, EventData data, bool always)
+		{
+			if (view.Events != null && (always || view.EnabledEvents.Contains((int)data.Id)))
+			{
+				view.Events(ref data);
+			}
+		}
+
+		/// <summary>
+		/// Makes a change to the layout, then raises the mode and zoom events for what it changed
+		/// and repaints.
+		/// </summary>
+		private static void ChangeLayout(View view, Action change)
+		{
+			AutoResizeType mode = view.AutoSize;
+			double zoom = EffectiveZoom(view);
+			change();
+			EventData data = new EventData();
+			if (view.AutoSize != mode)
+			{
+				data.Id = IxEventId.AutoSizeChangedEvent;
+				data.autoSizeChanged.autoResize = view.AutoSize;
+				Raise(view, data, false);
+			}
+			if (EffectiveZoom(view) != zoom)
+			{
+				data.Id = IxEventId.ZoomFactorChangedEvent;
+				data.zoomFactorChanged.zoomFactor = EffectiveZoom(view);
+				Raise(view, data, false);
+			}
+			Invalidate(view);
+		}
+
+		private static void ScrollTo(View view, int x, int y)
+		{
+			view.Scroll = new Point(x, y);
+			EffectiveZoom(view);
+			Invalidate(view);
+		}
+
+		private static int ToolKey(short button, short modifierKeys)
+		{
+			return (button << 8) | (ushort)modifierKeys;
+		}
+
+		private static long AttributeKey(Tool tool, ToolAttribute attribute)
+		{
+			return ((long)tool << 32) | (uint)attribute;
+		}
+
+		#endregion
+
+		#region Views
+
+		internal static int IX_ViewInitialize(out IntPtr view, IntPtr worker, bool flag)
+		{
+			Workspace workspace = Find(Workspaces, worker);
+			view = IntPtr.Zero;
+			if (workspace == null)
+			{
+				return (int)Result.ErrorInternalFailure;
+			}
+			view = NewHandle();
+			lock (Sync)
+			{
+				Views.Add(view, new View { Workspace = workspace });
+			}
+			return 0;
+		}
+
+		internal static Result IX_RegisterViewDelegate(IntPtr view, ImageXView.ImageXViewEventsDelegate callback)
+		{
+			View found = Find(Views, view);
+			if (found == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			found.Events = callback;
+			return Result.Ok;
+		}
+
+		internal static void IX_SetContextMenuEnabled(IntPtr view, bool enabled)
+		{
+			View found = Find(Views, view);
+			if (found != null) found.ContextMenuEnabled = enabled;
+		}
+
+		/// <summary>
+		/// Reads the event record that a WM_IXEVENT message points to.
+		/// </summary>
+		internal static void IX_GetEventData(IntPtr lParam, out EventData data)
+		{
+			data = (lParam == IntPtr.Zero) ? new EventData() : (EventData)Marshal.PtrToStructure(lParam, typeof(EventData));
+		}
+
+		/// <summary>
+		/// There is no printer here, so no device context is a printer's.
+		/// </summary>
+		internal static bool IX_IsPrinterHdc(IntPtr hdc)
+		{
+			return false;
+		}
+
+		internal static void PS_InitAmbientUserMode(IntPtr view, bool userMode)
+		{
+			View found = Find(Views, view);
+			if (found != null) found.UserMode = userMode;
+		}
+
+		internal static void PS_SetAutoClose(IntPtr view, bool autoClose)
+		{
+			View found = Find(Views, view);
+			if (found != null) found.AutoClose = autoClose;
+		}
+
+		internal static void PS_SetBackColor(IntPtr view, int oleColor)
+		{
+			View found = Find(Views, view);
+			if (found != null)
+			{
+				found.BackColor = ColorTranslator.FromOle(oleColor);
+				Invalidate(found);
+			}
+		}
+
+		internal static Result PS_SetWindow(IntPtr view, IntPtr hWnd)
+		{
+			View found = Find(Views, view);
+			if (found == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			found.Window = hWnd;
+			return Result.Ok;
+		}
+
+		internal static IntPtr PS_HWnd(IntPtr view)
+		{
+			View found = Find(Views, view);
+			return (found == null) ? IntPtr.Zero : found.Window;
+		}
+
+		internal static void PS_DestroyWindow(IntPtr view, bool flag)
+		{
+			View found = Find(Views, view);
+			if (found != null) found.Window = IntPtr.Zero;
+		}
+
+		internal static Result PS_Destroy(IntPtr view)
+		{
+			View found = Find(Views, view);
+			if (found == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			lock (Sync)
+			{
+				Views.Remove(view);
+			}
+			SetString(ref found.PaletteFile, null);
+			SetString(ref found.MonitorProfile, null);
+			SetString(ref found.TargetProfile, null);
+			SetString(ref found.PrinterProfile, null);
+			return Result.Ok;
+		}
+
+		internal static int PS_SetEventEnabled(IntPtr view, int eventId, bool enabled)
+		{
+			View found = Find(Views, view);
+			if (found == null)
+			{
+				return (int)Result.ErrorInternalFailure;
+			}
+			found.EnabledEvents.Remove(eventId);
+			if (enabled)
+			{
+				found.EnabledEvents.Add(eventId);
+			}
+			return 0;
+		}
+
+		internal static void PS_SetProcessBufferID(IntPtr view, int imageId)
+		{
+			View found = Find(Views, view);
+			if (found != null) found.ProcessBufferId = imageId;
+		}
+
+		internal static void PS_SetViewBufferID(IntPtr view, int imageId)
+		{
+			View found = Find(Views, view);
+			if (found != null)
+			{
+				ChangeLayout(found, () => found.ViewBufferId = imageId);
+			}
+		}
+
+		#endregion
+
+		#region Drawing and messages
+
+		/// <summary>
+		/// Paints the view on <paramref name="hdc"/>: the back color, then the image laid out by
+		/// <see cref="Place"/>, then the paint event.
+		/// </summary>
+		internal static Result PS_DrawdotNet(IntPtr view, IntPtr hdc, ref Rectangle clientRect, ref Rectangle clipRect, bool paintBackground)
+		{
+			View found = Find(Views, view);
+			if (found == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			RectangleF destination;
+			Rectangle source;
+			double zoomX, zoomY;
+			bool placed = Place(found, clientRect.Size, out destination, out source, out zoomX, out zoomY);
+			destination.Offset(clientRect.Location);
+			using (Graphics graphics = Graphics.FromHdc(hdc))
+			{
+				if (paintBackground)
+				{
+					using (SolidBrush brush = new SolidBrush(found.BackColor))
+					{
+						graphics.FillRectangle(brush, clipRect);
+					}
+				}
+				if (placed)
+				{
+					graphics.InterpolationMode = found.Antialias ? InterpolationMode.HighQualityBicubic : found.Smoothing ? InterpolationMode.Bilinear : InterpolationMode.NearestNeighbor;
+					graphics.PixelOffsetMode = PixelOffsetMode.Half;
+					graphics.DrawImage(ViewBitmap(found), destination, source, GraphicsUnit.Pixel);
+				}
+			}
+
+			EventData data = new EventData();
+			if (found.LastClient != clientRect.Size)
+			{
+				bool resized = found.LastClient != Size.Empty;
+				found.LastClient = clientRect.Size;
+				if (resized)
+				{
+					data.Id = IxEventId.ResizedEvent;
+					data.resized.width = clientRect.Width;
+					data.resized.height = clientRect.Height;
+					Raise(found, data, false);
+				}
+			}
+
+			RectangleF shown = RectangleF.Intersect(destination, clientRect);
+			data.Id = IxEventId.PaintImageEvent;
+			data.paintImage.hDC = hdc;
+			data.paintImage.viewRect = new RECT(clientRect);
+			data.paintImage.updateRect = new RECT(clipRect);
+			data.paintImage.zoomFactor = zoomX;
+			if (placed)
+			{
+				data.paintImage.logicalRect = new RECT(Rectangle.Round(new RectangleF(
+					(float)((shown.X - destination.X) / zoomX + source.X), (float)((shown.Y - destination.Y) / zoomY + source.Y),
+					(float)(shown.Width / zoomX), (float)(shown.Height / zoomY))));
+			}
+			Raise(found, data, false);
+			return Result.Ok;
+		}
+
+		internal static int PS_HandleAccelerator(IntPtr view, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam)
+		{
+			return -1;
+		}
+
+		internal static int PS_ResizeForDraw(IntPtr view, IntPtr hWnd)
+		{
+			return -1;
+		}
+
+		/// <summary>
+		/// Handles WM_MOUSEWHEEL with the tool bound to the wheel for the pressed modifier keys:
+		/// scrolling by its attribute in pixels per notch, or zooming by its attribute in percent
+		/// per notch. Returns 0 when handled, -1 otherwise.
+		/// </summary>
+		internal static int PS_HandleWindowMsg(IntPtr view, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam)
+		{
+			View found = Find(Views, view);
+			if (found == null || msg != WM_MOUSEWHEEL)
+			{
+				return -1;
+			}
+			long word = wParam.ToInt64();
+			int delta = (short)(word >> 16);
+			short modifiers = (short)(((word & 0x4) != 0 ? 1 : 0) | ((word & 0x8) != 0 ? 2 : 0) | ((Control.ModifierKeys & Keys.Alt) != 0 ? 4 : 0));
+			Tool tool;
+			if (!found.Tools.TryGetValue(ToolKey(MouseWheelButton, modifiers), out tool) || tool == Tool.None)
+			{
+				return -1;
+			}
+			int attribute;
+			found.ToolAttributes.TryGetValue(AttributeKey(tool, (ToolAttribute)(int)tool), out attribute);
+			double notches = delta / 120.0;
+			int step = (int)Math.Round(attribute * notches);
+
+			EventData data = new EventData();
+			data.Id = IxEventId.ScrollEvent;
+			data.scroll.ScrollBarCode = (int)((delta > 0) ? ScrollEventType.SmallDecrement : ScrollEventType.SmallIncrement);
+			Point before = found.Scroll;
+			switch ((int)tool)
+			{
+				case 101:
+					data.scroll.ScrollBar = (int)ScrollBars.Vertical;
+					ScrollTo(found, found.Scroll.X, found.Scroll.Y - step);
+					break;
+				case 102:
+					data.scroll.ScrollBar = (int)ScrollBars.Horizontal;
+					ScrollTo(found, found.Scroll.X - step, found.Scroll.Y);
+					break;
+				case 103:
+					double zoom = EffectiveZoom(found) * Math.Pow(1 + attribute / 100.0, notches);
+					ChangeLayout(found, () => { found.AutoSize = AutoResizeType.CropImage; found.Zoom = zoom; });
+					break;
+				default:
+					return -1;
+			}
+			data.scroll.nDeltaX = found.Scroll.X - before.X;
+			data.scroll.nDeltaY = found.Scroll.Y - before.Y;
+			if ((int)tool != 103)
+			{
+				Raise(found, data, true);
+			}
+			data = new EventData();
+			data.Id = IxEventId.ToolUseEvent;
+			data.tooluse.tool = tool;
+			Raise(found, data, true);
+			return 0;
+		}
+
+		#endregion
+
+		#region Print
+
+		internal static void PS_SetPrinterLeft(IntPtr view, int twips)
+		{
+			View found = Find(Views, view);
+			if (found != null) found.PrinterTwips.X = twips;
+		}
+
+		internal static void PS_SetPrinterTop(IntPtr view, int twips)
+		{
+			View found = Find(Views, view);
+			if (found != null) found.PrinterTwips.Y = twips;
+		}
+
+		internal static void PS_SetPrinterWidth(IntPtr view, int twips)
+		{
+			View found = Find(Views, view);
+			if (found != null) found.PrinterTwips.Width = twips;
+		}
+
+		internal static void PS_SetPrinterHeight(IntPtr view, int twips)
+		{
+			View found = Find(Views, view);
+			if (found != null) found.PrinterTwips.Height = twips;
+		}
+
+		/// <summary>
+		/// Prints the image on <paramref name="hdc"/> into the rectangle set in twips.
+		/// </summary>
+		internal static void PS_SetPrinterhDC(IntPtr view, IntPtr hdc)
+		{
+			View found = Find(Views, view);
+			if (found != null)
+			{
+				found.LastError = (int)PrintTo(found, hdc, found.PrinterTwips, GraphicsUnit.Pixel, PrintType.Normal, true);
+			}
+		}
+
+		internal static int PS_GetIXError(IntPtr view, bool flag)
+		{
+			View found = Find(Views, view);
+			return (found == null) ? (int)Result.ErrorInternalFailure : found.LastError;
+		}
+
+		internal static Result PS_PrintImage(IntPtr view, IntPtr hdc, int left, int top, int width, int height, GraphicsUnit unit, PrintType printType)
+		{
+			View found = Find(Views, view);
+			return (found == null) ? Result.ErrorInternalFailure : PrintTo(found, hdc, new Rectangle(left, top, width, height), unit, printType, false);
+		}
+
+		/// <summary>
+		/// Draws the view's image scaled into <paramref name="rectangle"/> of <paramref name="hdc"/>,
+		/// given in <paramref name="unit"/> or, when <paramref name="twips"/>, in twips; then raises
+		/// the print event.
+		/// </summary>
+		private static Result PrintTo(View view, IntPtr hdc, Rectangle rectangle, GraphicsUnit unit, PrintType printType, bool twips)
+		{
+			Bitmap bitmap = ViewBitmap(view);
+			if (bitmap == null)
+			{
+				return Fail(view.Workspace, Result.ErrorNoImage, "PS_PrintImage", null);
+			}
+			using (Graphics graphics = Graphics.FromHdc(hdc))
+			{
+				graphics.PageUnit = (unit == GraphicsUnit.World) ? GraphicsUnit.Pixel : unit;
+				if (twips)
+				{
+					rectangle = Rectangle.Round(new RectangleF(rectangle.X * graphics.DpiX / 1440, rectangle.Y * graphics.DpiY / 1440,
+						rectangle.Width * graphics.DpiX / 1440, rectangle.Height * graphics.DpiY / 1440));
+				}
+				graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
+				graphics.DrawImage(bitmap, rectangle);
+			}
+			EventData data = new EventData();
+			data.Id = IxEventId.PrintImageEvent;
+			data.printImage.hDC = hdc;
+			data.printImage.printRect = new RECT(rectangle);
+			data.printImage.imageRect = new RECT(new Rectangle(0, 0, bitmap.Width, bitmap.Height));
+			data.printImage.units = unit;
+			data.printImage.printType = printType;
+			Raise(view, data, false);
+			return Result.Ok;
+		}
+
+		#endregion
+
+		#region Capture and clipboard
+
+		/// <summary>
+		/// Replaces the image of the view's buffer with what the screen shows in <paramref name="screen"/>.
+		/// </summary>
+		private static void Capture(View view, Rectangle screen)
+		{
+			ImageBuffer buffer = FindBuffer(view.ViewBufferId);
+			if (buffer == null || screen.Width <= 0 || screen.Height <= 0)
+			{
+				view.LastError = (int)Fail(view.Workspace, buffer == null ? Result.ErrorNoImage : Result.ErrorInvalidOption, "PS_Capture", null);
+				return;
+			}
+			Bitmap bitmap = new Bitmap(screen.Width, screen.Height, PixelFormat.Format24bppRgb);
+			using (Graphics graphics = Graphics.FromImage(bitmap))
+			{
+				graphics.CopyFromScreen(screen.Location, Point.Empty, screen.Size);
+			}
+			buffer.PageCount = 1;
+			Replace(buffer, bitmap, true);
+			view.LastError = 0;
+		}
+
+		internal static void PS_Capture(IntPtr view)
+		{
+			View found = Find(Views, view);
+			if (found != null) Capture(found, Screen.PrimaryScreen.Bounds);
+		}
+
+		internal static void PS_CaptureWindowReq(IntPtr view, IntPtr hWnd)
+		{
+			PS_CaptureWindow(view, hWnd, 0, 0, -1, -1);
+		}
+
+		/// <summary>
+		/// Captures a rectangle of a window's client area; a width or height of -1 takes the whole area.
+		/// </summary>
+		internal static void PS_CaptureWindow(IntPtr view, IntPtr hWnd, int x, int y, int width, int height)
+		{
+			View found = Find(Views, view);
+			if (found == null)
+			{
+				return;
+			}
+			Control window = Control.FromHandle(hWnd);
+			if (window == null)
+			{
+				found.LastError = (int)Fail(found.Workspace, Result.ErrorInvalidOption, "PS_CaptureWindow", "not a window of this program");
+				return;
+			}
+			Rectangle area = (width == -1 || height == -1) ? window.ClientRectangle : new Rectangle(x, y, width, height);
+			Capture(found, window.RectangleToScreen(area));
+		}
+
+		internal static void PS_SetClipboardFormat(IntPtr view, ClipboardFormat format)
+		{
+			View found = Find(Views, view);
+			if (found != null) found.ClipboardFormat = format;
+		}
+
+		internal static void PS_Copy(IntPtr view)
+		{
+			View found = Find(Views, view);
+			if (found == null)
+			{
+				return;
+			}
+			Bitmap bitmap = ViewBitmap(found);
+			if (bitmap == null)
+			{
+				found.LastError = (int)Fail(found.Workspace, Result.ErrorNoImage, "PS_Copy", null);
+				return;
+			}
+			lock (Sync)
+			{
+				if (_copiedImage != null)
+				{
+					_copiedImage.Dispose();
+				}
+				_copiedImage = Copy(bitmap);
+			}
+			Clipboard.SetImage(Copy(bitmap));
+			found.LastError = 0;
+		}
+
+		internal static void PS_Paste(IntPtr view)
+		{
+			View found = Find(Views, view);
+			if (found == null)
+			{
+				return;
+			}
+			ImageBuffer buffer = FindBuffer(found.ViewBufferId);
+			Image pasted = Clipboard.ContainsImage() ? Clipboard.GetImage() : null;
+			Bitmap bitmap;
+			lock (Sync)
+			{
+				bitmap = (pasted == null) ? Copy(_copiedImage) : Copy((pasted as Bitmap) ?? new Bitmap(pasted));
+			}
+			if (buffer == null || bitmap == null)
+			{
+				found.LastError = (int)Fail(found.Workspace, buffer == null ? Result.ErrorNoImage : Result.ErrorNoMoreItems, "PS_Paste", "nothing to paste into or from");
+				return;
+			}
+			buffer.PageCount = 1;
+			Replace(buffer, bitmap, true);
+			found.LastError = 0;
+		}
+
+		/// <summary>
+		/// Shows a modal message box describing image <paramref name="imageId"/>.
+		/// </summary>
+		internal static void PS_ShowImageInfo(IntPtr view, int imageId)
+		{
+			View found = Find(Views, view);
+			ImageBuffer buffer = FindBuffer(imageId);
+			if (found == null || buffer == null)
+			{
+				return;
+			}
+			ImageXDataData record = ImageXData.ReadRecord(buffer.Record);
+			string text = String.Format(CultureInfo.CurrentCulture,
+				"File name: {0}\nDepth: {1} bits per pixel\nFormat: {2}\nLibrary version: {3}\nMemory size: {4} bytes\nX resolution: {5} per {7}\nY resolution: {6} per {7}",
+				buffer.FileName, record.bitsPerPixel, buffer.Format, typeof(ImagXpress).Assembly.GetName().Version,
+				ByteSize(buffer.Bitmap), record.resolution.x, record.resolution.y, record.resolution.units);
+			MessageBox.Show(Control.FromHandle(found.Window), text, "Image Info");
+		}
+
+		#endregion
+
+		#region Layout
+
+		internal static short PS_GetScrollBars(IntPtr view)
+		{
+			View found = Find(Views, view);
+			return (found == null) ? (short)0 : found.ScrollBars;
+		}
+
+		internal static Result PS_SetScrollBars(IntPtr view, short scrollBars)
+		{
+			View found = Find(Views, view);
+			if (found == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			found.ScrollBars = scrollBars;
+			return Result.Ok;
+		}
+
+		internal static int PS_GetScrollX(IntPtr view)
+		{
+			View found = Find(Views, view);
+			return (found == null) ? 0 : found.Scroll.X;
+		}
+
+		internal static int PS_GetScrollY(IntPtr view)
+		{
+			View found = Find(Views, view);
+			return (found == null) ? 0 : found.Scroll.Y;
+		}
+
+		internal static void PS_SetScrollX(IntPtr view, int x)
+		{
+			View found = Find(Views, view);
+			if (found != null) ScrollTo(found, x, found.Scroll.Y);
+		}
+
+		internal static void PS_SetScrollY(IntPtr view, int y)
+		{
+			View found = Find(Views, view);
+			if (found != null) ScrollTo(found, found.Scroll.X, y);
+		}
+
+		internal static int PS_GetAspectX(IntPtr view)
+		{
+			View found = Find(Views, view);
+			return (found == null) ? 0 : found.AspectX;
+		}
+
+		internal static void PS_SetAspectX(IntPtr view, int value)
+		{
+			View found = Find(Views, view);
+			if (found != null) found.AspectX = value;
+		}
+
+		internal static int PS_GetAspectY(IntPtr view)
+		{
+			View found = Find(Views, view);
+			return (found == null) ? 0 : found.AspectY;
+		}
+
+		internal static void PS_SetAspectY(IntPtr view, int value)
+		{
+			View found = Find(Views, view);
+			if (found != null) found.AspectY = value;
+		}
+
+		internal static short PS_GetAutoSize(IntPtr view)
+		{
+			View found = Find(Views, view);
+			return (found == null) ? (short)0 : (short)found.AutoSize;
+		}
+
+		internal static void PS_SetAutoSize(IntPtr view, short value)
+		{
+			View found = Find(Views, view);
+			if (found != null) ChangeLayout(found, () => found.AutoSize = (AutoResizeType)value);
+		}
+
+		/// <summary>
+		/// The zoom in effect: the set zoom, or the one the fit mode computes.
+		/// </summary>
+		internal static double PS_GetZoomFactor(IntPtr view)
+		{
+			View found = Find(Views, view);
+			return (found == null) ? 0 : EffectiveZoom(found);
+		}
+
+		internal static Result PS_SetZoomFactor(IntPtr view, double zoom)
+		{
+			View found = Find(Views, view);
+			if (found == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			if (zoom <= 0 || double.IsNaN(zoom) || double.IsInfinity(zoom))
+			{
+				return Fail(found.Workspace, Result.ErrorInvalidOption, "PS_SetZoomFactor", "the zoom must be above 0");
+			}
+			ChangeLayout(found, () => found.Zoom = zoom);
+			return Result.Ok;
+		}
+
+		/// <summary>
+		/// Sets the zoom once to the fit of <paramref name="zoomToFitType"/>; the view then keeps it
+		/// as its fixed zoom.
+		/// </summary>
+		internal static void PS_ZoomToFit(IntPtr view, short zoomToFitType)
+		{
+			View found = Find(Views, view);
+			if (found == null)
+			{
+				return;
+			}
+			AutoResizeType mode = found.AutoSize;
+			found.AutoSize = (AutoResizeType)(zoomToFitType + (int)AutoResizeType.BestFit);
+			double zoom = EffectiveZoom(found);
+			found.AutoSize = mode;
+			ChangeLayout(found, () => { found.AutoSize = AutoResizeType.CropImage; found.Zoom = zoom; });
+		}
+
+		internal static int PS_GetMinWidth(IntPtr view) { View found = Find(Views, view); return (found == null) ? 0 : found.Minimum.Width; }
+		internal static int PS_GetMinHeight(IntPtr view) { View found = Find(Views, view); return (found == null) ? 0 : found.Minimum.Height; }
+		internal static void PS_SetMinWidth(IntPtr view, int value) { View found = Find(Views, view); if (found != null) found.Minimum.Width = value; }
+		internal static void PS_SetMinHeight(IntPtr view, int value) { View found = Find(Views, view); if (found != null) found.Minimum.Height = value; }
+		internal static int PS_GetMaxWidth(IntPtr view) { View found = Find(Views, view); return (found == null) ? 0 : found.Maximum.Width; }
+		internal static int PS_GetMaxHeight(IntPtr view) { View found = Find(Views, view); return (found == null) ? 0 : found.Maximum.Height; }
+		internal static void PS_SetMaxWidth(IntPtr view, int value) { View found = Find(Views, view); if (found != null) found.Maximum.Width = value; }
+		internal static void PS_SetMaxHeight(IntPtr view, int value) { View found = Find(Views, view); if (found != null) found.Maximum.Height = value; }
+
+		internal static short PS_GetAlignH(IntPtr view)
+		{
+			View found = Find(Views, view);
+			return (found == null) ? (short)0 : found.AlignH;
+		}
+
+		internal static void PS_SetAlignH(IntPtr view, short value)
+		{
+			View found = Find(Views, view);
+			if (found != null) ChangeLayout(found, () => found.AlignH = value);
+		}
+
+		internal static short PS_GetAlignV(IntPtr view)
+		{
+			View found = Find(Views, view);
+			return (found == null) ? (short)0 : found.AlignV;
+		}
+
+		internal static void PS_SetAlignV(IntPtr view, short value)
+		{
+			View found = Find(Views, view);
+			if (found != null) ChangeLayout(found, () => found.AlignV = value);
+		}
+
+		internal static short PS_GetBorderType(IntPtr view)
+		{
+			View found = Find(Views, view);
+			return (found == null) ? (short)0 : found.BorderType;
+		}
+
+		internal static void PS_SetBorderType(IntPtr view, short value)
+		{
+			View found = Find(Views, view);
+			if (found != null) found.BorderType = value;
+		}
+
+		internal static void PS_GetCropRectangle(IntPtr view, out Rectangle rect)
+		{
+			View found = Find(Views, view);
+			rect = (found == null) ? Rectangle.Empty : found.Crop;
+		}
+
+		internal static void PS_SetCropRectangle(IntPtr view, ref Rectangle rect)
+		{
+			View found = Find(Views, view);
+			Rectangle crop = rect;
+			if (found != null) ChangeLayout(found, () => found.Crop = crop);
+		}
+
+		#endregion
+
+		#region Positions
+
+		internal static int PS_GetPixelColor(IntPtr view)
+		{
+			View found = Find(Views, view);
+			if (found == null)
+			{
+				return 0;
+			}
+			Point cursor = CursorOf(found);
+			Bitmap bitmap = ViewBitmap(found);
+			int x = (int)Math.Floor(Translate(found, cursor.X, true, true));
+			int y = (int)Math.Floor(Translate(found, cursor.Y, false, true));
+			bool onImage = bitmap != null && x >= 0 && y >= 0 && x < bitmap.Width && y < bitmap.Height;
+			return ColorTranslator.ToOle(onImage ? bitmap.GetPixel(x, y) : found.BackColor);
+		}
+
+		internal static void PS_GetCursorPos(IntPtr view, out int x, out int y)
+		{
+			View found = Find(Views, view);
+			Point cursor = (found == null) ? Point.Empty : CursorOf(found);
+			x = cursor.X;
+			y = cursor.Y;
+		}
+
+		internal static void PS_GetDIBCursorPos(IntPtr view, out int x, out int y)
+		{
+			View found = Find(Views, view);
+			Point cursor = (found == null) ? Point.Empty : CursorOf(found);
+			x = (found == null) ? 0 : (int)Math.Floor(Translate(found, cursor.X, true, true));
+			y = (found == null) ? 0 : (int)Math.Floor(Translate(found, cursor.Y, false, true));
+		}
+
+		internal static double PS_TranslateX(IntPtr view, float x, short translateType)
+		{
+			View found = Find(Views, view);
+			return (found == null) ? 0 : Translate(found, x, true, translateType == (short)TranslateType.ControlToImage);
+		}
+
+		internal static double PS_TranslateY(IntPtr view, float y, short translateType)
+		{
+			View found = Find(Views, view);
+			return (found == null) ? 0 : Translate(found, y, false, translateType == (short)TranslateType.ControlToImage);
+		}
+
+		#endregion
+
+		#region Display settings
+
+		private static void SetDisplay(IntPtr view, Action<View> set)
+		{
+			View found = Find(Views, view);
+			if (found != null)
+			{
+				set(found);
+				Invalidate(found);
+			}
+		}
+
+		private static T GetDisplay<T>(IntPtr view, Func<View, T> get)
+		{
+			View found = Find(Views, view);
+			return (found == null) ? default(T) : get(found);
+		}
+
+		internal static void PS_GetMouseWheelCapture(IntPtr view, out bool capture) { capture = GetDisplay(view, v => v.WheelCapture); }
+		internal static void PS_SetMouseWheelCapture(IntPtr view, bool capture) { SetDisplay(view, v => v.WheelCapture = capture); }
+		internal static bool PS_GetUpdate(IntPtr view) { return GetDisplay(view, v => v.Update); }
+		internal static void PS_SetUpdate(IntPtr view, bool allow) { SetDisplay(view, v => v.Update = allow); }
+		internal static bool PS_GetViewAntialias(IntPtr view) { return GetDisplay(view, v => v.Antialias); }
+		internal static void PS_SetViewAntialias(IntPtr view, bool value) { SetDisplay(view, v => v.Antialias = value); }
+		internal static bool PS_GetViewPreserveBlack(IntPtr view) { return GetDisplay(view, v => v.PreserveBlack); }
+		internal static void PS_SetViewPreserveBlack(IntPtr view, bool value) { SetDisplay(view, v => v.PreserveBlack = value); }
+		internal static bool PS_GetViewAlphaBlend(IntPtr view) { return GetDisplay(view, v => v.AlphaBlend); }
+		internal static void PS_SetViewAlphaBlend(IntPtr view, bool value) { SetDisplay(view, v => v.AlphaBlend = value); }
+		internal static bool PS_GetViewProgressive(IntPtr view) { return GetDisplay(view, v => v.Progressive); }
+		internal static void PS_SetViewProgressive(IntPtr view, bool value) { SetDisplay(view, v => v.Progressive = value); }
+		internal static bool PS_GetViewDithered(IntPtr view) { return GetDisplay(view, v => v.Dithered); }
+		internal static void PS_SetViewDithered(IntPtr view, bool value) { SetDisplay(view, v => v.Dithered = value); }
+		internal static bool PS_GetViewSmoothing(IntPtr view) { return GetDisplay(view, v => v.Smoothing); }
+		internal static void PS_SetViewSmoothing(IntPtr view, bool value) { SetDisplay(view, v => v.Smoothing = value); }
+		internal static int PS_GetViewBrightness(IntPtr view) { return GetDisplay(view, v => v.Brightness); }
+		internal static void PS_SetViewBrightness(IntPtr view, short value) { SetDisplay(view, v => v.Brightness = value); }
+		internal static int PS_GetViewContrast(IntPtr view) { return GetDisplay(view, v => v.Contrast); }
+		internal static void PS_SetViewContrast(IntPtr view, short value) { SetDisplay(view, v => v.Contrast = value); }
+		internal static short PS_GetDisplayMode(IntPtr view) { return GetDisplay(view, v => v.DisplayMode); }
+		internal static void PS_SetDisplayMode(IntPtr view, short value) { SetDisplay(view, v => v.DisplayMode = value); }
+		internal static short PS_GetViewGrayMode(IntPtr view) { return GetDisplay(view, v => (short)v.GrayMode); }
+		internal static void PS_SetViewGrayMode(IntPtr view, GrayMode value) { SetDisplay(view, v => v.GrayMode = value); }
+		internal static short PS_GetPalette(IntPtr view) { return GetDisplay(view, v => v.Palette); }
+		internal static void PS_SetPalette(IntPtr view, short value) { SetDisplay(view, v => v.Palette = value); }
+		internal static IntPtr PS_GetPFileName(IntPtr view) { return GetDisplay(view, v => v.PaletteFile); }
+		internal static void PS_SetPFileName(IntPtr view, string filename) { SetDisplay(view, v => SetString(ref v.PaletteFile, filename)); }
+		internal static void PS_GetMonitorProfileName(IntPtr view, out IntPtr nameUni) { nameUni = GetDisplay(view, v => v.MonitorProfile); }
+		internal static void PS_SetMonitorProfileName(IntPtr view, string name) { SetDisplay(view, v => SetString(ref v.MonitorProfile, name)); }
+		internal static void PS_GetTargetProfileName(IntPtr view, out IntPtr nameUni) { nameUni = GetDisplay(view, v => v.TargetProfile); }
+		internal static void PS_SetTargetProfileName(IntPtr view, string name) { SetDisplay(view, v => SetString(ref v.TargetProfile, name)); }
+		internal static void PS_GetPrinterProfileName(IntPtr view, out IntPtr nameUni) { nameUni = GetDisplay(view, v => v.PrinterProfile); }
+		internal static void PS_SetPrinterProfileName(IntPtr view, string name) { SetDisplay(view, v => SetString(ref v.PrinterProfile, name)); }
+		internal static bool PS_GetICMEnabled(IntPtr view) { return GetDisplay(view, v => v.Icm); }
+		internal static void PS_SetICMEnabled(IntPtr view, bool value) { SetDisplay(view, v => v.Icm = value); }
+		internal static bool PS_GetICMProofingEnabled(IntPtr view) { return GetDisplay(view, v => v.IcmProofing); }
+		internal static void PS_SetICMProofingEnabled(IntPtr view, bool value) { SetDisplay(view, v => v.IcmProofing = value); }
+		internal static RenderIntent PS_GetRenderIntent(IntPtr view) { return GetDisplay(view, v => v.RenderIntent); }
+		internal static void PS_SetRenderIntent(IntPtr view, RenderIntent value) { SetDisplay(view, v => v.RenderIntent = value); }
+
+		internal static int PS_GetPRGBColors(IntPtr view, short index)
+		{
+			return GetDisplay(view, v => { int color; v.PaletteColors.TryGetValue(index, out color); return color; });
+		}
+
+		internal static void PS_SetPRGBColors(IntPtr view, short index, int win32Color)
+		{
+			SetDisplay(view, v => v.PaletteColors[index] = win32Color);
+		}
+
+		#endregion
+
+		#region Tools and cursors
+
+		internal static int PS_GetToolActive(IntPtr view)
+		{
+			return (int)GetDisplay(view, v => { Tool tool; v.Tools.TryGetValue(ToolKey(1, 0), out tool); return tool; });
+		}
+
+		internal static int PS_GetTool(IntPtr view, short button, short modifierKeys)
+		{
+			return (int)GetDisplay(view, v => { Tool tool; v.Tools.TryGetValue(ToolKey(button, modifierKeys), out tool); return tool; });
+		}
+
+		/// <summary>
+		/// Binds <paramref name="tool"/> to a mouse button (0, 1, 2, 4, or 8 for the wheel) and
+		/// modifier keys (1 Shift, 2 Control, 4 Alt).
+		/// </summary>
+		internal static void PS_SetTool(IntPtr view, Tool tool, short button, short modifierKeys)
+		{
+			View found = Find(Views, view);
+			if (found == null)
+			{
+				return;
+			}
+			if (Array.IndexOf(new short[] { 0, 1, 2, 4, MouseWheelButton }, button) < 0 || modifierKeys < 0 || modifierKeys > 7)
+			{
+				found.LastError = (int)Fail(found.Workspace, Result.ErrorInvalidOption, "PS_SetTool", "no such button or modifier keys");
+				return;
+			}
+			found.Tools[ToolKey(button, modifierKeys)] = tool;
+			found.LastError = 0;
+		}
+
+		internal static int PS_GetToolAttribute(IntPtr view, Tool tool, ToolAttribute attribute)
+		{
+			View found = Find(Views, view);
+			if (found == null)
+			{
+				return 0;
+			}
+			int value;
+			found.ToolAttributes.TryGetValue(AttributeKey(tool, attribute), out value);
+			found.LastError = 0;
+			return value;
+		}
+
+		internal static void PS_SetToolAttribute(IntPtr view, Tool tool, ToolAttribute attribute, int value)
+		{
+			View found = Find(Views, view);
+			if (found != null)
+			{
+				found.ToolAttributes[AttributeKey(tool, attribute)] = value;
+				found.LastError = 0;
+			}
+		}
+
+		internal static void PS_SetCustomMousePointer(IntPtr view, MousePointer pointer, IntPtr hCursor)
+		{
+			View found = Find(Views, view);
+			if (found == null)
+			{
+				return;
+			}
+			found.Cursors.Remove(pointer);
+			if (hCursor != IntPtr.Zero)
+			{
+				found.Cursors.Add(pointer, hCursor);
+			}
+		}
+
+		internal static bool PS_IsMousePointerBuiltin(IntPtr view, MousePointer pointer)
+		{
+			return GetDisplay(view, v => !v.Cursors.ContainsKey(pointer));
+		}
+
+		#endregion
+	}
+}

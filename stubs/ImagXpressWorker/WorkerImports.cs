@@ -1,0 +1,267 @@
+// Stand-in for the native imaging engine of ImagXpress9, which cannot be had. It is compiled into
+// DorreVik.WinForms.ImagXpress9 and does the engine's work in managed code with System.Drawing
+// (GDI+, libgdiplus under Mono) and BitMiracle.LibTiff.NET. This file holds the handles and the
+// workspace members. It loads no native DLL, writes debug output only as error lines to the log
+// file, and raises progress once per load or save.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Runtime.InteropServices;
+
+namespace DorreVik.WinForms.ImagXpress9
+{
+	/// <summary>
+	/// The imaging engine: workspaces, image buffers and views, reached through static members.
+	/// </summary>
+	internal partial class WorkerImports
+	{
+		/// <summary>
+		/// Asked by the engine whether the workspace runs at design time.
+		/// </summary>
+		internal delegate bool DesignRunProc(int dwID);
+
+		private static readonly object Sync = new object();
+		private static readonly Dictionary<IntPtr, Workspace> Workspaces = new Dictionary<IntPtr, Workspace>();
+		private static long _lastHandle;
+		private static int _loadCount;
+
+		/// <summary>
+		/// The engine's resources are its static tables, which exist once the class is loaded.
+		/// </summary>
+		internal WorkerImports()
+		{
+		}
+
+		/// <summary>
+		/// The state of one workspace.
+		/// </summary>
+		private class Workspace
+		{
+			internal string Name;
+			internal int Flags;
+			internal DesignRunProc DesignRun;
+			internal int DesignRunParam;
+			internal bool Debug;
+			internal IntPtr LogFile;
+			internal DebugErrorLevel ErrorLevel;
+			internal int ProgressPercent = 10;
+			internal bool ProgressEnabled;
+		}
+
+		private static IntPtr NewHandle()
+		{
+			lock (Sync)
+			{
+				return new IntPtr(++_lastHandle);
+			}
+		}
+
+		private static T Find<T>(Dictionary<IntPtr, T> table, IntPtr handle) where T : class
+		{
+			T found;
+			lock (Sync)
+			{
+				table.TryGetValue(handle, out found);
+			}
+			return found;
+		}
+
+		/// <summary>
+		/// Keeps <paramref name="value"/> as an unmanaged Unicode string in <paramref name="slot"/>,
+		/// freeing the string it held before.
+		/// </summary>
+		private static void SetString(ref IntPtr slot, string value)
+		{
+			if (slot != IntPtr.Zero)
+			{
+				Marshal.FreeHGlobal(slot);
+			}
+			slot = (value == null) ? IntPtr.Zero : Marshal.StringToHGlobalUni(value);
+		}
+
+		/// <summary>
+		/// Returns <paramref name="result"/>, first writing it to the workspace's log file when
+		/// debugging is on; the error level decides whether the call and the cause are named.
+		/// </summary>
+		private static Result Fail(Workspace workspace, Result result, string call, string cause)
+		{
+			if (workspace != null && workspace.Debug && workspace.LogFile != IntPtr.Zero)
+			{
+				string line = String.Format(CultureInfo.InvariantCulture, "{0:o} {1} ({2})", DateTime.Now, result, (int)result);
+				if (workspace.ErrorLevel != DebugErrorLevel.Production)
+				{
+					line += " in " + call;
+				}
+				if (workspace.ErrorLevel == DebugErrorLevel.Detailed && cause != null)
+				{
+					line += ": " + cause;
+				}
+				File.AppendAllText(Marshal.PtrToStringUni(workspace.LogFile), line + Environment.NewLine);
+			}
+			return result;
+		}
+
+		#region Engine DLL
+
+		internal static void LoadWorkerDllFromResource()
+		{
+			lock (Sync)
+			{
+				_loadCount++;
+			}
+		}
+
+		internal static bool IsWorkerDllLoaded()
+		{
+			lock (Sync)
+			{
+				return _loadCount > 0;
+			}
+		}
+
+		internal static void UnloadWorkerDll()
+		{
+			lock (Sync)
+			{
+				if (_loadCount > 0)
+				{
+					_loadCount--;
+				}
+			}
+		}
+
+		internal static void SetDesignRun(IntPtr worker, DesignRunProc proc, int param)
+		{
+			Workspace workspace = Find(Workspaces, worker);
+			if (workspace != null)
+			{
+				workspace.DesignRun = proc;
+				workspace.DesignRunParam = param;
+			}
+		}
+
+		#endregion
+
+		#region Workspace
+
+		internal static void IX_WrkrInit(out IntPtr worker, string dllName)
+		{
+			worker = NewHandle();
+			lock (Sync)
+			{
+				Workspaces.Add(worker, new Workspace { Name = dllName });
+			}
+		}
+
+		internal static void IX_WrkrInit2(IntPtr worker, int flags)
+		{
+			Workspace workspace = Find(Workspaces, worker);
+			if (workspace != null)
+			{
+				workspace.Flags = flags;
+			}
+		}
+
+		/// <summary>
+		/// Deletes the engine's state that belongs to no workspace; this engine keeps none.
+		/// </summary>
+		internal static void IX_WrkrDelete()
+		{
+		}
+
+		internal static void IX_FreeWorkspace(IntPtr worker)
+		{
+			Workspace workspace = Find(Workspaces, worker);
+			if (workspace != null)
+			{
+				SetString(ref workspace.LogFile, null);
+				lock (Sync)
+				{
+					Workspaces.Remove(worker);
+				}
+			}
+		}
+
+		internal static Result IX_GetDebug(IntPtr worker, out bool debug)
+		{
+			Workspace workspace = Find(Workspaces, worker);
+			debug = workspace != null && workspace.Debug;
+			return (workspace == null) ? Result.ErrorInternalFailure : Result.Ok;
+		}
+
+		internal static Result IX_SetDebug(IntPtr worker, bool debug)
+		{
+			Workspace workspace = Find(Workspaces, worker);
+			if (workspace == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			workspace.Debug = debug;
+			return Result.Ok;
+		}
+
+		internal static Result IX_GetDebugLogFile(IntPtr worker, out IntPtr pathUni)
+		{
+			Workspace workspace = Find(Workspaces, worker);
+			pathUni = (workspace == null) ? IntPtr.Zero : workspace.LogFile;
+			return (workspace == null) ? Result.ErrorInternalFailure : Result.Ok;
+		}
+
+		internal static Result IX_SetDebugLogFile(IntPtr worker, string path)
+		{
+			Workspace workspace = Find(Workspaces, worker);
+			if (workspace == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			SetString(ref workspace.LogFile, path);
+			return Result.Ok;
+		}
+
+		internal static Result IX_GetErrorLevel(IntPtr worker, out DebugErrorLevel level)
+		{
+			Workspace workspace = Find(Workspaces, worker);
+			level = (workspace == null) ? DebugErrorLevel.Production : workspace.ErrorLevel;
+			return (workspace == null) ? Result.ErrorInternalFailure : Result.Ok;
+		}
+
+		internal static Result IX_SetErrorLevel(IntPtr worker, DebugErrorLevel level)
+		{
+			Workspace workspace = Find(Workspaces, worker);
+			if (workspace == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			workspace.ErrorLevel = level;
+			return Result.Ok;
+		}
+
+		internal static Result IX_GetProgressPercent(IntPtr worker, out int percent)
+		{
+			Workspace workspace = Find(Workspaces, worker);
+			percent = (workspace == null) ? 0 : workspace.ProgressPercent;
+			return (workspace == null) ? Result.ErrorInternalFailure : Result.Ok;
+		}
+
+		internal static void IX_SetProgressPercent(IntPtr worker, int percent)
+		{
+			Workspace workspace = Find(Workspaces, worker);
+			if (workspace != null)
+			{
+				workspace.ProgressPercent = percent;
+			}
+		}
+
+		internal static void IX_SetProgressEnabled(IntPtr worker, bool enabled)
+		{
+			Workspace workspace = Find(Workspaces, worker);
+			if (workspace != null)
+			{
+				workspace.ProgressEnabled = enabled;
+			}
+		}
+
+		#endregion
+	}
+}
