@@ -73,17 +73,18 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 		}
 
 		/// <summary>
-		/// Asserts the image's size, depth, 150 by 120 dpi resolution and halves.
+		/// Asserts the image's size, depth and halves, and its resolution when one is given. The
+		/// resolution is read first: ToBitmap makes it square.
 		/// </summary>
-		protected static void AssertHalves(ImageX image, int bitsPerPixel, Color left, Color right, int tolerance = 0, bool resolution = true)
+		protected static void AssertHalves(ImageX image, int bitsPerPixel, Color left, Color right, int tolerance = 0, float width = 150, float height = 120)
 		{
+			if (width > 0)
+			{
+				Assert.Equal(width, image.Resolution.Dimensions.Width, 1);
+				Assert.Equal(height, image.Resolution.Dimensions.Height, 1);
+			}
 			Assert.Equal(new Size(8, 6), new Size(image.ImageXData.Width, image.ImageXData.Height));
 			Assert.Equal(bitsPerPixel, image.ImageXData.BitsPerPixel);
-			if (resolution)
-			{
-				Assert.Equal(150, image.ImageXData.Resolution.Dimensions.Width, 1);
-				Assert.Equal(120, image.ImageXData.Resolution.Dimensions.Height, 1);
-			}
 			using (Bitmap bitmap = image.ToBitmap(false))
 			{
 				Near(left, bitmap.GetPixel(1, 2), tolerance);

@@ -529,6 +529,15 @@ namespace DorreVik.WinForms.ImagXpress9
 				return Fail(buffer.Workspace, Result.ErrorInvalidOption, "IX_LoadHBitmap", "no HBITMAP");
 			}
 			Bitmap bitmap = (hPalette == IntPtr.Zero) ? Image.FromHbitmap(hBitmap) : Image.FromHbitmap(hBitmap, hPalette);
+			int bitsPerPixel = Image.GetPixelFormatSize(bitmap.PixelFormat);
+			if (PixelFormatOf(bitsPerPixel) != bitmap.PixelFormat)
+			{
+				// Depths other than 1, 4, 8, 24 and 32 with alpha become 24 bits, or 32 with alpha.
+				Bitmap converted = ConvertTo(bitmap, (bitsPerPixel >= 32 || Image.IsAlphaPixelFormat(bitmap.PixelFormat)) ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb);
+				converted.SetResolution(bitmap.HorizontalResolution, bitmap.VerticalResolution);
+				bitmap.Dispose();
+				bitmap = converted;
+			}
 			SetResolution(buffer, bitmap.HorizontalResolution, bitmap.VerticalResolution, GraphicsUnit.Inch);
 			buffer.PageCount = 1;
 			Replace(buffer, bitmap, undoable);
