@@ -93,3 +93,77 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 		}
 	}
 }
+
+namespace DorreVik.WinForms.ImagXpress9.Tests
+{
+	using System.Diagnostics;
+	using System.Threading;
+	using System.Windows.Forms;
+
+	/// <summary>
+	/// A shown form with one view filling its 200 by 100 client area.
+	/// </summary>
+	public abstract class ViewTest : ImagingTest
+	{
+		protected readonly Form Form = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(40, 40), ClientSize = new Size(200, 100) };
+		protected readonly ImageXView View;
+
+		protected ViewTest()
+		{
+			View = new ImageXView(Ix) { Dock = DockStyle.Fill, BackColor = Color.Lime };
+			Form.Controls.Add(View);
+			Form.Show();
+			Pump();
+		}
+
+		public override void Dispose()
+		{
+			Form.Dispose();
+			base.Dispose();
+		}
+
+		protected static void Pump()
+		{
+			for (int i = 0; i < 10; i++)
+			{
+				Application.DoEvents();
+				Thread.Sleep(15);
+			}
+		}
+
+		/// <summary>
+		/// What the screen shows of the view's client area.
+		/// </summary>
+		protected Bitmap Shot()
+		{
+			Pump();
+			Rectangle area = View.RectangleToScreen(View.ClientRectangle);
+			Bitmap shot = new Bitmap(area.Width, area.Height);
+			using (Graphics graphics = Graphics.FromImage(shot))
+			{
+				graphics.CopyFromScreen(area.Location, Point.Empty, area.Size);
+			}
+			return shot;
+		}
+
+		/// <summary>
+		/// Runs xdotool with <paramref name="arguments"/>, with positions given relative to the view,
+		/// while the form handles its events.
+		/// </summary>
+		protected void Xdotool(string arguments)
+		{
+			Point origin = View.PointToScreen(Point.Empty);
+			arguments = System.Text.RegularExpressions.Regex.Replace(arguments, @"mousemove (\d+) (\d+)",
+				match => $"mousemove {origin.X + int.Parse(match.Groups[1].Value)} {origin.Y + int.Parse(match.Groups[2].Value)}");
+			using (Process xdotool = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false }))
+			{
+				while (!xdotool.HasExited)
+				{
+					Application.DoEvents();
+					Thread.Sleep(10);
+				}
+			}
+			Pump();
+		}
+	}
+}

@@ -98,10 +98,7 @@ namespace DorreVik.WinForms.ImagXpress9
                 menuItemDither.Checked = imageXViewChild.Dithered;
                 menuItemAntialias.Checked = imageXViewChild.Antialias;
                 menuItemSmooth.Checked = imageXViewChild.Smoothing;
-                if (menuItemImageInfo.Enabled)
-                {
-                    menuItemImageInfo.Enabled = !(imageXViewChild.Image == null);
-                }
+                menuItemImageInfo.Enabled = !(imageXViewChild.Image == null);
             }
         }
 

@@ -3416,9 +3416,8 @@ namespace DorreVik.WinForms.ImagXpress9
 		{
 			bool builtIn = true;
 
-			// The range accepted here stops at ToolSelect, so the pan cursors are reported as out
-			// of bounds by this query.
-			if (cursorType >= ToolCursor.ToolZoomIn && cursorType <= ToolCursor.ToolSelect)
+			// The same range as SetToolCursor accepts, ToolZoomIn through ToolPanDefault.
+			if (cursorType >= ToolCursor.ToolZoomIn && cursorType <= ToolCursor.ToolPanDefault)
 			{
 				if (IsAttached)
 				{

@@ -1003,7 +1003,19 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static void PS_GetMouseWheelCapture(IntPtr view, out bool capture) { capture = GetDisplay(view, v => v.WheelCapture); }
 		internal static void PS_SetMouseWheelCapture(IntPtr view, bool capture) { SetDisplay(view, v => v.WheelCapture = capture); }
 		internal static bool PS_GetUpdate(IntPtr view) { return GetDisplay(view, v => v.Update); }
-		internal static void PS_SetUpdate(IntPtr view, bool allow) { SetDisplay(view, v => v.Update = allow); }
+		/// <summary>
+		/// Allows or stops repainting. Allowing it repaints at once: a paint the view swallowed
+		/// while it was stopped stays pending under Mono, so only a direct repaint clears it.
+		/// </summary>
+		internal static void PS_SetUpdate(IntPtr view, bool allow)
+		{
+			SetDisplay(view, v => v.Update = allow);
+			Control control = allow ? Control.FromHandle(GetDisplay(view, v => v.Window)) : null;
+			if (control != null)
+			{
+				control.Refresh();
+			}
+		}
 		internal static bool PS_GetViewAntialias(IntPtr view) { return GetDisplay(view, v => v.Antialias); }
 		internal static void PS_SetViewAntialias(IntPtr view, bool value) { SetDisplay(view, v => v.Antialias = value); }
 		internal static bool PS_GetViewPreserveBlack(IntPtr view) { return GetDisplay(view, v => v.PreserveBlack); }
