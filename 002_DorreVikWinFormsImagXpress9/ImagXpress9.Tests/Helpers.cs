@@ -73,7 +73,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 		}
 
 		/// <summary>
-		/// Asserts the image's size, depth and halves, and its resolution when one is given. The
+		/// Asserts the 37 by 6 image's size, depth and halves, and its resolution when one is given. The
 		/// resolution is read first: ToBitmap makes it square.
 		/// </summary>
 		protected static void AssertHalves(ImageX image, int bitsPerPixel, Color left, Color right, int tolerance = 0, float width = 150, float height = 120)
@@ -83,12 +83,12 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 				Assert.Equal(width, image.Resolution.Dimensions.Width, 1);
 				Assert.Equal(height, image.Resolution.Dimensions.Height, 1);
 			}
-			Assert.Equal(new Size(8, 6), new Size(image.ImageXData.Width, image.ImageXData.Height));
+			Assert.Equal(new Size(37, 6), new Size(image.ImageXData.Width, image.ImageXData.Height));
 			Assert.Equal(bitsPerPixel, image.ImageXData.BitsPerPixel);
 			using (Bitmap bitmap = image.ToBitmap(false))
 			{
 				Near(left, bitmap.GetPixel(1, 2), tolerance);
-				Near(right, bitmap.GetPixel(6, 3), tolerance);
+				Near(right, bitmap.GetPixel(36, 3), tolerance);
 			}
 		}
 	}

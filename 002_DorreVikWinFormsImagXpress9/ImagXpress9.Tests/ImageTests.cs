@@ -13,11 +13,12 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 		static readonly Color Right = Color.FromArgb(20, 60, 220);
 
 		/// <summary>
-		/// Saves an 8 by 6 image of halves at 150 by 120 dpi through the library.
+		/// Saves a 37 by 6 image of halves at 150 by 120 dpi through the library; its rows of 1 and
+		/// 4-bit pixels end in a partial byte.
 		/// </summary>
 		string SaveHalves(string name, PixelFormat format)
 		{
-			using (Bitmap bitmap = Halves(8, 6, format, Left, Right))
+			using (Bitmap bitmap = Halves(37, 6, format, Left, Right))
 			using (ImageX image = ImageX.FromBitmap(Ix, bitmap))
 			{
 				image.Save(PathOf(name));
@@ -53,6 +54,24 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 		}
 
 		[Fact]
+		public void ATranslucentPixelKeepsItsColourThroughATiff()
+		{
+			Color translucent = Color.FromArgb(128, 219, 27, 8);
+			using (Bitmap bitmap = new Bitmap(2, 2, PixelFormat.Format32bppArgb))
+			{
+				bitmap.SetPixel(1, 1, translucent);
+				using (ImageX image = ImageX.FromBitmap(Ix, bitmap))
+				{
+					image.Save(PathOf("alpha.tif"));
+				}
+			}
+			using (ImageX saved = ImageX.FromFile(Ix, PathOf("alpha.tif")))
+			{
+				Assert.Equal(translucent.ToArgb(), saved.ToBitmap(false).GetPixel(1, 1).ToArgb());
+			}
+		}
+
+		[Fact]
 		public void MissingAndNonImageFilesThrow()
 		{
 			File.WriteAllText(PathOf("text.png"), "not an image");
@@ -84,7 +103,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 			foreach (ImageXData data in new[] { ImageX.QueryFile(Ix, file), ImageX.QueryFile(Ix, file, 0, new LoadOptions()),
 				ImageX.QueryFromStream(Ix, new MemoryStream(bytes), 0), ImageX.QueryBuffer(Ix, bytes, 0) })
 			{
-				Assert.Equal(new Size(8, 6), new Size(data.Width, data.Height));
+				Assert.Equal(new Size(37, 6), new Size(data.Width, data.Height));
 				Assert.Equal(8, data.BitsPerPixel);
 				Assert.Equal(150, data.Resolution.Dimensions.Width, 1);
 				Assert.Equal(120, data.Resolution.Dimensions.Height, 1);
@@ -149,7 +168,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 		[InlineData(PixelFormat.Format32bppRgb, 32)]
 		public void ConversionsToAndFromBitmapsHbitmapsAndDibsKeepTheImage(PixelFormat format, int bitsPerPixel)
 		{
-			using (Bitmap bitmap = Halves(8, 6, format, Left, Right))
+			using (Bitmap bitmap = Halves(37, 6, format, Left, Right))
 			using (ImageX image = ImageX.FromBitmap(Ix, bitmap))
 			{
 				AssertHalves(image, bitsPerPixel, Left, Right);
@@ -168,7 +187,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 
 				using (Bitmap released = image.ToBitmap(true))
 				{
-					Assert.Equal(new Size(8, 6), released.Size);
+					Assert.Equal(new Size(37, 6), released.Size);
 				}
 				Assert.Equal(0, image.ImageXData.Width);
 				Assert.Throws<ImageXException>(() => image.ToHbitmap(false));
@@ -191,8 +210,10 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 				Near(Color.Black, image.ToBitmap(false).GetPixel(1, 1));
 				Near(Color.White, image.ToBitmap(false).GetPixel(4, 1));
 
+				image.Resolution.Dimensions = new SizeF(300, 200);
 				image.GetGraphics().Clear(Color.Black);
 				image.ReleaseGraphics(false);
+				Assert.Equal(new SizeF(300, 200), image.Resolution.Dimensions);
 				Near(Color.White, image.ToBitmap(false).GetPixel(4, 1));
 				Assert.Throws<ImageXException>(() => image.ReleaseGraphics());
 			}
@@ -201,7 +222,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 		[Fact]
 		public void SavesInEveryFormatToFilesAndStreams()
 		{
-			using (Bitmap bitmap = Halves(8, 6, PixelFormat.Format24bppRgb, Left, Right))
+			using (Bitmap bitmap = Halves(37, 6, PixelFormat.Format24bppRgb, Left, Right))
 			using (ImageX image = ImageX.FromBitmap(Ix, bitmap))
 			{
 				foreach (ImageXFormat format in Enum.GetValues(typeof(ImageXFormat)))

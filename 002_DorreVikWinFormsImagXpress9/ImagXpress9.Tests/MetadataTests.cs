@@ -14,7 +14,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 	{
 		/// <summary>
 		/// Writes a TIFF file with one page per color; page i is 4 + i pixels wide and 3 high and
-		/// names its writer in the Software tag.
+		/// names its writer in the Software tag and, as ImageMagick does, its number in PageNumber.
 		/// </summary>
 		string WriteTiff(string name, params Color[] pages)
 		{
@@ -30,6 +30,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 					tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.RGB);
 					tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
 					tiff.SetField(TiffTag.SOFTWARE, "helper");
+					tiff.SetField(TiffTag.PAGENUMBER, page, pages.Length);
 					byte[] row = Enumerable.Range(0, width).SelectMany(x => new[] { pages[page].R, pages[page].G, pages[page].B }).ToArray();
 					for (int y = 0; y < 3; y++)
 					{
@@ -66,6 +67,10 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 				Assert.Equal(5, image.ImageXData.Width);
 				Near(Color.Lime, image.ToBitmap(false).GetPixel(0, 0));
 			}
+			using (ImageX streamed = ImageX.FromStream(Ix, new MemoryStream(File.ReadAllBytes(file)), 2))
+			{
+				Assert.Equal(2, streamed.Page);
+			}
 		}
 
 		[Fact]
@@ -90,6 +95,10 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 			}
 			Assert.Throws<ImageXException>(() => ImageX.DeletePage(Ix, file, 3));
 			Assert.Throws<ImageXException>(() => ImageX.InsertPage(Ix, PathOf("yellow.png"), file, 4));
+
+			byte[] single = File.ReadAllBytes(WriteTiff("single.tif", Color.Red));
+			Assert.Throws<ImageXException>(() => ImageX.DeletePage(Ix, PathOf("single.tif"), 0));
+			Assert.Equal(single, File.ReadAllBytes(PathOf("single.tif")));
 		}
 
 		[Fact]
@@ -219,6 +228,12 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 				ImageCalsTag[] read = image.CalTags.Cast<ImageCalsTag>().ToArray();
 				Assert.Equal(new[] { "rtype", "rorient" }, read.Select(tag => tag.CalsId));
 				Assert.Equal("000,270", read[1].CalsData);
+
+				tags = image.CalTags;
+				tags.Add(new ImageCalsTag("rdensty", "200"));
+				image.CalTags = tags;
+				image.Save(PathOf("cals.tif"));
+				Assert.Equal(new[] { "rtype", "rorient", "rdensty" }, image.CalTags.Cast<ImageCalsTag>().Select(tag => tag.CalsId));
 			}
 		}
 

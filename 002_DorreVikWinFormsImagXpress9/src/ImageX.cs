@@ -888,6 +888,9 @@ namespace DorreVik.WinForms.ImagXpress9
             // Copy the contents of the stream to a temporary buffer
             ReadStream(stream, ref buffer);
 
+            // Store the page, as the other loads do
+            this._page = pageNumber;
+
             // Load this image buffer with image data copied from the buffer
             if ((result = WorkerImports.IX_LoadBuffer(this._imagePointer, buffer, buffer.Length, pageNumber)) != Result.Ok)
             {
@@ -1590,8 +1593,7 @@ namespace DorreVik.WinForms.ImagXpress9
                 if (update)
                 {
                     // The drawn bitmap goes back through an HBITMAP, which is freed after the
-                    // engine has taken its content. The resolution saved by GetGraphics is then
-                    // restored.
+                    // engine has taken its content.
                     IntPtr hbitmap = _currentGraphicsBitmap.GetHbitmap();
                     IntPtr Hpalette = IntPtr.Zero;
 
@@ -1600,12 +1602,14 @@ namespace DorreVik.WinForms.ImagXpress9
                         ErrorHandler.HandleError(this, result);
                     }
 
-                    this.Resolution.Units = _currentGraphicsResolution.Units;
-                    this.Resolution.Dimensions = new SizeF(_currentGraphicsResolution.Dimensions);
-                    _currentGraphicsResolution = null;
-
                     DisposeHbitmap(hbitmap);
                 }
+
+                // The resolution saved by GetGraphics is restored whether or not the drawing was
+                // copied back.
+                this.Resolution.Units = _currentGraphicsResolution.Units;
+                this.Resolution.Dimensions = new SizeF(_currentGraphicsResolution.Dimensions);
+                _currentGraphicsResolution = null;
 
                 // Bitmap and Graphics are disposed whether or not the drawing was copied back, so
                 // update false simply discards it.

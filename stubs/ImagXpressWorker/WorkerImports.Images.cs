@@ -1,7 +1,7 @@
 // Stand-in for the native imaging engine of ImagXpress9 (see WorkerImports.cs): the image buffers.
-// GDI+ decodes and encodes BMP, JPEG, PNG and GIF; TIFF goes through WorkerImports.Metadata.cs.
-// Resolution is written into BMP, JPEG and PNG files by this code, since libgdiplus writes none;
-// GIF has no resolution. Options carry no settings, operations run synchronously, and progress is
+// GDI+ decodes BMP, JPEG, PNG and GIF and encodes JPEG, PNG and GIF; this code writes BMP files
+// itself; TIFF goes through WorkerImports.Metadata.cs. Resolution is written into BMP, JPEG and PNG
+// files by this code, since libgdiplus writes none; GIF has no resolution. Options carry no settings, operations run synchronously, and progress is
 // reported once, complete, after each load and save.
 using System;
 using System.Collections.Generic;
@@ -93,9 +93,33 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
+		/// <summary>
+		/// Copies the bitmap row by row, with its palette: libgdiplus clones copy the last partial
+		/// byte of each row of 1 and 4-bit images wrongly.
+		/// </summary>
 		private static Bitmap Copy(Bitmap bitmap)
 		{
-			return (bitmap == null) ? null : bitmap.Clone(new Rectangle(0, 0, bitmap.Width, bitmap.Height), bitmap.PixelFormat);
+			if (bitmap == null)
+			{
+				return null;
+			}
+			Bitmap copy = new Bitmap(bitmap.Width, bitmap.Height, bitmap.PixelFormat);
+			if ((bitmap.PixelFormat & PixelFormat.Indexed) != 0)
+			{
+				copy.Palette = bitmap.Palette;
+			}
+			Rectangle all = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
+			BitmapData from = bitmap.LockBits(all, ImageLockMode.ReadOnly, bitmap.PixelFormat);
+			BitmapData to = copy.LockBits(all, ImageLockMode.WriteOnly, bitmap.PixelFormat);
+			byte[] row = new byte[(bitmap.Width * Image.GetPixelFormatSize(bitmap.PixelFormat) + 7) / 8];
+			for (int y = 0; y < bitmap.Height; y++)
+			{
+				Marshal.Copy(IntPtr.Add(from.Scan0, y * from.Stride), row, 0, row.Length);
+				Marshal.Copy(row, 0, IntPtr.Add(to.Scan0, y * to.Stride), row.Length);
+			}
+			bitmap.UnlockBits(from);
+			copy.UnlockBits(to);
+			return copy;
 		}
 
 		/// <summary>
@@ -581,8 +605,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 
 		/// <summary>
-		/// Hands out the image as a packed DIB in global memory: a BITMAPINFOHEADER, the palette and
-		/// the rows bottom-up.
+		/// Hands out the image as a packed DIB in global memory.
 		/// </summary>
 		internal static Result IX_GetDib(IntPtr image, out IntPtr hDib, bool release)
 		{
@@ -593,6 +616,22 @@ namespace DorreVik.WinForms.ImagXpress9
 				return Fail(buffer == null ? null : buffer.Workspace, Result.ErrorNoImage, "IX_GetDib", null);
 			}
 
+			byte[] bytes = PackedDib(buffer);
+			hDib = Marshal.AllocHGlobal(bytes.Length);
+			Marshal.Copy(bytes, 0, hDib, bytes.Length);
+			if (release)
+			{
+				Replace(buffer, null, false);
+			}
+			return Result.Ok;
+		}
+
+		/// <summary>
+		/// The buffer's image as a packed DIB with its resolution: a BITMAPINFOHEADER, the palette
+		/// and the rows bottom-up. Depths other than 1, 4, 8, 24 and 32 become 32 bits.
+		/// </summary>
+		private static byte[] PackedDib(ImageBuffer buffer)
+		{
 			Bitmap bitmap = buffer.Bitmap;
 			int bitsPerPixel = Image.GetPixelFormatSize(bitmap.PixelFormat);
 			bool converted = PixelFormatOf(bitsPerPixel) != bitmap.PixelFormat;
@@ -634,15 +673,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				bitmap.Dispose();
 			}
-
-			byte[] bytes = dib.ToArray();
-			hDib = Marshal.AllocHGlobal(bytes.Length);
-			Marshal.Copy(bytes, 0, hDib, bytes.Length);
-			if (release)
-			{
-				Replace(buffer, null, false);
-			}
-			return Result.Ok;
+			return dib.ToArray();
 		}
 
 		/// <summary>
@@ -1121,8 +1152,8 @@ namespace DorreVik.WinForms.ImagXpress9
 				case ImageXFormat.Tif:
 					Picture picture = new Picture { Bitmap = buffer.Bitmap, Dpi = dpi, Iptc = buffer.Iptc };
 					picture.Tags = buffer.Tags.FindAll(tag => tag.TagLevel == 0);
-					bytes = WriteTiff(new List<Picture> { picture });
-					break;
+					string cause;
+					return WriteTiff(new List<Picture> { picture }, out bytes, out cause);
 				case ImageXFormat.Jpeg:
 					bytes = WriteJpeg(GdiEncode(buffer.Bitmap, ImageFormat.Jpeg), dpi, buffer.Comments);
 					break;
@@ -1133,9 +1164,17 @@ namespace DorreVik.WinForms.ImagXpress9
 					bytes = GdiEncode(buffer.Bitmap, ImageFormat.Gif);
 					break;
 				default:
-					bytes = GdiEncode(buffer.Bitmap, ImageFormat.Bmp);
-					Array.Copy(BitConverter.GetBytes((int)Math.Round(dpi.Width / 0.0254)), 0, bytes, 38, 4);
-					Array.Copy(BitConverter.GetBytes((int)Math.Round(dpi.Height / 0.0254)), 0, bytes, 42, 4);
+					// A BMP file is a file header followed by the packed DIB; libgdiplus writes rows
+					// of 1-bit images too short.
+					byte[] dib = PackedDib(buffer);
+					MemoryStream file = new MemoryStream();
+					BinaryWriter writer = new BinaryWriter(file);
+					writer.Write(new byte[] { (byte)'B', (byte)'M' });
+					writer.Write(14 + dib.Length);
+					writer.Write(0);
+					writer.Write(14 + BitConverter.ToInt32(dib, 0) + 4 * BitConverter.ToInt32(dib, 32));
+					writer.Write(dib);
+					bytes = file.ToArray();
 					break;
 			}
 			return Result.Ok;

@@ -19,13 +19,15 @@ namespace DorreVik.WinForms.ImagXpress9
 		private const int IptcTag = 33723;
 
 		/// <summary>
-		/// Tags that the TIFF encoder writes itself, or that point into the file they came from.
+		/// Tags that the TIFF encoder writes itself, that describe how the source stored its pixels
+		/// (which the encoder stores anew), or that point into the file they came from.
 		/// </summary>
 		private static readonly int[] EncoderTags =
 		{
-			254, 255, 256, 257, 258, 259, 262, 266, 273, 274, 277, 278, 279, 280, 281, 282, 283, 284,
-			296, 317, 320, 322, 323, 324, 325, 330, 338, 339, 340, 341, 347, 513, 514, 529, 530, 531,
-			532, IptcTag, 34665, 34853
+			254, 255, 256, 257, 258, 259, 262, 264, 265, 266, 273, 274, 277, 278, 279, 280, 281, 282,
+			283, 284, 288, 289, 290, 291, 296, 300, 301, 317, 320, 322, 323, 324, 325, 330, 332, 333,
+			334, 336, 338, 339, 340, 341, 342, 347, 513, 514, 529, 530, 531, 532, 32995, 32996, 32997,
+			32998, IptcTag, 34665, 34853
 		};
 
 		/// <summary>
@@ -242,6 +244,29 @@ namespace DorreVik.WinForms.ImagXpress9
 					}
 					bitmap.UnlockBits(bits);
 				}
+				else if (photometric == Photometric.RGB && (bitsPerSample == 8 || bitsPerSample == 16) && (samples == 3 || samples == 4) &&
+					!tiff.IsTiled() && tiff.GetFieldDefaulted(TiffTag.PLANARCONFIG)[0].ToInt() == (int)PlanarConfig.CONTIG)
+				{
+					// Read as stored, keeping the high byte of 16-bit samples (LibTiff hands them
+					// over little-endian): the RGBA interface below premultiplies straight alpha.
+					bitmap = new Bitmap(width, height, (samples == 4) ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb);
+					int size = bitsPerSample / 8;
+					byte[] line = new byte[tiff.ScanlineSize()];
+					byte[] row = new byte[width * samples];
+					BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, bitmap.PixelFormat);
+					for (int y = 0; y < height; y++)
+					{
+						tiff.ReadScanline(line, y);
+						for (int i = 0; i < row.Length; i++)
+						{
+							// GDI+ keeps blue, green, red and alpha; TIFF red, green, blue and alpha.
+							int channel = i % samples;
+							row[i] = line[(i - channel + ((channel < 3) ? 2 - channel : channel)) * size + size - 1];
+						}
+						Marshal.Copy(row, 0, IntPtr.Add(bits.Scan0, y * bits.Stride), row.Length);
+					}
+					bitmap.UnlockBits(bits);
+				}
 				else
 				{
 					int[] raster = new int[width * height];
@@ -278,116 +303,151 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		/// <summary>
 		/// Writes the pictures as the pages of a TIFF file, LZW compressed, with their resolution,
-		/// tags and IPTC data sets.
+		/// tags and IPTC data sets. A tag or page that LibTiff refuses gives an error result.
 		/// </summary>
-		private static byte[] WriteTiff(List<Picture> pictures)
+		private static Result WriteTiff(List<Picture> pictures, out byte[] bytes, out string cause)
 		{
+			bytes = null;
+			cause = null;
 			MemoryStream stream = new MemoryStream();
-			using (Tiff tiff = Tiff.ClientOpen("image", "w", stream, new TiffStream()))
+			try
 			{
-				foreach (Picture picture in pictures)
+				using (Tiff tiff = Tiff.ClientOpen("image", "w", stream, new TiffStream()))
 				{
-					Bitmap bitmap = picture.Bitmap;
-					int bitsPerPixel = Image.GetPixelFormatSize(bitmap.PixelFormat);
-					if (PixelFormatOf(bitsPerPixel) != bitmap.PixelFormat)
+					foreach (Picture picture in pictures)
 					{
-						bitmap = ConvertTo(bitmap, PixelFormat.Format32bppArgb);
-						bitsPerPixel = 32;
-					}
-					int width = bitmap.Width;
-					int height = bitmap.Height;
-
-					tiff.SetField(TiffTag.IMAGEWIDTH, width);
-					tiff.SetField(TiffTag.IMAGELENGTH, height);
-					tiff.SetField(TiffTag.COMPRESSION, Compression.LZW);
-					tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
-					tiff.SetField(TiffTag.ROWSPERSTRIP, height);
-					if (pictures.Count > 1)
-					{
-						tiff.SetField(TiffTag.SUBFILETYPE, FileType.PAGE);
-					}
-					if (picture.Dpi.Width > 0 && picture.Dpi.Height > 0)
-					{
-						tiff.SetField(TiffTag.XRESOLUTION, picture.Dpi.Width);
-						tiff.SetField(TiffTag.YRESOLUTION, picture.Dpi.Height);
-						tiff.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
-					}
-					if (bitsPerPixel <= 8)
-					{
-						tiff.SetField(TiffTag.BITSPERSAMPLE, bitsPerPixel);
-						tiff.SetField(TiffTag.SAMPLESPERPIXEL, 1);
-						tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.PALETTE);
-						Color[] entries = bitmap.Palette.Entries;
-						ushort[][] map = { new ushort[1 << bitsPerPixel], new ushort[1 << bitsPerPixel], new ushort[1 << bitsPerPixel] };
-						for (int i = 0; i < Math.Min(entries.Length, map[0].Length); i++)
+						cause = WriteTiffPage(tiff, picture, pictures.Count > 1);
+						if (cause != null)
 						{
-							map[0][i] = (ushort)(entries[i].R * 257);
-							map[1][i] = (ushort)(entries[i].G * 257);
-							map[2][i] = (ushort)(entries[i].B * 257);
-						}
-						tiff.SetField(TiffTag.COLORMAP, map[0], map[1], map[2]);
-					}
-					else
-					{
-						tiff.SetField(TiffTag.BITSPERSAMPLE, 8);
-						tiff.SetField(TiffTag.SAMPLESPERPIXEL, bitsPerPixel / 8);
-						tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.RGB);
-						if (bitsPerPixel == 32)
-						{
-							tiff.SetField(TiffTag.EXTRASAMPLES, 1, new short[] { (short)ExtraSample.UNASSALPHA });
+							return Result.ErrorFileWrite;
 						}
 					}
-					foreach (ImageXTag tag in picture.Tags)
-					{
-						if (Array.IndexOf(EncoderTags, tag.TagNumber) < 0)
-						{
-							WriteTiffTag(tiff, tag);
-						}
-					}
-					if (picture.Iptc.Count > 0)
-					{
-						MemoryStream iptc = new MemoryStream();
-						foreach (ImageXIptcData dataSet in picture.Iptc)
-						{
-							byte[] bytes = IptcBytes(dataSet);
-							iptc.Write(new byte[] { 0x1C, dataSet.Record, dataSet.DataSet }, 0, 3);
-							iptc.Write(BigEndian(bytes.Length, 2), 0, 2);
-							iptc.Write(bytes, 0, bytes.Length);
-						}
-						iptc.SetLength((iptc.Length + 3) / 4 * 4);
-						tiff.SetField(TiffTag.RICHTIFFIPTC, (int)iptc.Length / 4, iptc.ToArray());
-					}
-
-					int rowBytes = (width * bitsPerPixel + 7) / 8;
-					byte[] line = new byte[rowBytes];
-					BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, bitmap.PixelFormat);
-					for (int y = 0; y < height; y++)
-					{
-						Marshal.Copy(IntPtr.Add(bits.Scan0, y * bits.Stride), line, 0, rowBytes);
-						for (int i = 0; bitsPerPixel > 8 && i < rowBytes; i += bitsPerPixel / 8)
-						{
-							byte blue = line[i];
-							line[i] = line[i + 2];
-							line[i + 2] = blue;
-						}
-						tiff.WriteScanline(line, y);
-					}
-					bitmap.UnlockBits(bits);
-					if (bitmap != picture.Bitmap)
-					{
-						bitmap.Dispose();
-					}
-					tiff.WriteDirectory();
 				}
 			}
-			return stream.ToArray();
+			catch (Exception e)
+			{
+				// LibTiff throws on values it cannot convert to what a tag takes.
+				cause = e.Message;
+				return Result.ErrorFileWrite;
+			}
+			bytes = stream.ToArray();
+			return Result.Ok;
+		}
+
+		/// <summary>
+		/// Writes one picture as the next page of <paramref name="tiff"/>; returns what LibTiff
+		/// refused, or null.
+		/// </summary>
+		private static string WriteTiffPage(Tiff tiff, Picture picture, bool multiPage)
+		{
+			Bitmap bitmap = picture.Bitmap;
+			int bitsPerPixel = Image.GetPixelFormatSize(bitmap.PixelFormat);
+			if (PixelFormatOf(bitsPerPixel) != bitmap.PixelFormat)
+			{
+				bitmap = ConvertTo(bitmap, PixelFormat.Format32bppArgb);
+				bitsPerPixel = 32;
+			}
+			int width = bitmap.Width;
+			int height = bitmap.Height;
+			string refused = null;
+
+			tiff.SetField(TiffTag.IMAGEWIDTH, width);
+			tiff.SetField(TiffTag.IMAGELENGTH, height);
+			tiff.SetField(TiffTag.COMPRESSION, Compression.LZW);
+			tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
+			tiff.SetField(TiffTag.ROWSPERSTRIP, height);
+			if (multiPage)
+			{
+				tiff.SetField(TiffTag.SUBFILETYPE, FileType.PAGE);
+			}
+			if (picture.Dpi.Width > 0 && picture.Dpi.Height > 0)
+			{
+				tiff.SetField(TiffTag.XRESOLUTION, picture.Dpi.Width);
+				tiff.SetField(TiffTag.YRESOLUTION, picture.Dpi.Height);
+				tiff.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
+			}
+			if (bitsPerPixel <= 8)
+			{
+				tiff.SetField(TiffTag.BITSPERSAMPLE, bitsPerPixel);
+				tiff.SetField(TiffTag.SAMPLESPERPIXEL, 1);
+				tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.PALETTE);
+				Color[] entries = bitmap.Palette.Entries;
+				ushort[][] map = { new ushort[1 << bitsPerPixel], new ushort[1 << bitsPerPixel], new ushort[1 << bitsPerPixel] };
+				for (int i = 0; i < Math.Min(entries.Length, map[0].Length); i++)
+				{
+					map[0][i] = (ushort)(entries[i].R * 257);
+					map[1][i] = (ushort)(entries[i].G * 257);
+					map[2][i] = (ushort)(entries[i].B * 257);
+				}
+				tiff.SetField(TiffTag.COLORMAP, map[0], map[1], map[2]);
+			}
+			else
+			{
+				tiff.SetField(TiffTag.BITSPERSAMPLE, 8);
+				tiff.SetField(TiffTag.SAMPLESPERPIXEL, bitsPerPixel / 8);
+				tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.RGB);
+				if (bitsPerPixel == 32)
+				{
+					tiff.SetField(TiffTag.EXTRASAMPLES, 1, new short[] { (short)ExtraSample.UNASSALPHA });
+				}
+			}
+			foreach (ImageXTag tag in picture.Tags)
+			{
+				if (Array.IndexOf(EncoderTags, tag.TagNumber) < 0 && !WriteTiffTag(tiff, tag))
+				{
+					refused = "tag " + tag.TagNumber;
+				}
+			}
+			if (picture.Iptc.Count > 0)
+			{
+				MemoryStream iptc = new MemoryStream();
+				foreach (ImageXIptcData dataSet in picture.Iptc)
+				{
+					byte[] bytes = IptcBytes(dataSet);
+					iptc.Write(new byte[] { 0x1C, dataSet.Record, dataSet.DataSet }, 0, 3);
+					iptc.Write(BigEndian(bytes.Length, 2), 0, 2);
+					iptc.Write(bytes, 0, bytes.Length);
+				}
+				iptc.SetLength((iptc.Length + 3) / 4 * 4);
+				tiff.SetField(TiffTag.RICHTIFFIPTC, (int)iptc.Length / 4, iptc.ToArray());
+			}
+
+			int rowBytes = (width * bitsPerPixel + 7) / 8;
+			byte[] line = new byte[rowBytes];
+			BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, bitmap.PixelFormat);
+			for (int y = 0; y < height && refused == null; y++)
+			{
+				Marshal.Copy(IntPtr.Add(bits.Scan0, y * bits.Stride), line, 0, rowBytes);
+				for (int i = 0; bitsPerPixel > 8 && i < rowBytes; i += bitsPerPixel / 8)
+				{
+					byte blue = line[i];
+					line[i] = line[i + 2];
+					line[i + 2] = blue;
+				}
+				if (!tiff.WriteScanline(line, y))
+				{
+					refused = "row " + y;
+				}
+			}
+			bitmap.UnlockBits(bits);
+			if (bitmap != picture.Bitmap)
+			{
+				bitmap.Dispose();
+			}
+			if (refused == null && !tiff.WriteDirectory())
+			{
+				refused = "the page's directory";
+			}
+			return (refused == null) ? null : "LibTiff refused " + refused;
 		}
 
 		/// <summary>
 		/// Sets a tag of the TIFF directory being written, making it known to LibTiff first when it
-		/// is not. Rationals are handed over as the floats LibTiff takes.
+		/// is not; false when LibTiff refuses it. Rationals are handed over as the floats LibTiff
+		/// takes. LibTiff takes the values of a tag it stores as a field of its own (PageNumber,
+		/// HalftoneHints) as separate arguments, and those of any other tag as one array.
 		/// </summary>
-		private static void WriteTiffTag(Tiff tiff, ImageXTag tag)
+		private static bool WriteTiffTag(Tiff tiff, ImageXTag tag)
 		{
 			TiffTag id = (TiffTag)tag.TagNumber;
 			TiffFieldInfo info = tiff.FindFieldInfo(id, TiffType.ANY);
@@ -410,19 +470,21 @@ namespace DorreVik.WinForms.ImagXpress9
 
 			if (tag.TagType == TagTypes.Ascii)
 			{
-				tiff.SetField(id, Encoding.ASCII.GetString((byte[])values).TrimEnd('\0'));
+				return tiff.SetField(id, Encoding.ASCII.GetString((byte[])values).TrimEnd('\0'));
 			}
 			else if (info.PassCount)
 			{
-				tiff.SetField(id, tag.TagElementsCount, values);
+				return tiff.SetField(id, tag.TagElementsCount, values);
 			}
-			else if (values.Length == 1)
+			else if (info.Bit == FieldBit.Custom && values.Length > 1)
 			{
-				tiff.SetField(id, values.GetValue(0));
+				return tiff.SetField(id, values);
 			}
 			else
 			{
-				tiff.SetField(id, values);
+				object[] arguments = new object[values.Length];
+				Array.Copy(values, arguments, values.Length);
+				return tiff.SetField(id, arguments);
 			}
 		}
 
@@ -454,7 +516,8 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		/// <summary>
 		/// Reads the pages of a TIFF file, lets <paramref name="edit"/> change them and writes them back
-		/// to <paramref name="destination"/>. The edit returns false when its page number is out of range.
+		/// to <paramref name="destination"/>. The edit returns false when its page number is out of
+		/// range, or when it would leave no page.
 		/// </summary>
 		private static Result EditTiff(IntPtr image, string call, string source, string destination, bool mustBeTiff, Func<List<Picture>, bool> edit)
 		{
@@ -474,11 +537,15 @@ namespace DorreVik.WinForms.ImagXpress9
 			else if (result == Result.Ok && !edit(pictures))
 			{
 				result = Result.ErrorInvalidOption;
-				cause = "page out of range";
+				cause = "page out of range, or the file's only page";
+			}
+			byte[] bytes = null;
+			if (result == Result.Ok)
+			{
+				result = WriteTiff(pictures, out bytes, out cause);
 			}
 			if (result == Result.Ok)
 			{
-				byte[] bytes = WriteTiff(pictures);
 				try
 				{
 					File.WriteAllBytes(destination, bytes);
@@ -504,7 +571,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		{
 			return EditTiff(image, "IX_DeletePage", filename, filename, true, pictures =>
 			{
-				if (page < 0 || page >= pictures.Count)
+				if (page < 0 || page >= pictures.Count || pictures.Count == 1)
 				{
 					return false;
 				}
@@ -749,7 +816,21 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static void IX_CALSAddTag(IntPtr image, string calsId, string calsData)
 		{
 			ImageBuffer buffer = Find(Buffers, image);
-			if (buffer != null)
+			if (buffer == null)
+			{
+				return;
+			}
+			// A CALS header holds each record once: a record the buffer holds gets the new data.
+			int index = 0;
+			while (index < buffer.Cals.Count && buffer.Cals[index].CalsId != calsId)
+			{
+				index++;
+			}
+			if (index < buffer.Cals.Count)
+			{
+				buffer.Cals[index] = new ImageCalsTag(calsId, calsData);
+			}
+			else
 			{
 				buffer.Cals.Add(new ImageCalsTag(calsId, calsData));
 			}
