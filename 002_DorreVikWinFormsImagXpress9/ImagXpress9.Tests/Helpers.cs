@@ -101,7 +101,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 	using System.Windows.Forms;
 
 	/// <summary>
-	/// A shown form with one view filling its 200 by 100 client area.
+	/// A shown form with one borderless view filling its 200 by 100 client area.
 	/// </summary>
 	public abstract class ViewTest : ImagingTest
 	{
@@ -110,7 +110,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 
 		protected ViewTest()
 		{
-			View = new ImageXView(Ix) { Dock = DockStyle.Fill, BackColor = Color.Lime };
+			View = new ImageXView(Ix) { Dock = DockStyle.Fill, BackColor = Color.Lime, BorderStyle = ImageXViewBorderStyle.None };
 			Form.Controls.Add(View);
 			Form.Show();
 			Pump();

@@ -45,8 +45,10 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 			View.ZoomFactor = 2;
 			using (Bitmap shot = Shot())
 			{
-				Near(Color.Red, shot.GetPixel(61, 26));
-				Near(Color.Lime, shot.GetPixel(58, 50));
+				// The scaled edges do not blend with the background.
+				Near(Color.Red, shot.GetPixel(60, 25));
+				Near(Color.Red, shot.GetPixel(139, 74));
+				Near(Color.Lime, shot.GetPixel(59, 50));
 			}
 			Assert.Equal(new[] { "zoom 2" }, events);
 
@@ -68,9 +70,16 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 			Assert.Equal(AutoResizeType.CropImage, View.AutoResize);
 			Assert.Equal(4, View.ZoomFactor);
 
+			// The view follows a new size at once: BestFit centres the 160 by 100 image anew.
+			View.AutoResize = AutoResizeType.BestFit;
 			Form.ClientSize = new Size(220, 100);
-			Shot();
 			Assert.Contains("size 220x100", events);
+			using (Bitmap shot = Shot())
+			{
+				Near(Color.Lime, shot.GetPixel(25, 50));
+				Near(Color.Red, shot.GetPixel(185, 50));
+			}
+			View.AutoResize = AutoResizeType.CropImage;
 
 			View.ZoomFactor = 10;
 			View.ScrollPosition = new Point(1000, 1000);
@@ -87,6 +96,13 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 
 			View.AspectX = 2;
 			View.AspectY = 3;
+			using (Bitmap shot = Shot())
+			{
+				// A pixel is drawn 2 wide against 3 high: the image is 40 by 37.5.
+				Near(Color.Red, shot.GetPixel(1, 64));
+				Near(Color.Lime, shot.GetPixel(1, 61));
+				Near(Color.Lime, shot.GetPixel(41, 98));
+			}
 			View.Minimum = new Size(5, 6);
 			View.Maximum = new Size(500, 600);
 			View.ScrollBars = ScrollBars.Vertical;
@@ -140,6 +156,16 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 		[Fact]
 		public void DisplaySettingsReadBackWhatWasSet()
 		{
+			View.Image = new ImageX(Ix, 200, 100, 24, Color.FromArgb(100, 100, 100));
+			View.Brightness = 20;
+			Near(Color.FromArgb(151, 151, 151), Shot().GetPixel(100, 50), 1);
+			View.Contrast = 50;
+			Near(Color.FromArgb(137, 137, 137), Shot().GetPixel(100, 50), 1);
+			View.Brightness = -50;
+			View.Contrast = 0;
+			Near(Color.Black, Shot().GetPixel(100, 50));
+			Near(Color.FromArgb(100, 100, 100), View.Image.ToBitmap(false).GetPixel(100, 50));
+
 			View.Antialias = false;
 			View.Dithered = false;
 			View.Smoothing = false;
@@ -174,8 +200,12 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 		{
 			View.BorderStyle = ImageXViewBorderStyle.Size3DRaised;
 			Assert.Equal(BorderType.RaisedResizer, View.BorderType);
+			Assert.Equal(new Size(196, 96), View.ClientSize);
 			View.BorderType = BorderType.Flat;
 			Assert.Equal(ImageXViewBorderStyle.FixedSingle, View.BorderStyle);
+			Assert.Equal(new Size(198, 98), View.ClientSize);
+			View.BorderStyle = ImageXViewBorderStyle.None;
+			Assert.Equal(new Size(200, 100), View.ClientSize);
 
 			Assert.Throws<ImageXViewException>(() => View.BorderStyle = (ImageXViewBorderStyle)7);
 			Assert.Throws<ImageXViewException>(() => View.BorderType = (BorderType)(-1));

@@ -15,6 +15,8 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 			View.ToolSet(Tool.ZoomIn, MouseButtons.Left, Keys.None);
 			View.ToolSet(Tool.Hand, MouseButtons.Right, Keys.Shift | Keys.Control);
 			View.ToolSet(Tool.Select, MouseButtons.Middle, Keys.Alt);
+			View.ToolSet(Tool.ZoomRect, MouseButtons.Middle, Keys.None);
+			Assert.Equal(2, View.ToolGetAttribute(Tool.ZoomIn, ToolAttribute.ZoomInFactor));
 			View.ToolSetAttribute(Tool.ZoomIn, ToolAttribute.ZoomInFactor, 3);
 
 			Assert.Equal(Tool.ZoomIn, View.ToolGet(MouseButtons.Left, Keys.None));
@@ -26,6 +28,25 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 
 			Assert.Throws<ImageXViewException>(() => View.ToolSet(Tool.Hand, MouseButtons.Left, Keys.A));
 			Assert.Throws<ImageXViewException>(() => View.ToolGet(MouseButtons.XButton1, Keys.None));
+
+			List<string> events = new List<string>();
+			View.ToolEvent += (sender, e) => events.Add(e.Tool.ToString());
+			View.ZoomFactorChanged += (sender, e) => events.Add("zoom " + e.ZoomFactor);
+			View.ScrollEvent += (sender, e) => events.Add("scroll " + e.ScrollPosition);
+			View.Image = new ImageX(Ix, 100, 50, 24, Color.Red);
+			events.Clear();
+			// ZoomIn keeps the clicked image point (50, 25) under the mouse.
+			Xdotool("mousemove 100 50 click 1");
+			Assert.Equal(3, View.ZoomFactor);
+			Assert.Equal(new Point(50, 25), View.ScrollPosition);
+			Xdotool("mousemove 100 50 keydown shift keydown ctrl mousedown 3 mousemove 90 45 mousemove 80 40 mouseup 3 keyup ctrl keyup shift");
+			Assert.Equal(new Point(70, 35), View.ScrollPosition);
+			// The image part under (0, 0)-(100, 50) is 33.3 by 16.7 pixels, which fill the view at zoom 6.
+			Xdotool("mousemove 0 0 mousedown 2 mousemove 50 25 mousemove 100 50 mouseup 2");
+			Assert.Equal(6, View.ZoomFactor, 1);
+			Assert.Equal(new[] { "zoom 3", "scroll {X=50,Y=25}", "ZoomIn" }, events.Take(3));
+			Assert.Equal(new[] { "scroll {X=70,Y=35}", "Hand" }, events.Skip(events.IndexOf("Hand") - 1).Take(2));
+			Assert.Equal("ZoomRect", events.Last());
 		}
 
 		[Fact]
@@ -39,7 +60,6 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 			View.MouseWheelSet(MouseWheelAction.VerticalScroll, Keys.None);
 			View.MouseWheelSet(MouseWheelAction.HorizontalScroll, Keys.Shift);
 			View.MouseWheelSet(MouseWheelAction.Zoom, Keys.Control);
-			View.MouseWheelSetAttribute(MouseWheelAttribute.VerticalScroll, 30);
 			View.MouseWheelSetAttribute(MouseWheelAttribute.HorizontalScroll, 20);
 			View.MouseWheelSetAttribute(MouseWheelAttribute.ZoomPercent, 100);
 
@@ -48,18 +68,27 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 			Assert.Equal(20, View.MouseWheelGetAttribute(MouseWheelAttribute.HorizontalScroll));
 
 			View.Focus();
+			// The vertical scroll was given no attribute: it scrolls 40 pixels a notch.
 			Xdotool("mousemove 100 50 click 5");
-			Assert.Equal(new Point(0, 30), View.ScrollPosition);
+			Assert.Equal(new Point(0, 40), View.ScrollPosition);
 			Xdotool("mousemove 100 50 keydown shift click 5 keyup shift");
-			Assert.Equal(new Point(20, 30), View.ScrollPosition);
+			Assert.Equal(new Point(20, 40), View.ScrollPosition);
 			Xdotool("mousemove 100 50 keydown ctrl click 4 keyup ctrl");
 			Assert.Equal(8, View.ZoomFactor);
-			Assert.Equal(new[] { "Vertical {X=0,Y=30}", "tool 101", "Horizontal {X=20,Y=30}", "tool 102", "tool 103" }, events);
+			Assert.Equal(new[] { "Vertical {X=0,Y=40}", "tool 101", "Horizontal {X=20,Y=40}", "tool 102", "tool 103" }, events);
 		}
 
 		[Fact]
 		public void EveryToolCursorCanBeReplacedAndReset()
 		{
+			// The view shows the cursor of the tool on the left button.
+			View.ToolSet(Tool.Hand, MouseButtons.Left, Keys.None);
+			Assert.Equal(Cursors.Hand, View.Cursor);
+			View.SetToolCursor(ToolCursor.ToolHandOpen, Cursors.SizeAll);
+			Assert.Equal(Cursors.SizeAll.Handle, View.Cursor.Handle);
+			View.ResetToolCursor(ToolCursor.ToolHandOpen);
+			Assert.Equal(Cursors.Hand, View.Cursor);
+
 			for (ToolCursor cursor = ToolCursor.ToolZoomIn; cursor <= ToolCursor.ToolPanDefault; cursor++)
 			{
 				View.SetToolCursor(cursor, Cursors.Cross);

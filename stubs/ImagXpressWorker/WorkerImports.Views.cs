@@ -1,9 +1,13 @@
 // Stand-in for the native imaging engine of ImagXpress9 (see WorkerImports.cs): the views. It
-// draws the bound image with GDI+ through Graphics.FromHdc, computes zoom, fit, alignment and
-// scrolling itself, and captures with Graphics.CopyFromScreen. It draws no scroll bars and no
-// border, has no floating toolbar, rubberband editor, sprites or medical display, handles no
-// keys, and of the window messages only WM_MOUSEWHEEL. Mono's X11 clipboard holds no images, so
-// the last copied image is also kept in this process and pasted when the clipboard has none.
+// draws the bound image with GDI+ through Graphics.FromHdc, computes zoom, fit, aspect, alignment,
+// scrolling, brightness and contrast itself, gives the control its border, and captures with
+// Graphics.CopyFromScreen. Of the window messages it handles those of the mouse wheel and buttons:
+// the ZoomIn, ZoomOut, ZoomRect and Hand tools work, and the tool on the left button shows its
+// cursor. It follows the control's size through its ClientSizeChanged event, since Mono sends no
+// WM_SIZE. It draws no scroll bars, has no magnifier window or rubberband editor (so the Magnifier
+// and Select tools do nothing), no floating toolbar, sprites or medical display, and handles no
+// keys. Mono's X11 clipboard holds no images, so the last copied image is also kept in this
+// process and pasted when the clipboard has none.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -17,6 +21,13 @@ namespace DorreVik.WinForms.ImagXpress9
 {
 	internal partial class WorkerImports
 	{
+		private const int WM_MOUSEMOVE = 0x0200;
+		private const int WM_LBUTTONDOWN = 0x0201;
+		private const int WM_LBUTTONUP = 0x0202;
+		private const int WM_RBUTTONDOWN = 0x0204;
+		private const int WM_RBUTTONUP = 0x0205;
+		private const int WM_MBUTTONDOWN = 0x0207;
+		private const int WM_MBUTTONUP = 0x0208;
 		private const int WM_MOUSEWHEEL = 0x020A;
 		private const short MouseWheelButton = 8;
 		private static readonly Dictionary<IntPtr, View> Views = new Dictionary<IntPtr, View>();
@@ -77,6 +88,13 @@ namespace DorreVik.WinForms.ImagXpress9
 			internal ClipboardFormat ClipboardFormat;
 			internal int LastError;
 			internal Size LastClient;
+			internal AutoResizeType ReportedMode = AutoResizeType.CropImage;
+			internal double ReportedZoom = 1.0;
+			internal Tool DragTool;
+			internal short DragButton;
+			internal Point DragStart;
+			internal Point DragScroll;
+			internal Cursor ShownCursor;
 		}
 
 		#region View helpers
@@ -95,8 +113,10 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		/// <summary>
 		/// Lays the view's image out in a client area of <paramref name="client"/>: the part of the
-		/// image shown, the zoom in effect and where the image goes. The scroll position is clamped
-		/// to the scaled image. False when the view shows no image.
+		/// image shown, the zoom in effect and where the image goes. A pixel is drawn AspectX wide
+		/// against AspectY high (the zoom is the horizontal one), except in ResizeImage, which fills
+		/// the client area. The scroll position is clamped to the scaled image. False when the view
+		/// shows no image.
 		/// </summary>
 		private static bool Place(View view, Size client, out RectangleF destination, out Rectangle source, out double zoomX, out double zoomY)
 		{
@@ -114,24 +134,25 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				source.Intersect(view.Crop);
 			}
+			double aspect = Aspect(view);
 			double fitX = client.Width / (double)Math.Max(1, source.Width);
-			double fitY = client.Height / (double)Math.Max(1, source.Height);
+			double fitY = client.Height / (Math.Max(1, source.Height) * aspect);
 			switch (view.AutoSize)
 			{
 				case AutoResizeType.BestFit:
-					zoomX = zoomY = Math.Min(fitX, fitY);
+					zoomX = Math.Min(fitX, fitY);
 					break;
 				case AutoResizeType.FitWidth:
-					zoomX = zoomY = fitX;
+					zoomX = fitX;
 					break;
 				case AutoResizeType.FitHeight:
-					zoomX = zoomY = fitY;
+					zoomX = fitY;
 					break;
 				case AutoResizeType.ResizeImage:
 					zoomX = fitX;
-					zoomY = fitY;
 					break;
 			}
+			zoomY = (view.AutoSize == AutoResizeType.ResizeImage) ? fitY * aspect : zoomX * aspect;
 
 			double width = source.Width * zoomX;
 			double height = source.Height * zoomY;
@@ -141,6 +162,14 @@ namespace DorreVik.WinForms.ImagXpress9
 			double y = (height <= client.Height) ? (client.Height - height) * view.AlignV / 2 : -view.Scroll.Y;
 			destination = new RectangleF((float)x, (float)y, (float)width, (float)height);
 			return true;
+		}
+
+		/// <summary>
+		/// The height of a drawn pixel against its width: AspectY against AspectX.
+		/// </summary>
+		private static double Aspect(View view)
+		{
+			return (view.AspectX > 0 && view.AspectY > 0) ? view.AspectY / (double)view.AspectX : 1;
 		}
 
 		private static double EffectiveZoom(View view)
@@ -213,28 +242,37 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 
 		/// <summary>
-		/// Makes a change to the layout, then raises the mode and zoom events for what it changed
-		/// and repaints.
+		/// Called after a change of the layout: raises the mode and zoom events when the mode or the
+		/// zoom in effect differs from the one last reported, and repaints.
 		/// </summary>
-		private static void ChangeLayout(View view, Action change)
+		private static void LayoutChanged(View view)
 		{
-			AutoResizeType mode = view.AutoSize;
-			double zoom = EffectiveZoom(view);
-			change();
 			EventData data = new EventData();
-			if (view.AutoSize != mode)
+			if (view.AutoSize != view.ReportedMode)
 			{
+				view.ReportedMode = view.AutoSize;
 				data.Id = IxEventId.AutoSizeChangedEvent;
 				data.autoSizeChanged.autoResize = view.AutoSize;
 				Raise(view, data, false);
 			}
-			if (EffectiveZoom(view) != zoom)
+			if (EffectiveZoom(view) != view.ReportedZoom)
 			{
+				view.ReportedZoom = EffectiveZoom(view);
 				data.Id = IxEventId.ZoomFactorChangedEvent;
-				data.zoomFactorChanged.zoomFactor = EffectiveZoom(view);
+				data.zoomFactorChanged.zoomFactor = view.ReportedZoom;
 				Raise(view, data, false);
 			}
 			Invalidate(view);
+		}
+
+		/// <summary>
+		/// Zooms to <paramref name="zoom"/> in CropImage mode, as ZoomToFit and the tools do.
+		/// </summary>
+		private static void SetZoom(View view, double zoom)
+		{
+			view.AutoSize = AutoResizeType.CropImage;
+			view.Zoom = zoom;
+			LayoutChanged(view);
 		}
 
 		private static void ScrollTo(View view, int x, int y)
@@ -242,6 +280,30 @@ namespace DorreVik.WinForms.ImagXpress9
 			view.Scroll = new Point(x, y);
 			EffectiveZoom(view);
 			Invalidate(view);
+		}
+
+		/// <summary>
+		/// Raises the scroll event when a tool moved the scroll position from <paramref name="before"/>.
+		/// </summary>
+		private static void Scrolled(View view, Point before)
+		{
+			if (view.Scroll != before)
+			{
+				EventData data = new EventData();
+				data.Id = IxEventId.ScrollEvent;
+				data.scroll.ScrollBarCode = (int)ScrollEventType.ThumbPosition;
+				data.scroll.nDeltaX = view.Scroll.X - before.X;
+				data.scroll.nDeltaY = view.Scroll.Y - before.Y;
+				Raise(view, data, true);
+			}
+		}
+
+		private static void ToolUsed(View view, Tool tool)
+		{
+			EventData data = new EventData();
+			data.Id = IxEventId.ToolUseEvent;
+			data.tooluse.tool = tool;
+			Raise(view, data, true);
 		}
 
 		private static int ToolKey(short button, short modifierKeys)
@@ -252,6 +314,101 @@ namespace DorreVik.WinForms.ImagXpress9
 		private static long AttributeKey(Tool tool, ToolAttribute attribute)
 		{
 			return ((long)tool << 32) | (uint)attribute;
+		}
+
+		/// <summary>
+		/// The value of a tool attribute. One that was never set is 2 for the zoom factor of the
+		/// ZoomIn and ZoomOut tools, 25 percent per notch for the wheel's zoom and 40 pixels per
+		/// notch for its scrolls.
+		/// </summary>
+		private static int ToolAttributeOf(View view, Tool tool, ToolAttribute attribute)
+		{
+			int value;
+			if (!view.ToolAttributes.TryGetValue(AttributeKey(tool, attribute), out value))
+			{
+				value = (attribute == ToolAttribute.ZoomInFactor) ? 2 : ((int)attribute == 103) ? 25 : 40;
+			}
+			return value;
+		}
+
+		/// <summary>
+		/// Gives the control the cursor of the tool on the left button without modifier keys: the
+		/// one set for it, else the stock Hand cursor for the hand tool and Cross for the others.
+		/// Without a tool the control gets back its own cursor.
+		/// </summary>
+		private static void ShowToolCursor(View view)
+		{
+			Control control = Control.FromHandle(view.Window);
+			if (control == null)
+			{
+				return;
+			}
+			Tool tool;
+			view.Tools.TryGetValue(ToolKey(1, 0), out tool);
+			Cursor cursor = null;
+			if (tool != Tool.None)
+			{
+				IntPtr handle;
+				MousePointer pointer = (MousePointer)((int)tool + ((tool > Tool.Hand) ? 1 : 0));
+				cursor = view.Cursors.TryGetValue(pointer, out handle) ? new Cursor(handle) : (tool == Tool.Hand) ? Cursors.Hand : Cursors.Cross;
+			}
+			if (cursor != null || control.Cursor == view.ShownCursor)
+			{
+				control.Cursor = cursor;
+				view.ShownCursor = cursor;
+			}
+		}
+
+		/// <summary>
+		/// Gives the control the border of the view's border type: none, a single line for Flat,
+		/// else a 3-D border. The image is laid out in the client area inside it.
+		/// </summary>
+		private static void ShowBorder(View view)
+		{
+			UserControl control = Control.FromHandle(view.Window) as UserControl;
+			if (control != null)
+			{
+				control.BorderStyle = (view.BorderType == (short)BorderType.None) ? BorderStyle.None : (view.BorderType == (short)BorderType.Flat) ? BorderStyle.FixedSingle : BorderStyle.Fixed3D;
+				ClientResized(view);
+			}
+		}
+
+		/// <summary>
+		/// Follows a change of size of a view's window.
+		/// </summary>
+		private static void WindowResized(object sender, EventArgs e)
+		{
+			List<View> views;
+			lock (Sync)
+			{
+				views = new List<View>(Views.Values);
+			}
+			foreach (View view in views)
+			{
+				if (Control.FromHandle(view.Window) == sender)
+				{
+					ClientResized(view);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Lays the view out again when its client area changed size: repaints and raises the
+		/// resized event at once.
+		/// </summary>
+		private static void ClientResized(View view)
+		{
+			Size client = ClientSizeOf(view);
+			if (client != view.LastClient)
+			{
+				view.LastClient = client;
+				LayoutChanged(view);
+				EventData data = new EventData();
+				data.Id = IxEventId.ResizedEvent;
+				data.resized.width = client.Width;
+				data.resized.height = client.Height;
+				Raise(view, data, false);
+			}
 		}
 
 		#endregion
@@ -329,6 +486,10 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
+		/// <summary>
+		/// Binds the view to its window: the view follows the window's size and gives it its
+		/// border and tool cursor.
+		/// </summary>
 		internal static Result PS_SetWindow(IntPtr view, IntPtr hWnd)
 		{
 			View found = Find(Views, view);
@@ -337,6 +498,20 @@ namespace DorreVik.WinForms.ImagXpress9
 				return Result.ErrorInternalFailure;
 			}
 			found.Window = hWnd;
+			Control control = Control.FromHandle(hWnd);
+			if (control != null)
+			{
+				// Mono makes a new window when the border changes and binds it here again: the size
+				// from before the change is kept, so that the change is followed.
+				if (found.LastClient.IsEmpty)
+				{
+					found.LastClient = control.ClientSize;
+				}
+				control.ClientSizeChanged -= WindowResized;
+				control.ClientSizeChanged += WindowResized;
+			}
+			ShowBorder(found);
+			ShowToolCursor(found);
 			return Result.Ok;
 		}
 
@@ -396,7 +571,8 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(Views, view);
 			if (found != null)
 			{
-				ChangeLayout(found, () => found.ViewBufferId = imageId);
+				found.ViewBufferId = imageId;
+				LayoutChanged(found);
 			}
 		}
 
@@ -429,28 +605,18 @@ namespace DorreVik.WinForms.ImagXpress9
 						graphics.FillRectangle(brush, clipRect);
 					}
 				}
-				if (placed)
+				if (placed && source.Width > 0 && source.Height > 0)
 				{
 					graphics.InterpolationMode = found.Antialias ? InterpolationMode.HighQualityBicubic : found.Smoothing ? InterpolationMode.Bilinear : InterpolationMode.NearestNeighbor;
 					graphics.PixelOffsetMode = PixelOffsetMode.Half;
-					graphics.DrawImage(ViewBitmap(found), destination, source, GraphicsUnit.Pixel);
+					using (Bitmap framed = Framed(found, ViewBitmap(found), source))
+					{
+						graphics.DrawImage(framed, destination, new Rectangle(1, 1, source.Width, source.Height), GraphicsUnit.Pixel);
+					}
 				}
 			}
 
 			EventData data = new EventData();
-			if (found.LastClient != clientRect.Size)
-			{
-				bool resized = found.LastClient != Size.Empty;
-				found.LastClient = clientRect.Size;
-				if (resized)
-				{
-					data.Id = IxEventId.ResizedEvent;
-					data.resized.width = clientRect.Width;
-					data.resized.height = clientRect.Height;
-					Raise(found, data, false);
-				}
-			}
-
 			RectangleF shown = RectangleF.Intersect(destination, clientRect);
 			data.Id = IxEventId.PaintImageEvent;
 			data.paintImage.hDC = hdc;
@@ -467,6 +633,67 @@ namespace DorreVik.WinForms.ImagXpress9
 			return Result.Ok;
 		}
 
+		/// <summary>
+		/// What the view draws of its image: a 32-bit copy of the part <paramref name="source"/>
+		/// framed by one pixel that repeats its edges, since libgdiplus blends the edges of a scaled
+		/// image with what lies outside it and has no wrap modes for images; with the view's
+		/// brightness and contrast.
+		/// </summary>
+		private static Bitmap Framed(View view, Bitmap bitmap, Rectangle source)
+		{
+			Bitmap framed = new Bitmap(source.Width + 2, source.Height + 2, PixelFormat.Format32bppArgb);
+			// The three columns and the three rows of the frame: where they go, where they come
+			// from and how wide or high they are.
+			int[] to = { 0, 1, source.Width + 1, 0, 1, source.Height + 1 };
+			int[] from = { source.X, source.X, source.Right - 1, source.Y, source.Y, source.Bottom - 1 };
+			int[] size = { 1, source.Width, 1, 1, source.Height, 1 };
+			using (Graphics graphics = Graphics.FromImage(framed))
+			{
+				graphics.CompositingMode = CompositingMode.SourceCopy;
+				for (int i = 0; i < 9; i++)
+				{
+					int x = i % 3;
+					int y = 3 + i / 3;
+					graphics.DrawImage(bitmap, new Rectangle(to[x], to[y], size[x], size[y]), from[x], from[y], size[x], size[y], GraphicsUnit.Pixel);
+				}
+			}
+			if (view.Brightness != 0 || view.Contrast != 0)
+			{
+				Adjust(view, framed);
+			}
+			return framed;
+		}
+
+		/// <summary>
+		/// Applies the view's brightness and contrast, in percent, to a 32-bit bitmap: 0 leaves the
+		/// colors, brightness adds that share of white, contrast scales the distance from middle
+		/// gray. The channels go through a table, since libgdiplus lets what a color matrix makes
+		/// negative wrap around.
+		/// </summary>
+		private static void Adjust(View view, Bitmap bitmap)
+		{
+			byte[] table = new byte[256];
+			double scale = Math.Max(0, 1 + view.Contrast / 100.0);
+			for (int i = 0; i < table.Length; i++)
+			{
+				double value = ((i / 255.0 - 0.5) * scale + 0.5 + view.Brightness / 100.0) * 255;
+				table[i] = (byte)Math.Max(0, Math.Min(255, Math.Round(value)));
+			}
+			BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
+			byte[] pixels = new byte[bits.Stride * bitmap.Height];
+			Marshal.Copy(bits.Scan0, pixels, 0, pixels.Length);
+			for (int i = 0; i < pixels.Length; i++)
+			{
+				// Every fourth byte is alpha, which stays.
+				if (i % 4 != 3)
+				{
+					pixels[i] = table[pixels[i]];
+				}
+			}
+			Marshal.Copy(pixels, 0, bits.Scan0, pixels.Length);
+			bitmap.UnlockBits(bits);
+		}
+
 		internal static int PS_HandleAccelerator(IntPtr view, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam)
 		{
 			return -1;
@@ -478,27 +705,50 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 
 		/// <summary>
-		/// Handles WM_MOUSEWHEEL with the tool bound to the wheel for the pressed modifier keys:
-		/// scrolling by its attribute in pixels per notch, or zooming by its attribute in percent
-		/// per notch. Returns 0 when handled, -1 otherwise.
+		/// Handles the mouse messages with the tools bound to the wheel and the mouse buttons for
+		/// the pressed modifier keys. Returns 0 when a tool handled the message, -1 otherwise.
 		/// </summary>
 		internal static int PS_HandleWindowMsg(IntPtr view, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam)
 		{
 			View found = Find(Views, view);
-			if (found == null || msg != WM_MOUSEWHEEL)
+			if (found == null)
 			{
 				return -1;
 			}
 			long word = wParam.ToInt64();
-			int delta = (short)(word >> 16);
 			short modifiers = (short)(((word & 0x4) != 0 ? 1 : 0) | ((word & 0x8) != 0 ? 2 : 0) | ((Control.ModifierKeys & Keys.Alt) != 0 ? 4 : 0));
+			Point point = new Point((short)lParam.ToInt64(), (short)(lParam.ToInt64() >> 16));
+			switch (msg)
+			{
+				case WM_MOUSEWHEEL:
+					return TurnWheel(found, (short)(word >> 16), modifiers);
+				case WM_LBUTTONDOWN:
+				case WM_RBUTTONDOWN:
+				case WM_MBUTTONDOWN:
+					return PressButton(found, (short)(1 << ((msg - WM_LBUTTONDOWN) / 3)), modifiers, point);
+				case WM_MOUSEMOVE:
+					return MoveMouse(found, point);
+				case WM_LBUTTONUP:
+				case WM_RBUTTONUP:
+				case WM_MBUTTONUP:
+					return ReleaseButton(found, (short)(1 << ((msg - WM_LBUTTONUP) / 3)), point);
+				default:
+					return -1;
+			}
+		}
+
+		/// <summary>
+		/// Works the tool bound to the wheel for the pressed modifier keys: scrolling by its
+		/// attribute in pixels per notch, or zooming by its attribute in percent per notch.
+		/// </summary>
+		private static int TurnWheel(View found, int delta, short modifiers)
+		{
 			Tool tool;
 			if (!found.Tools.TryGetValue(ToolKey(MouseWheelButton, modifiers), out tool) || tool == Tool.None)
 			{
 				return -1;
 			}
-			int attribute;
-			found.ToolAttributes.TryGetValue(AttributeKey(tool, (ToolAttribute)(int)tool), out attribute);
+			int attribute = ToolAttributeOf(found, tool, (ToolAttribute)(int)tool);
 			double notches = delta / 120.0;
 			int step = (int)Math.Round(attribute * notches);
 
@@ -517,8 +767,7 @@ namespace DorreVik.WinForms.ImagXpress9
 					ScrollTo(found, found.Scroll.X - step, found.Scroll.Y);
 					break;
 				case 103:
-					double zoom = EffectiveZoom(found) * Math.Pow(1 + attribute / 100.0, notches);
-					ChangeLayout(found, () => { found.AutoSize = AutoResizeType.CropImage; found.Zoom = zoom; });
+					SetZoom(found, EffectiveZoom(found) * Math.Pow(1 + attribute / 100.0, notches));
 					break;
 				default:
 					return -1;
@@ -529,11 +778,92 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				Raise(found, data, true);
 			}
-			data = new EventData();
-			data.Id = IxEventId.ToolUseEvent;
-			data.tooluse.tool = tool;
-			Raise(found, data, true);
+			ToolUsed(found, tool);
 			return 0;
+		}
+
+		/// <summary>
+		/// Starts the use of the tool bound to the button for the pressed modifier keys: ZoomIn and
+		/// ZoomOut zoom in and out by the ZoomIn tool's ZoomInFactor at the point; ZoomRect and
+		/// Hand act as the mouse is dragged. Magnifier and Select need the engine's magnifier window
+		/// and rubberband editor, which are not rebuilt: they do nothing.
+		/// </summary>
+		private static int PressButton(View view, short button, short modifiers, Point point)
+		{
+			Tool tool;
+			view.Tools.TryGetValue(ToolKey(button, modifiers), out tool);
+			if (tool < Tool.ZoomIn || tool > Tool.Hand)
+			{
+				return -1;
+			}
+			view.DragTool = tool;
+			view.DragButton = button;
+			view.DragStart = point;
+			view.DragScroll = view.Scroll;
+			if (tool == Tool.ZoomIn || tool == Tool.ZoomOut)
+			{
+				double factor = ToolAttributeOf(view, Tool.ZoomIn, ToolAttribute.ZoomInFactor);
+				double zoom = EffectiveZoom(view) * ((tool == Tool.ZoomIn) ? factor : 1 / factor);
+				ZoomOnto(view, zoom, Translate(view, point.X, true, true), Translate(view, point.Y, false, true), point.X, point.Y);
+				ToolUsed(view, tool);
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// Scrolls the image with the mouse while the Hand tool is in use.
+		/// </summary>
+		private static int MoveMouse(View view, Point point)
+		{
+			if (view.DragTool != Tool.Hand)
+			{
+				return -1;
+			}
+			Point before = view.Scroll;
+			ScrollTo(view, view.DragScroll.X - (point.X - view.DragStart.X), view.DragScroll.Y - (point.Y - view.DragStart.Y));
+			Scrolled(view, before);
+			return 0;
+		}
+
+		/// <summary>
+		/// Ends the use of a tool; ZoomRect zooms so that the rectangle dragged fills the view.
+		/// </summary>
+		private static int ReleaseButton(View view, short button, Point point)
+		{
+			Tool tool = view.DragTool;
+			if (tool == Tool.None || button != view.DragButton)
+			{
+				return -1;
+			}
+			view.DragTool = Tool.None;
+			Rectangle dragged = Rectangle.FromLTRB(Math.Min(point.X, view.DragStart.X), Math.Min(point.Y, view.DragStart.Y), Math.Max(point.X, view.DragStart.X), Math.Max(point.Y, view.DragStart.Y));
+			if (tool == Tool.ZoomRect && dragged.Width > 0 && dragged.Height > 0)
+			{
+				double left = Translate(view, dragged.Left, true, true);
+				double top = Translate(view, dragged.Top, false, true);
+				double width = Translate(view, dragged.Right, true, true) - left;
+				double height = Translate(view, dragged.Bottom, false, true) - top;
+				Size client = ClientSizeOf(view);
+				double zoom = Math.Min(client.Width / width, client.Height / (height * Aspect(view)));
+				ZoomOnto(view, zoom, left + width / 2, top + height / 2, client.Width / 2.0, client.Height / 2.0);
+			}
+			if (tool == Tool.ZoomRect || tool == Tool.Hand)
+			{
+				ToolUsed(view, tool);
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// Zooms to <paramref name="zoom"/> and scrolls so that the image point (x, y) shows at
+		/// (toX, toY) of the control as far as the image reaches; raises the scroll event.
+		/// </summary>
+		private static void ZoomOnto(View view, double zoom, double x, double y, double toX, double toY)
+		{
+			Point before = view.Scroll;
+			SetZoom(view, zoom);
+			ScrollTo(view, view.Scroll.X + (int)Math.Round(Translate(view, x, true, false) - toX), view.Scroll.Y + (int)Math.Round(Translate(view, y, false, false) - toY));
+			Scrolled(view, before);
 		}
 
 		#endregion
@@ -806,7 +1136,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static void PS_SetAspectX(IntPtr view, int value)
 		{
 			View found = Find(Views, view);
-			if (found != null) found.AspectX = value;
+			if (found != null)
+			{
+				found.AspectX = value;
+				LayoutChanged(found);
+			}
 		}
 
 		internal static int PS_GetAspectY(IntPtr view)
@@ -818,7 +1152,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static void PS_SetAspectY(IntPtr view, int value)
 		{
 			View found = Find(Views, view);
-			if (found != null) found.AspectY = value;
+			if (found != null)
+			{
+				found.AspectY = value;
+				LayoutChanged(found);
+			}
 		}
 
 		internal static short PS_GetAutoSize(IntPtr view)
@@ -830,7 +1168,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static void PS_SetAutoSize(IntPtr view, short value)
 		{
 			View found = Find(Views, view);
-			if (found != null) ChangeLayout(found, () => found.AutoSize = (AutoResizeType)value);
+			if (found != null)
+			{
+				found.AutoSize = (AutoResizeType)value;
+				LayoutChanged(found);
+			}
 		}
 
 		/// <summary>
@@ -853,7 +1195,8 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Fail(found.Workspace, Result.ErrorInvalidOption, "PS_SetZoomFactor", "the zoom must be above 0");
 			}
-			ChangeLayout(found, () => found.Zoom = zoom);
+			found.Zoom = zoom;
+			LayoutChanged(found);
 			return Result.Ok;
 		}
 
@@ -872,7 +1215,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			found.AutoSize = (AutoResizeType)(zoomToFitType + (int)AutoResizeType.BestFit);
 			double zoom = EffectiveZoom(found);
 			found.AutoSize = mode;
-			ChangeLayout(found, () => { found.AutoSize = AutoResizeType.CropImage; found.Zoom = zoom; });
+			SetZoom(found, zoom);
 		}
 
 		internal static int PS_GetMinWidth(IntPtr view) { View found = Find(Views, view); return (found == null) ? 0 : found.Minimum.Width; }
@@ -893,7 +1236,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static void PS_SetAlignH(IntPtr view, short value)
 		{
 			View found = Find(Views, view);
-			if (found != null) ChangeLayout(found, () => found.AlignH = value);
+			if (found != null)
+			{
+				found.AlignH = value;
+				LayoutChanged(found);
+			}
 		}
 
 		internal static short PS_GetAlignV(IntPtr view)
@@ -905,7 +1252,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static void PS_SetAlignV(IntPtr view, short value)
 		{
 			View found = Find(Views, view);
-			if (found != null) ChangeLayout(found, () => found.AlignV = value);
+			if (found != null)
+			{
+				found.AlignV = value;
+				LayoutChanged(found);
+			}
 		}
 
 		internal static short PS_GetBorderType(IntPtr view)
@@ -917,7 +1268,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static void PS_SetBorderType(IntPtr view, short value)
 		{
 			View found = Find(Views, view);
-			if (found != null) found.BorderType = value;
+			if (found != null)
+			{
+				found.BorderType = value;
+				ShowBorder(found);
+			}
 		}
 
 		internal static void PS_GetCropRectangle(IntPtr view, out Rectangle rect)
@@ -929,8 +1284,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static void PS_SetCropRectangle(IntPtr view, ref Rectangle rect)
 		{
 			View found = Find(Views, view);
-			Rectangle crop = rect;
-			if (found != null) ChangeLayout(found, () => found.Crop = crop);
+			if (found != null)
+			{
+				found.Crop = rect;
+				LayoutChanged(found);
+			}
 		}
 
 		#endregion
@@ -1095,8 +1453,12 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 			found.Tools[ToolKey(button, modifierKeys)] = tool;
 			found.LastError = 0;
+			ShowToolCursor(found);
 		}
 
+		/// <summary>
+		/// The value of a tool attribute; see <see cref="ToolAttributeOf"/> for those never set.
+		/// </summary>
 		internal static int PS_GetToolAttribute(IntPtr view, Tool tool, ToolAttribute attribute)
 		{
 			View found = Find(Views, view);
@@ -1104,10 +1466,8 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return 0;
 			}
-			int value;
-			found.ToolAttributes.TryGetValue(AttributeKey(tool, attribute), out value);
 			found.LastError = 0;
-			return value;
+			return ToolAttributeOf(found, tool, attribute);
 		}
 
 		internal static void PS_SetToolAttribute(IntPtr view, Tool tool, ToolAttribute attribute, int value)
@@ -1132,6 +1492,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				found.Cursors.Add(pointer, hCursor);
 			}
+			ShowToolCursor(found);
 		}
 
 		internal static bool PS_IsMousePointerBuiltin(IntPtr view, MousePointer pointer)
