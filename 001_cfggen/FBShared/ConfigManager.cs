@@ -1,5 +1,5 @@
+using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -25,7 +25,7 @@ namespace FBShared
 				var timeCreated = (string)bot.Element("TimeCreated");
 				configs[(string)bot.Attribute(NameAttribute)] = new BotConfig
 				{
-					TimeCreated = timeCreated == null ? default : XmlConvert.ToDateTime(timeCreated, XmlDateTimeSerializationMode.RoundtripKind),
+					TimeCreated = timeCreated == null ? default(DateTime) : XmlConvert.ToDateTime(timeCreated, XmlDateTimeSerializationMode.RoundtripKind),
 					InputFolder = (string)bot.Element("InputFolder"),
 					OutputFolder = (string)bot.Element("OutputFolder"),
 					ErrorFolder = (string)bot.Element("ErrorFolder"),
@@ -42,7 +42,14 @@ namespace FBShared
 		public static void SaveBotConfig(string path, BotConfig config, string name)
 		{
 			var document = XDocument.Load(path, LoadOptions.PreserveWhitespace);
-			var bot = document.Root.Elements(BotElement).FirstOrDefault(b => (string)b.Attribute(NameAttribute) == name);
+			XElement bot = null;
+			foreach (var candidate in document.Root.Elements(BotElement))
+			{
+				if (bot == null && (string)candidate.Attribute(NameAttribute) == name)
+				{
+					bot = candidate;
+				}
+			}
 			if (bot == null)
 			{
 				bot = new XElement(BotElement, new XAttribute(NameAttribute, name));

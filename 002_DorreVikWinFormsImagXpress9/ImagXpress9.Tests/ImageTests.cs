@@ -26,30 +26,23 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 			return PathOf(name);
 		}
 
+		// A GIF file has no resolution, and its colours become a palette of eight bits.
 		[Theory]
-		[InlineData("a.bmp", PixelFormat.Format1bppIndexed, 1, 0)]
-		[InlineData("a.png", PixelFormat.Format4bppIndexed, 4, 0)]
-		[InlineData("a.tif", PixelFormat.Format8bppIndexed, 8, 0)]
-		[InlineData("a.tif", PixelFormat.Format24bppRgb, 24, 0)]
-		[InlineData("a.png", PixelFormat.Format32bppArgb, 32, 0)]
-		[InlineData("a.jpg", PixelFormat.Format24bppRgb, 24, 12)]
-		public void FromFileGivesTheFilesSizeDepthResolutionAndPixels(string name, PixelFormat format, int bitsPerPixel, int tolerance)
+		[InlineData("a.bmp", PixelFormat.Format1bppIndexed, 1, 0, 150f)]
+		[InlineData("a.png", PixelFormat.Format4bppIndexed, 4, 0, 150f)]
+		[InlineData("a.tif", PixelFormat.Format8bppIndexed, 8, 0, 150f)]
+		[InlineData("a.tif", PixelFormat.Format24bppRgb, 24, 0, 150f)]
+		[InlineData("a.png", PixelFormat.Format32bppArgb, 32, 0, 150f)]
+		[InlineData("a.jpg", PixelFormat.Format24bppRgb, 24, 12, 150f)]
+		[InlineData("a.gif", PixelFormat.Format24bppRgb, 8, 8, 0f)]
+		public void FromFileGivesTheFilesSizeDepthResolutionAndPixels(string name, PixelFormat format, int bitsPerPixel, int tolerance, float horizontalResolution)
 		{
 			string file = SaveHalves(name, format);
 
 			foreach (ImageX image in new[] { ImageX.FromFile(Ix, file), ImageX.FromFile(Ix, file, 0), ImageX.FromFile(Ix, file, new LoadOptions()), ImageX.FromFile(Ix, file, 0, new LoadOptions()) })
 			{
-				AssertHalves(image, bitsPerPixel, Left, Right, tolerance);
+				AssertHalves(image, bitsPerPixel, Left, Right, tolerance, horizontalResolution);
 				image.Dispose();
-			}
-		}
-
-		[Fact]
-		public void AGifKeepsSizeAndPixelsAsEightBits()
-		{
-			using (ImageX image = ImageX.FromFile(Ix, SaveHalves("a.gif", PixelFormat.Format24bppRgb)))
-			{
-				AssertHalves(image, 8, Left, Right, 8, 0);
 			}
 		}
 

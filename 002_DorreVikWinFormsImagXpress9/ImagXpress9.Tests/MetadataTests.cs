@@ -214,7 +214,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 		}
 
 		[Fact]
-		public void CalsTagsAssignedToAnImageAreWrittenIntoItWhenItIsSaved()
+		public void CalsTagsAssignedToAnImageReachItsBufferOnSaveOneRecordEach()
 		{
 			using (ImageX image = new ImageX(Ix, 3, 3, 1, Color.White))
 			{

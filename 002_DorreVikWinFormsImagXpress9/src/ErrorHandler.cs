@@ -61,10 +61,14 @@ namespace DorreVik.WinForms.ImagXpress9
 	public class ImagXpressException : Exception
 	{
 		/// <summary>Creates the exception with a message.</summary>
-		public ImagXpressException(string message) : base(message) { }
+		public ImagXpressException(string message) : base(message)
+		{
+		}
 
 		/// <summary>Creates the exception with a message and the exception that caused it.</summary>
-		public ImagXpressException(string message, Exception inner) : base(message, inner) { }
+		public ImagXpressException(string message, Exception inner) : base(message, inner)
+		{
+		}
 	}
 
 	/// <summary>
@@ -74,10 +78,14 @@ namespace DorreVik.WinForms.ImagXpress9
 	public class ImageXException : Exception
 	{
 		/// <summary>Creates the exception with a message.</summary>
-		public ImageXException(string message) : base(message) { }
+		public ImageXException(string message) : base(message)
+		{
+		}
 
 		/// <summary>Creates the exception with a message and the exception that caused it.</summary>
-		public ImageXException(string message, Exception inner) : base(message, inner) { }
+		public ImageXException(string message, Exception inner) : base(message, inner)
+		{
+		}
 	}
 
 	/// <summary>
@@ -87,9 +95,13 @@ namespace DorreVik.WinForms.ImagXpress9
 	public class ImageXViewException : Exception
 	{
 		/// <summary>Creates the exception with a message.</summary>
-		public ImageXViewException(string message) : base(message) { }
+		public ImageXViewException(string message) : base(message)
+		{
+		}
 
 		/// <summary>Creates the exception with a message and the exception that caused it.</summary>
-		public ImageXViewException(string message, Exception inner) : base(message, inner) { }
+		public ImageXViewException(string message, Exception inner) : base(message, inner)
+		{
+		}
 	}
 }

@@ -181,30 +181,45 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// <summary>The width of the image, in pixels.</summary>
 		public int Width
 		{
-			get { return Values.width; }
+			get
+			{
+				return Values.width;
+			}
 		}
 
 		/// <summary>The height of the image, in pixels.</summary>
 		public int Height
 		{
-			get { return Values.height; }
+			get
+			{
+				return Values.height;
+			}
 		}
 
 		/// <summary>The color depth of the image, in bits per pixel.</summary>
 		public int BitsPerPixel
 		{
-			get { return Values.bitsPerPixel; }
+			get
+			{
+				return Values.bitsPerPixel;
+			}
 		}
 
 		/// <summary>The resolution of the image.</summary>
 		public Resolution Resolution
 		{
-			get { return _resolution; }
+			get
+			{
+				return _resolution;
+			}
 		}
 
 		private ImageXDataData Values
 		{
-			get { return (_record == IntPtr.Zero) ? _queried : ReadRecord(_record); }
+			get
+			{
+				return (_record == IntPtr.Zero) ? _queried : ReadRecord(_record);
+			}
 		}
 
 		internal static ImageXDataData ReadRecord(IntPtr record)

@@ -41,6 +41,10 @@ namespace DorreVik.WinForms.ImagXpress9
 	/// </summary>
 	public class ImageXTag
 	{
+		private int _tagNumber;
+		private byte _tagLevel;
+		private TagTypes _tagType;
+
 		private readonly object _data;
 
 		/// <summary>
@@ -52,25 +56,46 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// <param name="tagType">The type of the tag data.</param>
 		public ImageXTag(int tagNumber, byte tagLevel, object data, TagTypes tagType)
 		{
-			TagNumber = tagNumber;
-			TagLevel = tagLevel;
-			TagType = tagType;
+			_tagNumber = tagNumber;
+			_tagLevel = tagLevel;
+			_tagType = tagType;
 			_data = data;
 		}
 
 		/// <summary>The tag number.</summary>
-		public int TagNumber { get; private set; }
+		public int TagNumber
+		{
+			get
+			{
+				return _tagNumber;
+			}
+		}
 
 		/// <summary>The level of the tag.</summary>
-		public byte TagLevel { get; private set; }
+		public byte TagLevel
+		{
+			get
+			{
+				return _tagLevel;
+			}
+		}
 
 		/// <summary>The type of the tag data.</summary>
-		public TagTypes TagType { get; private set; }
+		public TagTypes TagType
+		{
+			get
+			{
+				return _tagType;
+			}
+		}
 
 		/// <summary>The tag data.</summary>
 		public object Data
 		{
-			get { return _data; }
+			get
+			{
+				return _data;
+			}
 		}
 
 		/// <summary>The number of values of the tag; a rational counts as one value.</summary>
@@ -84,28 +109,52 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 
 		/// <summary>The data of an Sbyte tag.</summary>
-		public sbyte[] GetSBytesTag() { return (sbyte[])_data; }
+		public sbyte[] GetSBytesTag()
+		{
+			return (sbyte[])_data;
+		}
 
 		/// <summary>The data of a Byte, Ascii or Undefine tag.</summary>
-		public byte[] GetTagBytes() { return (byte[])_data; }
+		public byte[] GetTagBytes()
+		{
+			return (byte[])_data;
+		}
 
 		/// <summary>The data of an Sshort tag.</summary>
-		public short[] GetTagInt16() { return (short[])_data; }
+		public short[] GetTagInt16()
+		{
+			return (short[])_data;
+		}
 
 		/// <summary>The data of a Short tag.</summary>
-		public ushort[] GetUInt16Tag() { return (ushort[])_data; }
+		public ushort[] GetUInt16Tag()
+		{
+			return (ushort[])_data;
+		}
 
 		/// <summary>The data of a Long or Rational tag.</summary>
-		public uint[] GetUint32Tag() { return (uint[])_data; }
+		public uint[] GetUint32Tag()
+		{
+			return (uint[])_data;
+		}
 
 		/// <summary>The data of an Slong or Srational tag.</summary>
-		public int[] GetTagInt32() { return (int[])_data; }
+		public int[] GetTagInt32()
+		{
+			return (int[])_data;
+		}
 
 		/// <summary>The data of a Float tag.</summary>
-		public float[] GetTagFloat() { return (float[])_data; }
+		public float[] GetTagFloat()
+		{
+			return (float[])_data;
+		}
 
 		/// <summary>The data of a Double tag.</summary>
-		public double[] GetTagDouble() { return (double[])_data; }
+		public double[] GetTagDouble()
+		{
+			return (double[])_data;
+		}
 	}
 
 	/// <summary>
@@ -126,6 +175,11 @@ namespace DorreVik.WinForms.ImagXpress9
 	/// </summary>
 	public class ImageXIptcData
 	{
+		private byte _record;
+		private byte _dataSet;
+		private int _dataSetLength;
+		private object _dataField;
+
 		/// <summary>
 		/// Creates a data set.
 		/// </summary>
@@ -136,29 +190,56 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// <param name="data">The data: a string or a byte array.</param>
 		public ImageXIptcData(byte record, byte dataSet, int length, int dataOffset, object data)
 		{
-			Record = record;
-			DataSet = dataSet;
-			DataSetLength = length;
-			DataField = data;
+			_record = record;
+			_dataSet = dataSet;
+			_dataSetLength = length;
+			_dataField = data;
 		}
 
 		/// <summary>The IPTC record number.</summary>
-		public byte Record { get; private set; }
+		public byte Record
+		{
+			get
+			{
+				return _record;
+			}
+		}
 
 		/// <summary>The data set number within the record.</summary>
-		public byte DataSet { get; private set; }
+		public byte DataSet
+		{
+			get
+			{
+				return _dataSet;
+			}
+		}
 
 		/// <summary>The type of the data: Ascii for text, Undefine for bytes.</summary>
 		public TagTypes DataSetType
 		{
-			get { return (DataField is string) ? TagTypes.Ascii : TagTypes.Undefine; }
+			get
+			{
+				return (DataField is string) ? TagTypes.Ascii : TagTypes.Undefine;
+			}
 		}
 
 		/// <summary>The length of the data, in bytes.</summary>
-		public int DataSetLength { get; private set; }
+		public int DataSetLength
+		{
+			get
+			{
+				return _dataSetLength;
+			}
+		}
 
 		/// <summary>The data.</summary>
-		public object DataField { get; private set; }
+		public object DataField
+		{
+			get
+			{
+				return _dataField;
+			}
+		}
 	}
 
 	/// <summary>
@@ -178,18 +259,33 @@ namespace DorreVik.WinForms.ImagXpress9
 	/// </summary>
 	public class ImageCalsTag
 	{
+		private string _calsId;
+		private string _calsData;
+
 		/// <summary>Creates a CALS tag.</summary>
 		public ImageCalsTag(string calsId, string calsData)
 		{
-			CalsId = calsId;
-			CalsData = calsData;
+			_calsId = calsId;
+			_calsData = calsData;
 		}
 
 		/// <summary>The tag id.</summary>
-		public string CalsId { get; private set; }
+		public string CalsId
+		{
+			get
+			{
+				return _calsId;
+			}
+		}
 
 		/// <summary>The tag data.</summary>
-		public string CalsData { get; private set; }
+		public string CalsData
+		{
+			get
+			{
+				return _calsData;
+			}
+		}
 	}
 
 	/// <summary>

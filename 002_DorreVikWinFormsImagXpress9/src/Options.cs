@@ -9,20 +9,30 @@ namespace DorreVik.WinForms.ImagXpress9
 	public class LoadOptions
 	{
 		internal LoadOptionsData _data;
+		private FormatOptions _internet;
+		private FormatOptions _jpeg;
+		private FormatOptions _metafile;
+		private FormatOptions _pdf;
+		private FormatOptions _pic;
+		private FormatOptions _raw;
+		private FormatOptions _tiff;
+		private FormatOptions _jbig2;
+		private CadOptions _cad;
+		private FormatOptions _hdPhoto;
 
 		/// <summary>Creates load options with the defaults.</summary>
 		public LoadOptions()
 		{
-			Internet = new FormatOptions();
-			Jpeg = new FormatOptions();
-			Metafile = new FormatOptions();
-			Pdf = new FormatOptions();
-			Pic = new FormatOptions();
-			Raw = new FormatOptions();
-			Tiff = new FormatOptions();
-			Jbig2 = new FormatOptions();
-			Cad = new CadOptions();
-			HdPhoto = new FormatOptions();
+			_internet = new FormatOptions();
+			_jpeg = new FormatOptions();
+			_metafile = new FormatOptions();
+			_pdf = new FormatOptions();
+			_pic = new FormatOptions();
+			_raw = new FormatOptions();
+			_tiff = new FormatOptions();
+			_jbig2 = new FormatOptions();
+			_cad = new CadOptions();
+			_hdPhoto = new FormatOptions();
 		}
 
 		/// <summary>
@@ -34,25 +44,94 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 
 		/// <summary>Options for images read over the internet.</summary>
-		public FormatOptions Internet { get; private set; }
+		public FormatOptions Internet
+		{
+			get
+			{
+				return _internet;
+			}
+		}
+
 		/// <summary>Options for JPEG images.</summary>
-		public FormatOptions Jpeg { get; private set; }
+		public FormatOptions Jpeg
+		{
+			get
+			{
+				return _jpeg;
+			}
+		}
+
 		/// <summary>Options for metafiles.</summary>
-		public FormatOptions Metafile { get; private set; }
+		public FormatOptions Metafile
+		{
+			get
+			{
+				return _metafile;
+			}
+		}
+
 		/// <summary>Options for PDF documents.</summary>
-		public FormatOptions Pdf { get; private set; }
+		public FormatOptions Pdf
+		{
+			get
+			{
+				return _pdf;
+			}
+		}
+
 		/// <summary>Options for PIC images.</summary>
-		public FormatOptions Pic { get; private set; }
+		public FormatOptions Pic
+		{
+			get
+			{
+				return _pic;
+			}
+		}
+
 		/// <summary>Options for raw images.</summary>
-		public FormatOptions Raw { get; private set; }
+		public FormatOptions Raw
+		{
+			get
+			{
+				return _raw;
+			}
+		}
+
 		/// <summary>Options for TIFF images.</summary>
-		public FormatOptions Tiff { get; private set; }
+		public FormatOptions Tiff
+		{
+			get
+			{
+				return _tiff;
+			}
+		}
+
 		/// <summary>Options for JBIG2 images.</summary>
-		public FormatOptions Jbig2 { get; private set; }
+		public FormatOptions Jbig2
+		{
+			get
+			{
+				return _jbig2;
+			}
+		}
+
 		/// <summary>Options for CAD files.</summary>
-		public CadOptions Cad { get; private set; }
+		public CadOptions Cad
+		{
+			get
+			{
+				return _cad;
+			}
+		}
+
 		/// <summary>Options for HD Photo images.</summary>
-		public FormatOptions HdPhoto { get; private set; }
+		public FormatOptions HdPhoto
+		{
+			get
+			{
+				return _hdPhoto;
+			}
+		}
 	}
 
 	/// <summary>
@@ -61,32 +140,61 @@ namespace DorreVik.WinForms.ImagXpress9
 	public class SaveOptions
 	{
 		internal SaveOptionsData _data;
+		private ImageXFormat _format;
+		private FormatOptions _internet;
+		private SaveOptionsAnnotations _annotations;
+		private FormatOptions _exif;
+		private FormatOptions _gif;
+		private FormatOptions _jls;
+		private FormatOptions _jp2;
+		private FormatOptions _jpeg;
+		private FormatOptions _ljp;
+		private FormatOptions _pdf;
+		private FormatOptions _png;
+		private FormatOptions _portable;
+		private FormatOptions _tiff;
+		private FormatOptions _wsq;
+		private FormatOptions _jbig2;
+		private FormatOptions _pic;
+		private FormatOptions _dcx;
+		private FormatOptions _icon;
+		private FormatOptions _hdp;
 
 		/// <summary>Creates save options with the defaults; the format is BMP.</summary>
 		public SaveOptions()
 		{
-			Internet = new FormatOptions();
-			Annotations = new SaveOptionsAnnotations();
-			Exif = new FormatOptions();
-			Gif = new FormatOptions();
-			Jls = new FormatOptions();
-			Jp2 = new FormatOptions();
-			Jpeg = new FormatOptions();
-			Ljp = new FormatOptions();
-			Pdf = new FormatOptions();
-			Png = new FormatOptions();
-			Portable = new FormatOptions();
-			Tiff = new FormatOptions();
-			Wsq = new FormatOptions();
-			Jbig2 = new FormatOptions();
-			Pic = new FormatOptions();
-			Dcx = new FormatOptions();
-			Icon = new FormatOptions();
-			Hdp = new FormatOptions();
+			_internet = new FormatOptions();
+			_annotations = new SaveOptionsAnnotations();
+			_exif = new FormatOptions();
+			_gif = new FormatOptions();
+			_jls = new FormatOptions();
+			_jp2 = new FormatOptions();
+			_jpeg = new FormatOptions();
+			_ljp = new FormatOptions();
+			_pdf = new FormatOptions();
+			_png = new FormatOptions();
+			_portable = new FormatOptions();
+			_tiff = new FormatOptions();
+			_wsq = new FormatOptions();
+			_jbig2 = new FormatOptions();
+			_pic = new FormatOptions();
+			_dcx = new FormatOptions();
+			_icon = new FormatOptions();
+			_hdp = new FormatOptions();
 		}
 
 		/// <summary>The format the image is saved in.</summary>
-		public ImageXFormat Format { get; set; }
+		public ImageXFormat Format
+		{
+			get
+			{
+				return _format;
+			}
+			set
+			{
+				_format = value;
+			}
+		}
 
 		/// <summary>
 		/// Copies the options into the data handed to the engine, keeping the buffer fields that a
@@ -98,41 +206,166 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 
 		/// <summary>Options for images written over the internet.</summary>
-		public FormatOptions Internet { get; private set; }
+		public FormatOptions Internet
+		{
+			get
+			{
+				return _internet;
+			}
+		}
+
 		/// <summary>Options for the annotations saved with the image.</summary>
-		public SaveOptionsAnnotations Annotations { get; private set; }
+		public SaveOptionsAnnotations Annotations
+		{
+			get
+			{
+				return _annotations;
+			}
+		}
+
 		/// <summary>Options for EXIF images.</summary>
-		public FormatOptions Exif { get; private set; }
+		public FormatOptions Exif
+		{
+			get
+			{
+				return _exif;
+			}
+		}
+
 		/// <summary>Options for GIF images.</summary>
-		public FormatOptions Gif { get; private set; }
+		public FormatOptions Gif
+		{
+			get
+			{
+				return _gif;
+			}
+		}
+
 		/// <summary>Options for JPEG-LS images.</summary>
-		public FormatOptions Jls { get; private set; }
+		public FormatOptions Jls
+		{
+			get
+			{
+				return _jls;
+			}
+		}
+
 		/// <summary>Options for JPEG 2000 images.</summary>
-		public FormatOptions Jp2 { get; private set; }
+		public FormatOptions Jp2
+		{
+			get
+			{
+				return _jp2;
+			}
+		}
+
 		/// <summary>Options for JPEG images.</summary>
-		public FormatOptions Jpeg { get; private set; }
+		public FormatOptions Jpeg
+		{
+			get
+			{
+				return _jpeg;
+			}
+		}
+
 		/// <summary>Options for lossless JPEG images.</summary>
-		public FormatOptions Ljp { get; private set; }
+		public FormatOptions Ljp
+		{
+			get
+			{
+				return _ljp;
+			}
+		}
+
 		/// <summary>Options for PDF documents.</summary>
-		public FormatOptions Pdf { get; private set; }
+		public FormatOptions Pdf
+		{
+			get
+			{
+				return _pdf;
+			}
+		}
+
 		/// <summary>Options for PNG images.</summary>
-		public FormatOptions Png { get; private set; }
+		public FormatOptions Png
+		{
+			get
+			{
+				return _png;
+			}
+		}
+
 		/// <summary>Options for portable bitmaps.</summary>
-		public FormatOptions Portable { get; private set; }
+		public FormatOptions Portable
+		{
+			get
+			{
+				return _portable;
+			}
+		}
+
 		/// <summary>Options for TIFF images.</summary>
-		public FormatOptions Tiff { get; private set; }
+		public FormatOptions Tiff
+		{
+			get
+			{
+				return _tiff;
+			}
+		}
+
 		/// <summary>Options for WSQ images.</summary>
-		public FormatOptions Wsq { get; private set; }
+		public FormatOptions Wsq
+		{
+			get
+			{
+				return _wsq;
+			}
+		}
+
 		/// <summary>Options for JBIG2 images.</summary>
-		public FormatOptions Jbig2 { get; private set; }
+		public FormatOptions Jbig2
+		{
+			get
+			{
+				return _jbig2;
+			}
+		}
+
 		/// <summary>Options for PIC images.</summary>
-		public FormatOptions Pic { get; private set; }
+		public FormatOptions Pic
+		{
+			get
+			{
+				return _pic;
+			}
+		}
+
 		/// <summary>Options for DCX images.</summary>
-		public FormatOptions Dcx { get; private set; }
+		public FormatOptions Dcx
+		{
+			get
+			{
+				return _dcx;
+			}
+		}
+
 		/// <summary>Options for icons.</summary>
-		public FormatOptions Icon { get; private set; }
+		public FormatOptions Icon
+		{
+			get
+			{
+				return _icon;
+			}
+		}
+
 		/// <summary>Options for HD Photo images.</summary>
-		public FormatOptions Hdp { get; private set; }
+		public FormatOptions Hdp
+		{
+			get
+			{
+				return _hdp;
+			}
+		}
 	}
 
 	/// <summary>
@@ -141,9 +374,20 @@ namespace DorreVik.WinForms.ImagXpress9
 	public class SaveOptionsAnnotations
 	{
 		internal FormatOptionsData _data;
+		private ImageXView _view;
 
 		/// <summary>The view whose annotations are saved with the image.</summary>
-		public ImageXView View { get; set; }
+		public ImageXView View
+		{
+			get
+			{
+				return _view;
+			}
+			set
+			{
+				_view = value;
+			}
+		}
 	}
 
 	/// <summary>

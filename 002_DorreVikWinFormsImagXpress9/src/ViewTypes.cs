@@ -258,13 +258,21 @@ namespace DorreVik.WinForms.ImagXpress9
 	/// </summary>
 	public class Toolbar
 	{
+		private IntPtr _viewPointer;
+
 		internal Toolbar(IntPtr viewPointer)
 		{
-			ViewPointer = viewPointer;
+			_viewPointer = viewPointer;
 		}
 
 		/// <summary>The engine view the toolbar belongs to.</summary>
-		internal IntPtr ViewPointer { get; private set; }
+		internal IntPtr ViewPointer
+		{
+			get
+			{
+				return _viewPointer;
+			}
+		}
 	}
 
 	/// <summary>
@@ -272,17 +280,32 @@ namespace DorreVik.WinForms.ImagXpress9
 	/// </summary>
 	public class Rubberband
 	{
+		private ImagXpress _workspace;
+		private IntPtr _viewPointer;
+
 		internal Rubberband(ImagXpress workspace, IntPtr viewPointer)
 		{
-			Workspace = workspace;
-			ViewPointer = viewPointer;
+			_workspace = workspace;
+			_viewPointer = viewPointer;
 		}
 
 		/// <summary>The workspace of the view.</summary>
-		internal ImagXpress Workspace { get; private set; }
+		internal ImagXpress Workspace
+		{
+			get
+			{
+				return _workspace;
+			}
+		}
 
 		/// <summary>The engine view the editor belongs to.</summary>
-		internal IntPtr ViewPointer { get; private set; }
+		internal IntPtr ViewPointer
+		{
+			get
+			{
+				return _viewPointer;
+			}
+		}
 	}
 
 	/// <summary>
@@ -290,20 +313,28 @@ namespace DorreVik.WinForms.ImagXpress9
 	/// </summary>
 	public class Medical
 	{
+		private IntPtr _viewPointer;
+
 		internal Medical(IntPtr viewPointer)
 		{
-			ViewPointer = viewPointer;
+			_viewPointer = viewPointer;
 		}
 
 		/// <summary>The engine view the settings apply to.</summary>
-		internal IntPtr ViewPointer { get; private set; }
+		internal IntPtr ViewPointer
+		{
+			get
+			{
+				return _viewPointer;
+			}
+		}
 
 		/// <summary>
 		/// Applies the settings to the engine view <paramref name="viewPointer"/>, which they then belong to.
 		/// </summary>
 		internal void Flush(IntPtr viewPointer)
 		{
-			ViewPointer = viewPointer;
+			_viewPointer = viewPointer;
 		}
 	}
 
@@ -312,12 +343,20 @@ namespace DorreVik.WinForms.ImagXpress9
 	/// </summary>
 	public class Sprite
 	{
+		private IntPtr _viewPointer;
+
 		internal Sprite(IntPtr viewPointer)
 		{
-			ViewPointer = viewPointer;
+			_viewPointer = viewPointer;
 		}
 
 		/// <summary>The engine view the sprites belong to.</summary>
-		internal IntPtr ViewPointer { get; private set; }
+		internal IntPtr ViewPointer
+		{
+			get
+			{
+				return _viewPointer;
+			}
+		}
 	}
 }

@@ -16,8 +16,8 @@ namespace DorreVik.WinForms.ImagXpress9
 {
 	internal partial class WorkerImports
 	{
-		private static readonly Dictionary<IntPtr, ImageBuffer> Buffers = new Dictionary<IntPtr, ImageBuffer>();
-		private static readonly Dictionary<IntPtr, int> SavedBlocks = new Dictionary<IntPtr, int>();
+		private static readonly Dictionary<IntPtr, ImageBuffer> _buffers = new Dictionary<IntPtr, ImageBuffer>();
+		private static readonly Dictionary<IntPtr, int> _savedBlocks = new Dictionary<IntPtr, int>();
 		private static int _lastImageId;
 
 		/// <summary>
@@ -65,9 +65,9 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		private static ImageBuffer FindBuffer(int imageId)
 		{
-			lock (Sync)
+			lock (_sync)
 			{
-				foreach (ImageBuffer buffer in Buffers.Values)
+				foreach (ImageBuffer buffer in _buffers.Values)
 				{
 					if (buffer.Id == imageId)
 					{
@@ -84,12 +84,18 @@ namespace DorreVik.WinForms.ImagXpress9
 		{
 			switch (bitsPerPixel)
 			{
-				case 1: return PixelFormat.Format1bppIndexed;
-				case 4: return PixelFormat.Format4bppIndexed;
-				case 8: return PixelFormat.Format8bppIndexed;
-				case 24: return PixelFormat.Format24bppRgb;
-				case 32: return PixelFormat.Format32bppArgb;
-				default: return PixelFormat.Undefined;
+				case 1:
+					return PixelFormat.Format1bppIndexed;
+				case 4:
+					return PixelFormat.Format4bppIndexed;
+				case 8:
+					return PixelFormat.Format8bppIndexed;
+				case 24:
+					return PixelFormat.Format24bppRgb;
+				case 32:
+					return PixelFormat.Format32bppArgb;
+				default:
+					return PixelFormat.Undefined;
 			}
 		}
 
@@ -246,7 +252,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_CreateImageBuffer(IntPtr worker, out int imageId, out IntPtr imagePointer)
 		{
-			Workspace workspace = Find(Workspaces, worker);
+			Workspace workspace = Find(_workspaces, worker);
 			imageId = 0;
 			imagePointer = IntPtr.Zero;
 			if (workspace == null)
@@ -260,10 +266,10 @@ namespace DorreVik.WinForms.ImagXpress9
 			ImageXDataData record = new ImageXDataData();
 			record.resolution.units = GraphicsUnit.Inch;
 			Marshal.StructureToPtr(record, buffer.Record, false);
-			lock (Sync)
+			lock (_sync)
 			{
 				buffer.Id = ++_lastImageId;
-				Buffers.Add(buffer.Record, buffer);
+				_buffers.Add(buffer.Record, buffer);
 			}
 			imageId = buffer.Id;
 			imagePointer = buffer.Record;
@@ -272,7 +278,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_RegisterImageBufferEventDelegate(IntPtr image, ImageX.ImageXEventsDelegate callback)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -283,7 +289,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_RegisterImageBufferChangedDelegate(IntPtr image, ImageX.ImageChangedDelegate callback)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -294,7 +300,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void IX_ReleaseImageBufferDelegates(IntPtr image)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer != null)
 			{
 				buffer.Events = null;
@@ -304,14 +310,14 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void IX_DisposeImageBuffer(IntPtr image)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return;
 			}
-			lock (Sync)
+			lock (_sync)
 			{
-				Buffers.Remove(image);
+				_buffers.Remove(image);
 			}
 			if (buffer.Bitmap != null)
 			{
@@ -343,8 +349,8 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_CopyImage(IntPtr destImage, IntPtr srcImage)
 		{
-			ImageBuffer destination = Find(Buffers, destImage);
-			ImageBuffer source = Find(Buffers, srcImage);
+			ImageBuffer destination = Find(_buffers, destImage);
+			ImageBuffer source = Find(_buffers, srcImage);
 			if (destination == null || source == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -364,14 +370,14 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_GetImageAutoInvalidate(IntPtr image, out bool value)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			value = buffer != null && buffer.AutoInvalidate;
 			return (buffer == null) ? Result.ErrorInternalFailure : Result.Ok;
 		}
 
 		internal static Result IX_SetImageAutoInvalidate(IntPtr image, bool value)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -382,7 +388,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void IX_InvalidateImageBuffer(IntPtr image)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer != null)
 			{
 				buffer.EditingPalette = false;
@@ -392,14 +398,14 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_GetUndoEnabled(IntPtr image, out bool value)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			value = buffer != null && buffer.UndoEnabled;
 			return (buffer == null) ? Result.ErrorInternalFailure : Result.Ok;
 		}
 
 		internal static Result IX_SetUndoEnabled(IntPtr image, bool value)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -416,7 +422,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_Undo(IntPtr image)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -438,7 +444,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_Cancel(IntPtr image)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -453,7 +459,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_CreateImage(IntPtr image, int width, int height, int bitsPerPixel, int oleBackColor, ref ResolutionData resolution, bool virtualImage)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -491,7 +497,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_LoadBitmap(IntPtr image, IntPtr scan0, int height, int width, int stride, int bitsPerPixel, int[] argbColors, int numColors)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -543,7 +549,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static Result TakeHBitmap(IntPtr image, IntPtr hBitmap, IntPtr hPalette, bool undoable)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -570,7 +576,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_GetHBitmap(IntPtr image, out IntPtr hBitmap, bool release)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			hBitmap = IntPtr.Zero;
 			if (buffer == null || buffer.Bitmap == null)
 			{
@@ -609,7 +615,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal static Result IX_GetDib(IntPtr image, out IntPtr hDib, bool release)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			hDib = IntPtr.Zero;
 			if (buffer == null || buffer.Bitmap == null)
 			{
@@ -681,7 +687,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal static Result IX_LoadHDib(IntPtr image, IntPtr hDib, bool ownDib)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -738,7 +744,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_GetNumberPaletteEntries(IntPtr image, out int entries)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			entries = 0;
 			Result result = PaletteOf(buffer, "IX_GetNumberPaletteEntries");
 			if (result == Result.Ok)
@@ -750,7 +756,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_GetPaletteColor(IntPtr image, int index, out int win32Color)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			win32Color = 0;
 			Result result = PaletteOf(buffer, "IX_GetPaletteColor");
 			if (result == Result.Ok)
@@ -771,7 +777,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal static Result IX_SetPaletteColor(IntPtr image, int index, int win32Color)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			Result result = PaletteOf(buffer, "IX_SetPaletteColor");
 			if (result != Result.Ok)
 			{
@@ -815,7 +821,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_LoadFile(IntPtr image, string filename, int page)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -834,7 +840,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_LoadBuffer(IntPtr image, byte[] buffer, int length, int page)
 		{
-			ImageBuffer imageBuffer = Find(Buffers, image);
+			ImageBuffer imageBuffer = Find(_buffers, image);
 			if (imageBuffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -879,7 +885,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_QueryFile(IntPtr worker, string filename, int page, ref ImageXDataData data, ref LoadOptionsData load, ref IntPtr handle)
 		{
-			Workspace workspace = Find(Workspaces, worker);
+			Workspace workspace = Find(_workspaces, worker);
 			if (workspace == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -893,7 +899,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_QueryBufferPtr(IntPtr worker, byte[] buffer, int length, int page, ref ImageXDataData data, ref LoadOptionsData load, ref IntPtr handle)
 		{
-			Workspace workspace = Find(Workspaces, worker);
+			Workspace workspace = Find(_workspaces, worker);
 			if (workspace == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -925,14 +931,14 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_GetPages(IntPtr image, out int pages)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			pages = (buffer == null) ? 0 : buffer.PageCount;
 			return (buffer == null) ? Result.ErrorInternalFailure : Result.Ok;
 		}
 
 		internal static Result IX_NumPages(IntPtr worker, string filename, out int pages)
 		{
-			Workspace workspace = Find(Workspaces, worker);
+			Workspace workspace = Find(_workspaces, worker);
 			pages = 0;
 			if (workspace == null)
 			{
@@ -960,11 +966,26 @@ namespace DorreVik.WinForms.ImagXpress9
 		{
 			if (data.Length >= 4)
 			{
-				if (data[0] == 'B' && data[1] == 'M') return "Bmp";
-				if (data[0] == 0xFF && data[1] == 0xD8) return "Jpeg";
-				if (data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G') return "Png";
-				if (data[0] == 'G' && data[1] == 'I' && data[2] == 'F') return "Gif";
-				if ((data[0] == 'I' && data[1] == 'I' && data[2] == 42) || (data[0] == 'M' && data[1] == 'M' && data[3] == 42)) return "Tif";
+				if (data[0] == 'B' && data[1] == 'M')
+				{
+					return "Bmp";
+				}
+				if (data[0] == 0xFF && data[1] == 0xD8)
+				{
+					return "Jpeg";
+				}
+				if (data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
+				{
+					return "Png";
+				}
+				if (data[0] == 'G' && data[1] == 'I' && data[2] == 'F')
+				{
+					return "Gif";
+				}
+				if ((data[0] == 'I' && data[1] == 'I' && data[2] == 42) || (data[0] == 'M' && data[1] == 'M' && data[3] == 42))
+				{
+					return "Tif";
+				}
 			}
 			return null;
 		}
@@ -1037,7 +1058,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_SaveFile(IntPtr image, string filename, ref FormatOptionsData annotations)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -1068,7 +1089,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_SaveFileWithOptions(IntPtr image, string filename, ref FormatOptionsData internet, ref SaveOptionsData save, ref FormatOptionsData annotations, ref FormatOptionsData exif, ref FormatOptionsData gif, ref FormatOptionsData jls, ref FormatOptionsData jp2, ref FormatOptionsData jpeg, ref FormatOptionsData ljp, ref FormatOptionsData pdf, ref FormatOptionsData png, ref FormatOptionsData portable, ref FormatOptionsData tiff, ref FormatOptionsData wsq, ref FormatOptionsData jbig2, ref FormatOptionsData pic, ref FormatOptionsData dcx, ref FormatOptionsData icon, ref FormatOptionsData hdp)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -1086,9 +1107,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 			save.bufferHandle = Marshal.AllocHGlobal(bytes.Length);
 			Marshal.Copy(bytes, 0, save.bufferHandle, bytes.Length);
-			lock (Sync)
+			lock (_sync)
 			{
-				SavedBlocks.Add(save.bufferHandle, bytes.Length);
+				_savedBlocks.Add(save.bufferHandle, bytes.Length);
 			}
 			RaiseDone(buffer, false);
 			return Result.Ok;
@@ -1096,18 +1117,18 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_LockBuffer(IntPtr hGlobal, out IntPtr data, out int size)
 		{
-			lock (Sync)
+			lock (_sync)
 			{
 				data = hGlobal;
-				return SavedBlocks.TryGetValue(hGlobal, out size) ? Result.Ok : Result.ErrorInvalidOption;
+				return _savedBlocks.TryGetValue(hGlobal, out size) ? Result.Ok : Result.ErrorInvalidOption;
 			}
 		}
 
 		internal static void IX_UnlockAndFreeBuffer(IntPtr hGlobal)
 		{
-			lock (Sync)
+			lock (_sync)
 			{
-				if (SavedBlocks.Remove(hGlobal))
+				if (_savedBlocks.Remove(hGlobal))
 				{
 					Marshal.FreeHGlobal(hGlobal);
 				}
@@ -1127,8 +1148,12 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				File.WriteAllBytes(filename, bytes);
 			}
-			catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException || e is NotSupportedException)
+			catch (Exception e)
 			{
+				if (!(e is IOException || e is UnauthorizedAccessException || e is ArgumentException || e is NotSupportedException))
+				{
+					throw;
+				}
 				return Fail(buffer.Workspace, Result.ErrorFileWrite, "IX_SaveFile", e.Message);
 			}
 			RaiseDone(buffer, false);
@@ -1151,7 +1176,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				case ImageXFormat.Tif:
 					Picture picture = new Picture { Bitmap = buffer.Bitmap, Dpi = dpi, Iptc = buffer.Iptc };
-					picture.Tags = buffer.Tags.FindAll(tag => tag.TagLevel == 0);
+					picture.Tags = ImageTags(buffer.Tags);
 					string cause;
 					return WriteTiff(new List<Picture> { picture }, out bytes, out cause);
 				case ImageXFormat.Jpeg:

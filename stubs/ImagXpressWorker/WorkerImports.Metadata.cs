@@ -22,7 +22,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// Tags that the TIFF encoder writes itself, that describe how the source stored its pixels
 		/// (which the encoder stores anew), or that point into the file they came from.
 		/// </summary>
-		private static readonly int[] EncoderTags =
+		private static readonly int[] _encoderTags =
 		{
 			254, 255, 256, 257, 258, 259, 262, 264, 265, 266, 273, 274, 277, 278, 279, 280, 281, 282,
 			283, 284, 288, 289, 290, 291, 296, 300, 301, 317, 320, 322, 323, 324, 325, 330, 332, 333,
@@ -58,11 +58,24 @@ namespace DorreVik.WinForms.ImagXpress9
 		{
 			switch (type)
 			{
-				case 1: case 2: case 6: case 7: return 1;
-				case 3: case 8: return 2;
-				case 4: case 9: case 11: return 4;
-				case 5: case 10: case 12: return 8;
-				default: return 0;
+				case 1:
+				case 2:
+				case 6:
+				case 7:
+					return 1;
+				case 3:
+				case 8:
+					return 2;
+				case 4:
+				case 9:
+				case 11:
+					return 4;
+				case 5:
+				case 10:
+				case 12:
+					return 8;
+				default:
+					return 0;
 			}
 		}
 
@@ -77,14 +90,32 @@ namespace DorreVik.WinForms.ImagXpress9
 			Array data;
 			switch (type)
 			{
-				case 3: data = new ushort[length]; break;
-				case 4: case 5: data = new uint[length]; break;
-				case 6: data = new sbyte[length]; break;
-				case 8: data = new short[length]; break;
-				case 9: case 10: data = new int[length]; break;
-				case 11: data = new float[length]; break;
-				case 12: data = new double[length]; break;
-				default: data = new byte[length]; break;
+				case 3:
+					data = new ushort[length];
+					break;
+				case 4:
+				case 5:
+					data = new uint[length];
+					break;
+				case 6:
+					data = new sbyte[length];
+					break;
+				case 8:
+					data = new short[length];
+					break;
+				case 9:
+				case 10:
+					data = new int[length];
+					break;
+				case 11:
+					data = new float[length];
+					break;
+				case 12:
+					data = new double[length];
+					break;
+				default:
+					data = new byte[length];
+					break;
 			}
 			for (int i = 0; i < length; i++)
 			{
@@ -96,17 +127,43 @@ namespace DorreVik.WinForms.ImagXpress9
 				}
 				switch (type)
 				{
-					case 3: data.SetValue((ushort)value, i); break;
-					case 4: case 5: data.SetValue((uint)value, i); break;
-					case 6: data.SetValue((sbyte)value, i); break;
-					case 8: data.SetValue((short)value, i); break;
-					case 9: case 10: data.SetValue((int)value, i); break;
-					case 11: data.SetValue(BitConverter.ToSingle(BitConverter.GetBytes((uint)value), 0), i); break;
-					case 12: data.SetValue(BitConverter.Int64BitsToDouble((long)value), i); break;
-					default: data.SetValue((byte)value, i); break;
+					case 3:
+						data.SetValue((ushort)value, i);
+						break;
+					case 4:
+					case 5:
+						data.SetValue((uint)value, i);
+						break;
+					case 6:
+						data.SetValue((sbyte)value, i);
+						break;
+					case 8:
+						data.SetValue((short)value, i);
+						break;
+					case 9:
+					case 10:
+						data.SetValue((int)value, i);
+						break;
+					case 11:
+						data.SetValue(BitConverter.ToSingle(BitConverter.GetBytes((uint)value), 0), i);
+						break;
+					case 12:
+						data.SetValue(BitConverter.Int64BitsToDouble((long)value), i);
+						break;
+					default:
+						data.SetValue((byte)value, i);
+						break;
 				}
 			}
 			return data;
+		}
+
+		/// <summary>
+		/// Reads an unsigned number of <paramref name="size"/> bytes, 2 or 4, from a TIFF file.
+		/// </summary>
+		private static long ReadNumber(byte[] data, long offset, int size, bool bigEndian)
+		{
+			return Convert.ToInt64(TagData(data, (int)offset, (size == 2) ? 3 : 4, 1, bigEndian).GetValue(0));
 		}
 
 		/// <summary>
@@ -115,21 +172,20 @@ namespace DorreVik.WinForms.ImagXpress9
 		private static void ReadTiffTags(byte[] data, int page, Picture picture)
 		{
 			bool bigEndian = data[0] == 'M';
-			Func<long, int, long> read = (offset, size) => Convert.ToInt64(TagData(data, (int)offset, size == 2 ? 3 : 4, 1, bigEndian).GetValue(0));
-			long directory = read(4, 4);
+			long directory = ReadNumber(data, 4, 4, bigEndian);
 			for (int i = 0; i < page; i++)
 			{
-				directory = read(directory + 2 + 12 * read(directory, 2), 4);
+				directory = ReadNumber(data, directory + 2 + 12 * ReadNumber(data, directory, 2, bigEndian), 4, bigEndian);
 			}
-			long entries = read(directory, 2);
+			long entries = ReadNumber(data, directory, 2, bigEndian);
 			for (int i = 0; i < entries; i++)
 			{
 				long entry = directory + 2 + 12 * i;
-				int tag = (int)read(entry, 2);
-				int type = (int)read(entry + 2, 2);
-				int count = (int)read(entry + 4, 4);
+				int tag = (int)ReadNumber(data, entry, 2, bigEndian);
+				int type = (int)ReadNumber(data, entry + 2, 2, bigEndian);
+				int count = (int)ReadNumber(data, entry + 4, 4, bigEndian);
 				long size = (long)TagTypeSize(type) * count;
-				long offset = (size <= 4) ? entry + 8 : read(entry + 8, 4);
+				long offset = (size <= 4) ? entry + 8 : ReadNumber(data, entry + 8, 4, bigEndian);
 				if (size == 0 || offset + size > data.Length)
 				{
 					continue;
@@ -393,7 +449,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 			foreach (ImageXTag tag in picture.Tags)
 			{
-				if (Array.IndexOf(EncoderTags, tag.TagNumber) < 0 && !WriteTiffTag(tiff, tag))
+				if (Array.IndexOf(_encoderTags, tag.TagNumber) < 0 && !WriteTiffTag(tiff, tag))
 				{
 					refused = "tag " + tag.TagNumber;
 				}
@@ -515,30 +571,43 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 
 		/// <summary>
-		/// Reads the pages of a TIFF file, lets <paramref name="edit"/> change them and writes them back
-		/// to <paramref name="destination"/>. The edit returns false when its page number is out of
-		/// range, or when it would leave no page.
+		/// Starts an edit of the pages of <paramref name="source"/> for image <paramref name="image"/>:
+		/// reads them, giving an error result when the image does not exist or, with
+		/// <paramref name="mustBeTiff"/>, when the file is not a TIFF file.
 		/// </summary>
-		private static Result EditTiff(IntPtr image, string call, string source, string destination, bool mustBeTiff, Func<List<Picture>, bool> edit)
+		private static Result ReadTiffPages(IntPtr image, string source, bool mustBeTiff, out List<Picture> pictures, out string cause)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
-			if (buffer == null)
+			pictures = new List<Picture>();
+			cause = null;
+			if (Find(_buffers, image) == null)
 			{
 				return Result.ErrorInternalFailure;
 			}
-			List<Picture> pictures;
-			string cause;
 			Result result = ReadPages(source, out pictures, out cause);
 			if (result == Result.Ok && mustBeTiff && FormatOf(File.ReadAllBytes(source)) != "Tif")
 			{
 				result = Result.ErrorUnsupported;
 				cause = "not a TIFF file: " + source;
 			}
-			else if (result == Result.Ok && !edit(pictures))
-			{
-				result = Result.ErrorInvalidOption;
-				cause = "page out of range, or the file's only page";
-			}
+			return result;
+		}
+
+		/// <summary>
+		/// The result of an edit whose page number is out of range, or that would leave no page.
+		/// </summary>
+		private static Result PageOutOfRange(out string cause)
+		{
+			cause = "page out of range, or the file's only page";
+			return Result.ErrorInvalidOption;
+		}
+
+		/// <summary>
+		/// Ends an edit of TIFF pages: when <paramref name="result"/> is Ok, writes the pages to
+		/// <paramref name="destination"/>; then frees them and reports an error result, with its
+		/// cause, as one of <paramref name="call"/>.
+		/// </summary>
+		private static Result WriteTiffPages(IntPtr image, string call, List<Picture> pictures, string destination, Result result, string cause)
+		{
 			byte[] bytes = null;
 			if (result == Result.Ok)
 			{
@@ -550,8 +619,12 @@ namespace DorreVik.WinForms.ImagXpress9
 				{
 					File.WriteAllBytes(destination, bytes);
 				}
-				catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException)
+				catch (Exception e)
 				{
+					if (!(e is IOException || e is UnauthorizedAccessException || e is ArgumentException))
+					{
+						throw;
+					}
 					result = Result.ErrorFileWrite;
 					cause = e.Message;
 				}
@@ -560,7 +633,8 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				picture.Bitmap.Dispose();
 			}
-			return (result == Result.Ok) ? result : Fail(buffer.Workspace, result, call, cause);
+			ImageBuffer buffer = Find(_buffers, image);
+			return (result == Result.Ok) ? result : Fail(buffer == null ? null : buffer.Workspace, result, call, cause);
 		}
 
 		#endregion
@@ -569,16 +643,19 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_DeletePage(IntPtr image, string filename, int page)
 		{
-			return EditTiff(image, "IX_DeletePage", filename, filename, true, pictures =>
+			List<Picture> pictures;
+			string cause;
+			Result result = ReadTiffPages(image, filename, true, out pictures, out cause);
+			if (result == Result.Ok && (page < 0 || page >= pictures.Count || pictures.Count == 1))
 			{
-				if (page < 0 || page >= pictures.Count || pictures.Count == 1)
-				{
-					return false;
-				}
+				result = PageOutOfRange(out cause);
+			}
+			if (result == Result.Ok)
+			{
 				pictures[page].Bitmap.Dispose();
 				pictures.RemoveAt(page);
-				return true;
-			});
+			}
+			return WriteTiffPages(image, "IX_DeletePage", pictures, filename, result, cause);
 		}
 
 		internal static Result IX_InsertPage(IntPtr image, string srcFilename, string dstFilename, int page)
@@ -588,28 +665,35 @@ namespace DorreVik.WinForms.ImagXpress9
 			Result result = ReadPages(srcFilename, out inserted, out cause);
 			if (result != Result.Ok)
 			{
-				ImageBuffer buffer = Find(Buffers, image);
+				ImageBuffer buffer = Find(_buffers, image);
 				return Fail(buffer == null ? null : buffer.Workspace, result, "IX_InsertPage", cause);
 			}
-			result = EditTiff(image, "IX_InsertPage", dstFilename, dstFilename, true, pictures =>
+			List<Picture> pictures;
+			result = ReadTiffPages(image, dstFilename, true, out pictures, out cause);
+			if (result == Result.Ok && (page < 0 || page > pictures.Count))
 			{
-				if (page < 0 || page > pictures.Count)
-				{
-					return false;
-				}
-				pictures.InsertRange(page, inserted);
-				return true;
-			});
-			if (result != Result.Ok)
-			{
-				inserted.ForEach(picture => picture.Bitmap.Dispose());
+				result = PageOutOfRange(out cause);
 			}
-			return result;
+			if (result == Result.Ok)
+			{
+				pictures.InsertRange(page, inserted);
+			}
+			else
+			{
+				foreach (Picture picture in inserted)
+				{
+					picture.Bitmap.Dispose();
+				}
+			}
+			return WriteTiffPages(image, "IX_InsertPage", pictures, dstFilename, result, cause);
 		}
 
 		internal static Result IX_CompactFile(IntPtr image, string srcFilename, string dstFilename)
 		{
-			return EditTiff(image, "IX_CompactFile", srcFilename, dstFilename, false, pictures => true);
+			List<Picture> pictures;
+			string cause;
+			Result result = ReadTiffPages(image, srcFilename, false, out pictures, out cause);
+			return WriteTiffPages(image, "IX_CompactFile", pictures, dstFilename, result, cause);
 		}
 
 		#endregion
@@ -618,7 +702,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_MetaGetPicList(IntPtr image, string filename, int page)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -643,26 +727,58 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_MetaSetPicList(IntPtr image, string filename, int page)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
 			}
-			return EditTiff(image, "IX_MetaSetPicList", filename, filename, true, pictures =>
+			List<Picture> pictures;
+			string cause;
+			Result result = ReadTiffPages(image, filename, true, out pictures, out cause);
+			if (result == Result.Ok && (page < 0 || page >= pictures.Count))
 			{
-				if (page < 0 || page >= pictures.Count)
-				{
-					return false;
-				}
-				pictures[page].Tags = buffer.Tags.FindAll(tag => tag.TagLevel == 0);
+				result = PageOutOfRange(out cause);
+			}
+			if (result == Result.Ok)
+			{
+				pictures[page].Tags = ImageTags(buffer.Tags);
 				pictures[page].Iptc = new List<ImageXIptcData>(buffer.Iptc);
-				return true;
-			});
+			}
+			return WriteTiffPages(image, "IX_MetaSetPicList", pictures, filename, result, cause);
 		}
 
 		#endregion
 
 		#region Tags
+
+		/// <summary>
+		/// The index of the first tag of <paramref name="level"/> from <paramref name="start"/> on;
+		/// -1 when there is none.
+		/// </summary>
+		private static int TagIndexOfLevel(List<ImageXTag> tags, int start, byte level)
+		{
+			for (int i = start; i < tags.Count; i++)
+			{
+				if (tags[i].TagLevel == level)
+				{
+					return i;
+				}
+			}
+			return -1;
+		}
+
+		/// <summary>
+		/// The image's own tags, those of level 0, which a TIFF page holds.
+		/// </summary>
+		private static List<ImageXTag> ImageTags(List<ImageXTag> tags)
+		{
+			List<ImageXTag> own = new List<ImageXTag>();
+			for (int i = TagIndexOfLevel(tags, 0, 0); i >= 0; i = TagIndexOfLevel(tags, i + 1, 0))
+			{
+				own.Add(tags[i]);
+			}
+			return own;
+		}
 
 		private static ImageXTag CurrentTag(ImageBuffer buffer)
 		{
@@ -674,12 +790,12 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal static Result IX_FirstTag(IntPtr image, byte tagLevel)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
 			}
-			buffer.TagIndex = buffer.Tags.FindIndex(tag => tag.TagLevel == tagLevel);
+			buffer.TagIndex = TagIndexOfLevel(buffer.Tags, 0, tagLevel);
 			return (buffer.TagIndex < 0) ? Result.ErrorNoMoreItems : Result.Ok;
 		}
 
@@ -688,37 +804,37 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal static Result IX_NextTag(IntPtr image)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			ImageXTag current = CurrentTag(buffer);
 			if (current == null)
 			{
 				return Result.ErrorNoMoreItems;
 			}
-			buffer.TagIndex = buffer.Tags.FindIndex(buffer.TagIndex + 1, tag => tag.TagLevel == current.TagLevel);
+			buffer.TagIndex = TagIndexOfLevel(buffer.Tags, buffer.TagIndex + 1, current.TagLevel);
 			return (buffer.TagIndex < 0) ? Result.ErrorNoMoreItems : Result.Ok;
 		}
 
 		internal static int IX_GetTagNumber(IntPtr image)
 		{
-			ImageXTag current = CurrentTag(Find(Buffers, image));
+			ImageXTag current = CurrentTag(Find(_buffers, image));
 			return (current == null) ? 0 : current.TagNumber;
 		}
 
 		internal static int IX_GetTagType(IntPtr image)
 		{
-			ImageXTag current = CurrentTag(Find(Buffers, image));
+			ImageXTag current = CurrentTag(Find(_buffers, image));
 			return (current == null) ? 0 : (int)current.TagType;
 		}
 
 		internal static void IX_GetTagDataPtr(IntPtr image, out object data)
 		{
-			ImageXTag current = CurrentTag(Find(Buffers, image));
+			ImageXTag current = CurrentTag(Find(_buffers, image));
 			data = (current == null) ? null : current.Data;
 		}
 
 		internal static void IX_DeleteAllTags(IntPtr image)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer != null)
 			{
 				buffer.Tags = new List<ImageXTag>();
@@ -728,7 +844,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void IX_AddTag(IntPtr image, int tagNumber, byte tagLevel, short tagType, int count, object data)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer != null)
 			{
 				buffer.Tags.Add(new ImageXTag(tagNumber, tagLevel, data, (TagTypes)tagType));
@@ -741,7 +857,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void IX_IPTCDeleteAllDataSet(IntPtr image)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer != null)
 			{
 				buffer.Iptc = new List<ImageXIptcData>();
@@ -751,7 +867,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void IX_IPTCAddDataSet(IntPtr image, byte record, byte dataSet, int dataSetType, int dataSetLength, object dataField)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer != null)
 			{
 				buffer.Iptc.Add(new ImageXIptcData(record, dataSet, dataSetLength, 0, dataField));
@@ -760,7 +876,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_IPTCFirstDataSet(IntPtr image)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -775,7 +891,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal static Result IX_IPTCGetDataSet(IntPtr image, out byte record, out byte dataSet, out int length, out int dataOffset, out object data)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			record = 0;
 			dataSet = 0;
 			length = 0;
@@ -800,7 +916,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_IPTCNextDataSet(IntPtr image)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -815,7 +931,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void IX_CALSAddTag(IntPtr image, string calsId, string calsData)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return;
@@ -838,7 +954,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_CALSFirstTag(IntPtr image)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -849,7 +965,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_CALSGetCurrentTag(IntPtr image, out string calsId, out string calsData)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			calsId = null;
 			calsData = null;
 			if (buffer == null || buffer.CalsIndex < 0 || buffer.CalsIndex >= buffer.Cals.Count)
@@ -863,7 +979,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_CALSNextTag(IntPtr image)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -878,7 +994,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_GetJpgCmtCount(IntPtr image, out int count)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			count = (buffer == null) ? 0 : buffer.Comments.Count;
 			return (buffer == null) ? Result.ErrorInternalFailure : Result.Ok;
 		}
@@ -888,7 +1004,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal static Result IX_GetJpegCmt(IntPtr image, int index, out IntPtr bstr)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			bstr = IntPtr.Zero;
 			Result result = CommentIndex(buffer, index, buffer == null ? 0 : buffer.Comments.Count, "IX_GetJpegCmt");
 			if (result == Result.Ok)
@@ -905,7 +1021,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_JpegCmtDelete(IntPtr image, int index)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			Result result = CommentIndex(buffer, index, buffer == null ? 0 : buffer.Comments.Count, "IX_JpegCmtDelete");
 			if (result == Result.Ok)
 			{
@@ -916,7 +1032,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_JpegCmtAdd(IntPtr image, int index, string comment)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			Result result = CommentIndex(buffer, index, buffer == null ? 0 : buffer.Comments.Count + 1, "IX_JpegCmtAdd");
 			if (result == Result.Ok)
 			{
@@ -940,7 +1056,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_CadOpen(IntPtr image, string filename)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -960,7 +1076,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_CadView(IntPtr image)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -979,7 +1095,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void IX_CadClose(IntPtr image)
 		{
-			ImageBuffer buffer = Find(Buffers, image);
+			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer != null)
 			{
 				buffer.CadFile = null;

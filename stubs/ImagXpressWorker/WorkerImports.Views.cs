@@ -30,7 +30,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		private const int WM_MBUTTONUP = 0x0208;
 		private const int WM_MOUSEWHEEL = 0x020A;
 		private const short MouseWheelButton = 8;
-		private static readonly Dictionary<IntPtr, View> Views = new Dictionary<IntPtr, View>();
+		private static readonly Dictionary<IntPtr, View> _views = new Dictionary<IntPtr, View>();
 		private static Bitmap _copiedImage;
 
 		/// <summary>
@@ -217,9 +217,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		private static void InvalidateViews(int imageId)
 		{
 			List<View> views;
-			lock (Sync)
+			lock (_sync)
 			{
-				views = new List<View>(Views.Values);
+				views = new List<View>(_views.Values);
 			}
 			foreach (View view in views)
 			{
@@ -379,9 +379,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		private static void WindowResized(object sender, EventArgs e)
 		{
 			List<View> views;
-			lock (Sync)
+			lock (_sync)
 			{
-				views = new List<View>(Views.Values);
+				views = new List<View>(_views.Values);
 			}
 			foreach (View view in views)
 			{
@@ -417,23 +417,23 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static int IX_ViewInitialize(out IntPtr view, IntPtr worker, bool flag)
 		{
-			Workspace workspace = Find(Workspaces, worker);
+			Workspace workspace = Find(_workspaces, worker);
 			view = IntPtr.Zero;
 			if (workspace == null)
 			{
 				return (int)Result.ErrorInternalFailure;
 			}
 			view = NewHandle();
-			lock (Sync)
+			lock (_sync)
 			{
-				Views.Add(view, new View { Workspace = workspace });
+				_views.Add(view, new View { Workspace = workspace });
 			}
 			return 0;
 		}
 
 		internal static Result IX_RegisterViewDelegate(IntPtr view, ImageXView.ImageXViewEventsDelegate callback)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -444,8 +444,11 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void IX_SetContextMenuEnabled(IntPtr view, bool enabled)
 		{
-			View found = Find(Views, view);
-			if (found != null) found.ContextMenuEnabled = enabled;
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.ContextMenuEnabled = enabled;
+			}
 		}
 
 		/// <summary>
@@ -466,19 +469,25 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void PS_InitAmbientUserMode(IntPtr view, bool userMode)
 		{
-			View found = Find(Views, view);
-			if (found != null) found.UserMode = userMode;
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.UserMode = userMode;
+			}
 		}
 
 		internal static void PS_SetAutoClose(IntPtr view, bool autoClose)
 		{
-			View found = Find(Views, view);
-			if (found != null) found.AutoClose = autoClose;
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.AutoClose = autoClose;
+			}
 		}
 
 		internal static void PS_SetBackColor(IntPtr view, int oleColor)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found != null)
 			{
 				found.BackColor = ColorTranslator.FromOle(oleColor);
@@ -492,7 +501,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal static Result PS_SetWindow(IntPtr view, IntPtr hWnd)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -517,26 +526,29 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static IntPtr PS_HWnd(IntPtr view)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			return (found == null) ? IntPtr.Zero : found.Window;
 		}
 
 		internal static void PS_DestroyWindow(IntPtr view, bool flag)
 		{
-			View found = Find(Views, view);
-			if (found != null) found.Window = IntPtr.Zero;
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.Window = IntPtr.Zero;
+			}
 		}
 
 		internal static Result PS_Destroy(IntPtr view)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found == null)
 			{
 				return Result.ErrorInternalFailure;
 			}
-			lock (Sync)
+			lock (_sync)
 			{
-				Views.Remove(view);
+				_views.Remove(view);
 			}
 			SetString(ref found.PaletteFile, null);
 			SetString(ref found.MonitorProfile, null);
@@ -547,7 +559,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static int PS_SetEventEnabled(IntPtr view, int eventId, bool enabled)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found == null)
 			{
 				return (int)Result.ErrorInternalFailure;
@@ -562,13 +574,16 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void PS_SetProcessBufferID(IntPtr view, int imageId)
 		{
-			View found = Find(Views, view);
-			if (found != null) found.ProcessBufferId = imageId;
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.ProcessBufferId = imageId;
+			}
 		}
 
 		internal static void PS_SetViewBufferID(IntPtr view, int imageId)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found != null)
 			{
 				found.ViewBufferId = imageId;
@@ -586,7 +601,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal static Result PS_DrawdotNet(IntPtr view, IntPtr hdc, ref Rectangle clientRect, ref Rectangle clipRect, bool paintBackground)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -710,7 +725,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal static int PS_HandleWindowMsg(IntPtr view, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found == null)
 			{
 				return -1;
@@ -872,26 +887,38 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void PS_SetPrinterLeft(IntPtr view, int twips)
 		{
-			View found = Find(Views, view);
-			if (found != null) found.PrinterTwips.X = twips;
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.PrinterTwips.X = twips;
+			}
 		}
 
 		internal static void PS_SetPrinterTop(IntPtr view, int twips)
 		{
-			View found = Find(Views, view);
-			if (found != null) found.PrinterTwips.Y = twips;
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.PrinterTwips.Y = twips;
+			}
 		}
 
 		internal static void PS_SetPrinterWidth(IntPtr view, int twips)
 		{
-			View found = Find(Views, view);
-			if (found != null) found.PrinterTwips.Width = twips;
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.PrinterTwips.Width = twips;
+			}
 		}
 
 		internal static void PS_SetPrinterHeight(IntPtr view, int twips)
 		{
-			View found = Find(Views, view);
-			if (found != null) found.PrinterTwips.Height = twips;
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.PrinterTwips.Height = twips;
+			}
 		}
 
 		/// <summary>
@@ -899,7 +926,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal static void PS_SetPrinterhDC(IntPtr view, IntPtr hdc)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found != null)
 			{
 				found.LastError = (int)PrintTo(found, hdc, found.PrinterTwips, GraphicsUnit.Pixel, PrintType.Normal, true);
@@ -908,13 +935,13 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static int PS_GetIXError(IntPtr view, bool flag)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			return (found == null) ? (int)Result.ErrorInternalFailure : found.LastError;
 		}
 
 		internal static Result PS_PrintImage(IntPtr view, IntPtr hdc, int left, int top, int width, int height, GraphicsUnit unit, PrintType printType)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			return (found == null) ? Result.ErrorInternalFailure : PrintTo(found, hdc, new Rectangle(left, top, width, height), unit, printType, false);
 		}
 
@@ -979,8 +1006,11 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void PS_Capture(IntPtr view)
 		{
-			View found = Find(Views, view);
-			if (found != null) Capture(found, Screen.PrimaryScreen.Bounds);
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				Capture(found, Screen.PrimaryScreen.Bounds);
+			}
 		}
 
 		internal static void PS_CaptureWindowReq(IntPtr view, IntPtr hWnd)
@@ -993,7 +1023,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal static void PS_CaptureWindow(IntPtr view, IntPtr hWnd, int x, int y, int width, int height)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found == null)
 			{
 				return;
@@ -1010,13 +1040,16 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void PS_SetClipboardFormat(IntPtr view, ClipboardFormat format)
 		{
-			View found = Find(Views, view);
-			if (found != null) found.ClipboardFormat = format;
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.ClipboardFormat = format;
+			}
 		}
 
 		internal static void PS_Copy(IntPtr view)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found == null)
 			{
 				return;
@@ -1027,7 +1060,7 @@ namespace DorreVik.WinForms.ImagXpress9
 				found.LastError = (int)Fail(found.Workspace, Result.ErrorNoImage, "PS_Copy", null);
 				return;
 			}
-			lock (Sync)
+			lock (_sync)
 			{
 				if (_copiedImage != null)
 				{
@@ -1041,7 +1074,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void PS_Paste(IntPtr view)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found == null)
 			{
 				return;
@@ -1049,7 +1082,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			ImageBuffer buffer = FindBuffer(found.ViewBufferId);
 			Image pasted = Clipboard.ContainsImage() ? Clipboard.GetImage() : null;
 			Bitmap bitmap;
-			lock (Sync)
+			lock (_sync)
 			{
 				bitmap = (pasted == null) ? Copy(_copiedImage) : Copy((pasted as Bitmap) ?? new Bitmap(pasted));
 			}
@@ -1068,7 +1101,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal static void PS_ShowImageInfo(IntPtr view, int imageId)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			ImageBuffer buffer = FindBuffer(imageId);
 			if (found == null || buffer == null)
 			{
@@ -1088,13 +1121,13 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static short PS_GetScrollBars(IntPtr view)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			return (found == null) ? (short)0 : found.ScrollBars;
 		}
 
 		internal static Result PS_SetScrollBars(IntPtr view, short scrollBars)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -1105,37 +1138,43 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static int PS_GetScrollX(IntPtr view)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			return (found == null) ? 0 : found.Scroll.X;
 		}
 
 		internal static int PS_GetScrollY(IntPtr view)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			return (found == null) ? 0 : found.Scroll.Y;
 		}
 
 		internal static void PS_SetScrollX(IntPtr view, int x)
 		{
-			View found = Find(Views, view);
-			if (found != null) ScrollTo(found, x, found.Scroll.Y);
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				ScrollTo(found, x, found.Scroll.Y);
+			}
 		}
 
 		internal static void PS_SetScrollY(IntPtr view, int y)
 		{
-			View found = Find(Views, view);
-			if (found != null) ScrollTo(found, found.Scroll.X, y);
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				ScrollTo(found, found.Scroll.X, y);
+			}
 		}
 
 		internal static int PS_GetAspectX(IntPtr view)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			return (found == null) ? 0 : found.AspectX;
 		}
 
 		internal static void PS_SetAspectX(IntPtr view, int value)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found != null)
 			{
 				found.AspectX = value;
@@ -1145,13 +1184,13 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static int PS_GetAspectY(IntPtr view)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			return (found == null) ? 0 : found.AspectY;
 		}
 
 		internal static void PS_SetAspectY(IntPtr view, int value)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found != null)
 			{
 				found.AspectY = value;
@@ -1161,13 +1200,13 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static short PS_GetAutoSize(IntPtr view)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			return (found == null) ? (short)0 : (short)found.AutoSize;
 		}
 
 		internal static void PS_SetAutoSize(IntPtr view, short value)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found != null)
 			{
 				found.AutoSize = (AutoResizeType)value;
@@ -1180,13 +1219,13 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal static double PS_GetZoomFactor(IntPtr view)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			return (found == null) ? 0 : EffectiveZoom(found);
 		}
 
 		internal static Result PS_SetZoomFactor(IntPtr view, double zoom)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -1206,7 +1245,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal static void PS_ZoomToFit(IntPtr view, short zoomToFitType)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found == null)
 			{
 				return;
@@ -1218,24 +1257,75 @@ namespace DorreVik.WinForms.ImagXpress9
 			SetZoom(found, zoom);
 		}
 
-		internal static int PS_GetMinWidth(IntPtr view) { View found = Find(Views, view); return (found == null) ? 0 : found.Minimum.Width; }
-		internal static int PS_GetMinHeight(IntPtr view) { View found = Find(Views, view); return (found == null) ? 0 : found.Minimum.Height; }
-		internal static void PS_SetMinWidth(IntPtr view, int value) { View found = Find(Views, view); if (found != null) found.Minimum.Width = value; }
-		internal static void PS_SetMinHeight(IntPtr view, int value) { View found = Find(Views, view); if (found != null) found.Minimum.Height = value; }
-		internal static int PS_GetMaxWidth(IntPtr view) { View found = Find(Views, view); return (found == null) ? 0 : found.Maximum.Width; }
-		internal static int PS_GetMaxHeight(IntPtr view) { View found = Find(Views, view); return (found == null) ? 0 : found.Maximum.Height; }
-		internal static void PS_SetMaxWidth(IntPtr view, int value) { View found = Find(Views, view); if (found != null) found.Maximum.Width = value; }
-		internal static void PS_SetMaxHeight(IntPtr view, int value) { View found = Find(Views, view); if (found != null) found.Maximum.Height = value; }
+		internal static int PS_GetMinWidth(IntPtr view)
+		{
+			View found = Find(_views, view);
+			return (found == null) ? 0 : found.Minimum.Width;
+		}
+
+		internal static int PS_GetMinHeight(IntPtr view)
+		{
+			View found = Find(_views, view);
+			return (found == null) ? 0 : found.Minimum.Height;
+		}
+
+		internal static void PS_SetMinWidth(IntPtr view, int value)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.Minimum.Width = value;
+			}
+		}
+
+		internal static void PS_SetMinHeight(IntPtr view, int value)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.Minimum.Height = value;
+			}
+		}
+
+		internal static int PS_GetMaxWidth(IntPtr view)
+		{
+			View found = Find(_views, view);
+			return (found == null) ? 0 : found.Maximum.Width;
+		}
+
+		internal static int PS_GetMaxHeight(IntPtr view)
+		{
+			View found = Find(_views, view);
+			return (found == null) ? 0 : found.Maximum.Height;
+		}
+
+		internal static void PS_SetMaxWidth(IntPtr view, int value)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.Maximum.Width = value;
+			}
+		}
+
+		internal static void PS_SetMaxHeight(IntPtr view, int value)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.Maximum.Height = value;
+			}
+		}
 
 		internal static short PS_GetAlignH(IntPtr view)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			return (found == null) ? (short)0 : found.AlignH;
 		}
 
 		internal static void PS_SetAlignH(IntPtr view, short value)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found != null)
 			{
 				found.AlignH = value;
@@ -1245,13 +1335,13 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static short PS_GetAlignV(IntPtr view)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			return (found == null) ? (short)0 : found.AlignV;
 		}
 
 		internal static void PS_SetAlignV(IntPtr view, short value)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found != null)
 			{
 				found.AlignV = value;
@@ -1261,13 +1351,13 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static short PS_GetBorderType(IntPtr view)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			return (found == null) ? (short)0 : found.BorderType;
 		}
 
 		internal static void PS_SetBorderType(IntPtr view, short value)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found != null)
 			{
 				found.BorderType = value;
@@ -1277,13 +1367,13 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void PS_GetCropRectangle(IntPtr view, out Rectangle rect)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			rect = (found == null) ? Rectangle.Empty : found.Crop;
 		}
 
 		internal static void PS_SetCropRectangle(IntPtr view, ref Rectangle rect)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found != null)
 			{
 				found.Crop = rect;
@@ -1297,7 +1387,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static int PS_GetPixelColor(IntPtr view)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found == null)
 			{
 				return 0;
@@ -1312,7 +1402,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void PS_GetCursorPos(IntPtr view, out int x, out int y)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			Point cursor = (found == null) ? Point.Empty : CursorOf(found);
 			x = cursor.X;
 			y = cursor.Y;
@@ -1320,7 +1410,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void PS_GetDIBCursorPos(IntPtr view, out int x, out int y)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			Point cursor = (found == null) ? Point.Empty : CursorOf(found);
 			x = (found == null) ? 0 : (int)Math.Floor(Translate(found, cursor.X, true, true));
 			y = (found == null) ? 0 : (int)Math.Floor(Translate(found, cursor.Y, false, true));
@@ -1328,13 +1418,13 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static double PS_TranslateX(IntPtr view, float x, short translateType)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			return (found == null) ? 0 : Translate(found, x, true, translateType == (short)TranslateType.ControlToImage);
 		}
 
 		internal static double PS_TranslateY(IntPtr view, float y, short translateType)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			return (found == null) ? 0 : Translate(found, y, false, translateType == (short)TranslateType.ControlToImage);
 		}
 
@@ -1342,83 +1432,354 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		#region Display settings
 
-		private static void SetDisplay(IntPtr view, Action<View> set)
+		internal static void PS_GetMouseWheelCapture(IntPtr view, out bool capture)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
+			capture = found != null && found.WheelCapture;
+		}
+
+		internal static void PS_SetMouseWheelCapture(IntPtr view, bool capture)
+		{
+			View found = Find(_views, view);
 			if (found != null)
 			{
-				set(found);
+				found.WheelCapture = capture;
 				Invalidate(found);
 			}
 		}
 
-		private static T GetDisplay<T>(IntPtr view, Func<View, T> get)
+		internal static bool PS_GetUpdate(IntPtr view)
 		{
-			View found = Find(Views, view);
-			return (found == null) ? default(T) : get(found);
+			View found = Find(_views, view);
+			return found != null && found.Update;
 		}
 
-		internal static void PS_GetMouseWheelCapture(IntPtr view, out bool capture) { capture = GetDisplay(view, v => v.WheelCapture); }
-		internal static void PS_SetMouseWheelCapture(IntPtr view, bool capture) { SetDisplay(view, v => v.WheelCapture = capture); }
-		internal static bool PS_GetUpdate(IntPtr view) { return GetDisplay(view, v => v.Update); }
 		/// <summary>
 		/// Allows or stops repainting. Allowing it repaints at once: a paint the view swallowed
 		/// while it was stopped stays pending under Mono, so only a direct repaint clears it.
 		/// </summary>
 		internal static void PS_SetUpdate(IntPtr view, bool allow)
 		{
-			SetDisplay(view, v => v.Update = allow);
-			Control control = allow ? Control.FromHandle(GetDisplay(view, v => v.Window)) : null;
-			if (control != null)
+			View found = Find(_views, view);
+			if (found != null)
 			{
-				control.Refresh();
+				found.Update = allow;
+				Invalidate(found);
+				Control control = allow ? Control.FromHandle(found.Window) : null;
+				if (control != null)
+				{
+					control.Refresh();
+				}
 			}
 		}
-		internal static bool PS_GetViewAntialias(IntPtr view) { return GetDisplay(view, v => v.Antialias); }
-		internal static void PS_SetViewAntialias(IntPtr view, bool value) { SetDisplay(view, v => v.Antialias = value); }
-		internal static bool PS_GetViewPreserveBlack(IntPtr view) { return GetDisplay(view, v => v.PreserveBlack); }
-		internal static void PS_SetViewPreserveBlack(IntPtr view, bool value) { SetDisplay(view, v => v.PreserveBlack = value); }
-		internal static bool PS_GetViewAlphaBlend(IntPtr view) { return GetDisplay(view, v => v.AlphaBlend); }
-		internal static void PS_SetViewAlphaBlend(IntPtr view, bool value) { SetDisplay(view, v => v.AlphaBlend = value); }
-		internal static bool PS_GetViewProgressive(IntPtr view) { return GetDisplay(view, v => v.Progressive); }
-		internal static void PS_SetViewProgressive(IntPtr view, bool value) { SetDisplay(view, v => v.Progressive = value); }
-		internal static bool PS_GetViewDithered(IntPtr view) { return GetDisplay(view, v => v.Dithered); }
-		internal static void PS_SetViewDithered(IntPtr view, bool value) { SetDisplay(view, v => v.Dithered = value); }
-		internal static bool PS_GetViewSmoothing(IntPtr view) { return GetDisplay(view, v => v.Smoothing); }
-		internal static void PS_SetViewSmoothing(IntPtr view, bool value) { SetDisplay(view, v => v.Smoothing = value); }
-		internal static int PS_GetViewBrightness(IntPtr view) { return GetDisplay(view, v => v.Brightness); }
-		internal static void PS_SetViewBrightness(IntPtr view, short value) { SetDisplay(view, v => v.Brightness = value); }
-		internal static int PS_GetViewContrast(IntPtr view) { return GetDisplay(view, v => v.Contrast); }
-		internal static void PS_SetViewContrast(IntPtr view, short value) { SetDisplay(view, v => v.Contrast = value); }
-		internal static short PS_GetDisplayMode(IntPtr view) { return GetDisplay(view, v => v.DisplayMode); }
-		internal static void PS_SetDisplayMode(IntPtr view, short value) { SetDisplay(view, v => v.DisplayMode = value); }
-		internal static short PS_GetViewGrayMode(IntPtr view) { return GetDisplay(view, v => (short)v.GrayMode); }
-		internal static void PS_SetViewGrayMode(IntPtr view, GrayMode value) { SetDisplay(view, v => v.GrayMode = value); }
-		internal static short PS_GetPalette(IntPtr view) { return GetDisplay(view, v => v.Palette); }
-		internal static void PS_SetPalette(IntPtr view, short value) { SetDisplay(view, v => v.Palette = value); }
-		internal static IntPtr PS_GetPFileName(IntPtr view) { return GetDisplay(view, v => v.PaletteFile); }
-		internal static void PS_SetPFileName(IntPtr view, string filename) { SetDisplay(view, v => SetString(ref v.PaletteFile, filename)); }
-		internal static void PS_GetMonitorProfileName(IntPtr view, out IntPtr nameUni) { nameUni = GetDisplay(view, v => v.MonitorProfile); }
-		internal static void PS_SetMonitorProfileName(IntPtr view, string name) { SetDisplay(view, v => SetString(ref v.MonitorProfile, name)); }
-		internal static void PS_GetTargetProfileName(IntPtr view, out IntPtr nameUni) { nameUni = GetDisplay(view, v => v.TargetProfile); }
-		internal static void PS_SetTargetProfileName(IntPtr view, string name) { SetDisplay(view, v => SetString(ref v.TargetProfile, name)); }
-		internal static void PS_GetPrinterProfileName(IntPtr view, out IntPtr nameUni) { nameUni = GetDisplay(view, v => v.PrinterProfile); }
-		internal static void PS_SetPrinterProfileName(IntPtr view, string name) { SetDisplay(view, v => SetString(ref v.PrinterProfile, name)); }
-		internal static bool PS_GetICMEnabled(IntPtr view) { return GetDisplay(view, v => v.Icm); }
-		internal static void PS_SetICMEnabled(IntPtr view, bool value) { SetDisplay(view, v => v.Icm = value); }
-		internal static bool PS_GetICMProofingEnabled(IntPtr view) { return GetDisplay(view, v => v.IcmProofing); }
-		internal static void PS_SetICMProofingEnabled(IntPtr view, bool value) { SetDisplay(view, v => v.IcmProofing = value); }
-		internal static RenderIntent PS_GetRenderIntent(IntPtr view) { return GetDisplay(view, v => v.RenderIntent); }
-		internal static void PS_SetRenderIntent(IntPtr view, RenderIntent value) { SetDisplay(view, v => v.RenderIntent = value); }
+
+		internal static bool PS_GetViewAntialias(IntPtr view)
+		{
+			View found = Find(_views, view);
+			return found != null && found.Antialias;
+		}
+
+		internal static void PS_SetViewAntialias(IntPtr view, bool value)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.Antialias = value;
+				Invalidate(found);
+			}
+		}
+
+		internal static bool PS_GetViewPreserveBlack(IntPtr view)
+		{
+			View found = Find(_views, view);
+			return found != null && found.PreserveBlack;
+		}
+
+		internal static void PS_SetViewPreserveBlack(IntPtr view, bool value)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.PreserveBlack = value;
+				Invalidate(found);
+			}
+		}
+
+		internal static bool PS_GetViewAlphaBlend(IntPtr view)
+		{
+			View found = Find(_views, view);
+			return found != null && found.AlphaBlend;
+		}
+
+		internal static void PS_SetViewAlphaBlend(IntPtr view, bool value)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.AlphaBlend = value;
+				Invalidate(found);
+			}
+		}
+
+		internal static bool PS_GetViewProgressive(IntPtr view)
+		{
+			View found = Find(_views, view);
+			return found != null && found.Progressive;
+		}
+
+		internal static void PS_SetViewProgressive(IntPtr view, bool value)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.Progressive = value;
+				Invalidate(found);
+			}
+		}
+
+		internal static bool PS_GetViewDithered(IntPtr view)
+		{
+			View found = Find(_views, view);
+			return found != null && found.Dithered;
+		}
+
+		internal static void PS_SetViewDithered(IntPtr view, bool value)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.Dithered = value;
+				Invalidate(found);
+			}
+		}
+
+		internal static bool PS_GetViewSmoothing(IntPtr view)
+		{
+			View found = Find(_views, view);
+			return found != null && found.Smoothing;
+		}
+
+		internal static void PS_SetViewSmoothing(IntPtr view, bool value)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.Smoothing = value;
+				Invalidate(found);
+			}
+		}
+
+		internal static int PS_GetViewBrightness(IntPtr view)
+		{
+			View found = Find(_views, view);
+			return (found == null) ? 0 : found.Brightness;
+		}
+
+		internal static void PS_SetViewBrightness(IntPtr view, short value)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.Brightness = value;
+				Invalidate(found);
+			}
+		}
+
+		internal static int PS_GetViewContrast(IntPtr view)
+		{
+			View found = Find(_views, view);
+			return (found == null) ? 0 : found.Contrast;
+		}
+
+		internal static void PS_SetViewContrast(IntPtr view, short value)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.Contrast = value;
+				Invalidate(found);
+			}
+		}
+
+		internal static short PS_GetDisplayMode(IntPtr view)
+		{
+			View found = Find(_views, view);
+			return (found == null) ? (short)0 : found.DisplayMode;
+		}
+
+		internal static void PS_SetDisplayMode(IntPtr view, short value)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.DisplayMode = value;
+				Invalidate(found);
+			}
+		}
+
+		internal static short PS_GetViewGrayMode(IntPtr view)
+		{
+			View found = Find(_views, view);
+			return (found == null) ? (short)0 : (short)found.GrayMode;
+		}
+
+		internal static void PS_SetViewGrayMode(IntPtr view, GrayMode value)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.GrayMode = value;
+				Invalidate(found);
+			}
+		}
+
+		internal static short PS_GetPalette(IntPtr view)
+		{
+			View found = Find(_views, view);
+			return (found == null) ? (short)0 : found.Palette;
+		}
+
+		internal static void PS_SetPalette(IntPtr view, short value)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.Palette = value;
+				Invalidate(found);
+			}
+		}
+
+		internal static IntPtr PS_GetPFileName(IntPtr view)
+		{
+			View found = Find(_views, view);
+			return (found == null) ? IntPtr.Zero : found.PaletteFile;
+		}
+
+		internal static void PS_SetPFileName(IntPtr view, string filename)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				SetString(ref found.PaletteFile, filename);
+				Invalidate(found);
+			}
+		}
+
+		internal static void PS_GetMonitorProfileName(IntPtr view, out IntPtr nameUni)
+		{
+			View found = Find(_views, view);
+			nameUni = (found == null) ? IntPtr.Zero : found.MonitorProfile;
+		}
+
+		internal static void PS_SetMonitorProfileName(IntPtr view, string name)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				SetString(ref found.MonitorProfile, name);
+				Invalidate(found);
+			}
+		}
+
+		internal static void PS_GetTargetProfileName(IntPtr view, out IntPtr nameUni)
+		{
+			View found = Find(_views, view);
+			nameUni = (found == null) ? IntPtr.Zero : found.TargetProfile;
+		}
+
+		internal static void PS_SetTargetProfileName(IntPtr view, string name)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				SetString(ref found.TargetProfile, name);
+				Invalidate(found);
+			}
+		}
+
+		internal static void PS_GetPrinterProfileName(IntPtr view, out IntPtr nameUni)
+		{
+			View found = Find(_views, view);
+			nameUni = (found == null) ? IntPtr.Zero : found.PrinterProfile;
+		}
+
+		internal static void PS_SetPrinterProfileName(IntPtr view, string name)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				SetString(ref found.PrinterProfile, name);
+				Invalidate(found);
+			}
+		}
+
+		internal static bool PS_GetICMEnabled(IntPtr view)
+		{
+			View found = Find(_views, view);
+			return found != null && found.Icm;
+		}
+
+		internal static void PS_SetICMEnabled(IntPtr view, bool value)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.Icm = value;
+				Invalidate(found);
+			}
+		}
+
+		internal static bool PS_GetICMProofingEnabled(IntPtr view)
+		{
+			View found = Find(_views, view);
+			return found != null && found.IcmProofing;
+		}
+
+		internal static void PS_SetICMProofingEnabled(IntPtr view, bool value)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.IcmProofing = value;
+				Invalidate(found);
+			}
+		}
+
+		internal static RenderIntent PS_GetRenderIntent(IntPtr view)
+		{
+			View found = Find(_views, view);
+			return (found == null) ? default(RenderIntent) : found.RenderIntent;
+		}
+
+		internal static void PS_SetRenderIntent(IntPtr view, RenderIntent value)
+		{
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.RenderIntent = value;
+				Invalidate(found);
+			}
+		}
 
 		internal static int PS_GetPRGBColors(IntPtr view, short index)
 		{
-			return GetDisplay(view, v => { int color; v.PaletteColors.TryGetValue(index, out color); return color; });
+			View found = Find(_views, view);
+			int color = 0;
+			if (found != null)
+			{
+				found.PaletteColors.TryGetValue(index, out color);
+			}
+			return color;
 		}
 
 		internal static void PS_SetPRGBColors(IntPtr view, short index, int win32Color)
 		{
-			SetDisplay(view, v => v.PaletteColors[index] = win32Color);
+			View found = Find(_views, view);
+			if (found != null)
+			{
+				found.PaletteColors[index] = win32Color;
+				Invalidate(found);
+			}
 		}
 
 		#endregion
@@ -1427,12 +1788,18 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static int PS_GetToolActive(IntPtr view)
 		{
-			return (int)GetDisplay(view, v => { Tool tool; v.Tools.TryGetValue(ToolKey(1, 0), out tool); return tool; });
+			return PS_GetTool(view, 1, 0);
 		}
 
 		internal static int PS_GetTool(IntPtr view, short button, short modifierKeys)
 		{
-			return (int)GetDisplay(view, v => { Tool tool; v.Tools.TryGetValue(ToolKey(button, modifierKeys), out tool); return tool; });
+			View found = Find(_views, view);
+			Tool tool = Tool.None;
+			if (found != null)
+			{
+				found.Tools.TryGetValue(ToolKey(button, modifierKeys), out tool);
+			}
+			return (int)tool;
 		}
 
 		/// <summary>
@@ -1441,7 +1808,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal static void PS_SetTool(IntPtr view, Tool tool, short button, short modifierKeys)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found == null)
 			{
 				return;
@@ -1461,7 +1828,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal static int PS_GetToolAttribute(IntPtr view, Tool tool, ToolAttribute attribute)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found == null)
 			{
 				return 0;
@@ -1472,7 +1839,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void PS_SetToolAttribute(IntPtr view, Tool tool, ToolAttribute attribute, int value)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found != null)
 			{
 				found.ToolAttributes[AttributeKey(tool, attribute)] = value;
@@ -1482,7 +1849,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void PS_SetCustomMousePointer(IntPtr view, MousePointer pointer, IntPtr hCursor)
 		{
-			View found = Find(Views, view);
+			View found = Find(_views, view);
 			if (found == null)
 			{
 				return;
@@ -1497,7 +1864,8 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static bool PS_IsMousePointerBuiltin(IntPtr view, MousePointer pointer)
 		{
-			return GetDisplay(view, v => !v.Cursors.ContainsKey(pointer));
+			View found = Find(_views, view);
+			return found != null && !found.Cursors.ContainsKey(pointer);
 		}
 
 		#endregion

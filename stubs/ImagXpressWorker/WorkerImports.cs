@@ -21,8 +21,8 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal delegate bool DesignRunProc(int dwID);
 
-		private static readonly object Sync = new object();
-		private static readonly Dictionary<IntPtr, Workspace> Workspaces = new Dictionary<IntPtr, Workspace>();
+		private static readonly object _sync = new object();
+		private static readonly Dictionary<IntPtr, Workspace> _workspaces = new Dictionary<IntPtr, Workspace>();
 		private static long _lastHandle;
 		private static int _loadCount;
 
@@ -51,7 +51,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		private static IntPtr NewHandle()
 		{
-			lock (Sync)
+			lock (_sync)
 			{
 				return new IntPtr(++_lastHandle);
 			}
@@ -60,7 +60,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		private static T Find<T>(Dictionary<IntPtr, T> table, IntPtr handle) where T : class
 		{
 			T found;
-			lock (Sync)
+			lock (_sync)
 			{
 				table.TryGetValue(handle, out found);
 			}
@@ -106,7 +106,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void LoadWorkerDllFromResource()
 		{
-			lock (Sync)
+			lock (_sync)
 			{
 				_loadCount++;
 			}
@@ -114,7 +114,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static bool IsWorkerDllLoaded()
 		{
-			lock (Sync)
+			lock (_sync)
 			{
 				return _loadCount > 0;
 			}
@@ -122,7 +122,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void UnloadWorkerDll()
 		{
-			lock (Sync)
+			lock (_sync)
 			{
 				if (_loadCount > 0)
 				{
@@ -133,7 +133,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void SetDesignRun(IntPtr worker, DesignRunProc proc, int param)
 		{
-			Workspace workspace = Find(Workspaces, worker);
+			Workspace workspace = Find(_workspaces, worker);
 			if (workspace != null)
 			{
 				workspace.DesignRun = proc;
@@ -148,15 +148,15 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static void IX_WrkrInit(out IntPtr worker, string dllName)
 		{
 			worker = NewHandle();
-			lock (Sync)
+			lock (_sync)
 			{
-				Workspaces.Add(worker, new Workspace { Name = dllName });
+				_workspaces.Add(worker, new Workspace { Name = dllName });
 			}
 		}
 
 		internal static void IX_WrkrInit2(IntPtr worker, int flags)
 		{
-			Workspace workspace = Find(Workspaces, worker);
+			Workspace workspace = Find(_workspaces, worker);
 			if (workspace != null)
 			{
 				workspace.Flags = flags;
@@ -172,27 +172,27 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void IX_FreeWorkspace(IntPtr worker)
 		{
-			Workspace workspace = Find(Workspaces, worker);
+			Workspace workspace = Find(_workspaces, worker);
 			if (workspace != null)
 			{
 				SetString(ref workspace.LogFile, null);
-				lock (Sync)
+				lock (_sync)
 				{
-					Workspaces.Remove(worker);
+					_workspaces.Remove(worker);
 				}
 			}
 		}
 
 		internal static Result IX_GetDebug(IntPtr worker, out bool debug)
 		{
-			Workspace workspace = Find(Workspaces, worker);
+			Workspace workspace = Find(_workspaces, worker);
 			debug = workspace != null && workspace.Debug;
 			return (workspace == null) ? Result.ErrorInternalFailure : Result.Ok;
 		}
 
 		internal static Result IX_SetDebug(IntPtr worker, bool debug)
 		{
-			Workspace workspace = Find(Workspaces, worker);
+			Workspace workspace = Find(_workspaces, worker);
 			if (workspace == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -203,14 +203,14 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_GetDebugLogFile(IntPtr worker, out IntPtr pathUni)
 		{
-			Workspace workspace = Find(Workspaces, worker);
+			Workspace workspace = Find(_workspaces, worker);
 			pathUni = (workspace == null) ? IntPtr.Zero : workspace.LogFile;
 			return (workspace == null) ? Result.ErrorInternalFailure : Result.Ok;
 		}
 
 		internal static Result IX_SetDebugLogFile(IntPtr worker, string path)
 		{
-			Workspace workspace = Find(Workspaces, worker);
+			Workspace workspace = Find(_workspaces, worker);
 			if (workspace == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -221,14 +221,14 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_GetErrorLevel(IntPtr worker, out DebugErrorLevel level)
 		{
-			Workspace workspace = Find(Workspaces, worker);
+			Workspace workspace = Find(_workspaces, worker);
 			level = (workspace == null) ? DebugErrorLevel.Production : workspace.ErrorLevel;
 			return (workspace == null) ? Result.ErrorInternalFailure : Result.Ok;
 		}
 
 		internal static Result IX_SetErrorLevel(IntPtr worker, DebugErrorLevel level)
 		{
-			Workspace workspace = Find(Workspaces, worker);
+			Workspace workspace = Find(_workspaces, worker);
 			if (workspace == null)
 			{
 				return Result.ErrorInternalFailure;
@@ -239,14 +239,14 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static Result IX_GetProgressPercent(IntPtr worker, out int percent)
 		{
-			Workspace workspace = Find(Workspaces, worker);
+			Workspace workspace = Find(_workspaces, worker);
 			percent = (workspace == null) ? 0 : workspace.ProgressPercent;
 			return (workspace == null) ? Result.ErrorInternalFailure : Result.Ok;
 		}
 
 		internal static void IX_SetProgressPercent(IntPtr worker, int percent)
 		{
-			Workspace workspace = Find(Workspaces, worker);
+			Workspace workspace = Find(_workspaces, worker);
 			if (workspace != null)
 			{
 				workspace.ProgressPercent = percent;
@@ -255,7 +255,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		internal static void IX_SetProgressEnabled(IntPtr worker, bool enabled)
 		{
-			Workspace workspace = Find(Workspaces, worker);
+			Workspace workspace = Find(_workspaces, worker);
 			if (workspace != null)
 			{
 				workspace.ProgressEnabled = enabled;
