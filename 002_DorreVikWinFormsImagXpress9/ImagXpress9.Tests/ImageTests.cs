@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
+using BitMiracle.LibTiff.Classic;
 using Xunit;
 
 namespace DorreVik.WinForms.ImagXpress9.Tests
@@ -13,31 +15,31 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 		static readonly Color Right = Color.FromArgb(20, 60, 220);
 
 		/// <summary>
-		/// Saves a 37 by 6 image of halves at 150 by 120 dpi through the library; its rows of 1 and
-		/// 4-bit pixels end in a partial byte.
+		/// Saves a 37 by 6 image of halves at 150 by 120 dpi through the library in <paramref name="fileFormat"/>;
+		/// its rows of 1 and 4-bit pixels end in a partial byte.
 		/// </summary>
-		string SaveHalves(string name, PixelFormat format)
+		string SaveHalves(ImageXFormat fileFormat, PixelFormat format)
 		{
 			using (Bitmap bitmap = Halves(37, 6, format, Left, Right))
 			using (ImageX image = ImageX.FromBitmap(Ix, bitmap))
 			{
-				image.Save(PathOf(name));
+				image.Save(PathOf("a." + fileFormat), new SaveOptions { Format = fileFormat });
 			}
-			return PathOf(name);
+			return PathOf("a." + fileFormat);
 		}
 
 		// A GIF file has no resolution, and its colours become a palette of eight bits.
 		[Theory]
-		[InlineData("a.bmp", PixelFormat.Format1bppIndexed, 1, 0, 150f)]
-		[InlineData("a.png", PixelFormat.Format4bppIndexed, 4, 0, 150f)]
-		[InlineData("a.tif", PixelFormat.Format8bppIndexed, 8, 0, 150f)]
-		[InlineData("a.tif", PixelFormat.Format24bppRgb, 24, 0, 150f)]
-		[InlineData("a.png", PixelFormat.Format32bppArgb, 32, 0, 150f)]
-		[InlineData("a.jpg", PixelFormat.Format24bppRgb, 24, 12, 150f)]
-		[InlineData("a.gif", PixelFormat.Format24bppRgb, 8, 8, 0f)]
-		public void FromFileGivesTheFilesSizeDepthResolutionAndPixels(string name, PixelFormat format, int bitsPerPixel, int tolerance, float horizontalResolution)
+		[InlineData(ImageXFormat.Bmp, PixelFormat.Format1bppIndexed, 1, 0, 150f)]
+		[InlineData(ImageXFormat.Png, PixelFormat.Format4bppIndexed, 4, 0, 150f)]
+		[InlineData(ImageXFormat.Tif, PixelFormat.Format8bppIndexed, 8, 0, 150f)]
+		[InlineData(ImageXFormat.Tif, PixelFormat.Format24bppRgb, 24, 0, 150f)]
+		[InlineData(ImageXFormat.Png, PixelFormat.Format32bppArgb, 32, 0, 150f)]
+		[InlineData(ImageXFormat.Jpeg, PixelFormat.Format24bppRgb, 24, 12, 150f)]
+		[InlineData(ImageXFormat.Gif, PixelFormat.Format24bppRgb, 8, 8, 0f)]
+		public void FromFileGivesTheFilesSizeDepthResolutionAndPixels(ImageXFormat fileFormat, PixelFormat format, int bitsPerPixel, int tolerance, float horizontalResolution)
 		{
-			string file = SaveHalves(name, format);
+			string file = SaveHalves(fileFormat, format);
 
 			foreach (ImageX image in new[] { ImageX.FromFile(Ix, file), ImageX.FromFile(Ix, file, 0), ImageX.FromFile(Ix, file, new LoadOptions()), ImageX.FromFile(Ix, file, 0, new LoadOptions()) })
 			{
@@ -47,7 +49,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 		}
 
 		[Fact]
-		public void ATranslucentPixelKeepsItsColourThroughATiff()
+		public void ATranslucentPixelKeepsItsColourThroughATiffWithStraightOrAssociatedAlpha()
 		{
 			Color translucent = Color.FromArgb(128, 219, 27, 8);
 			using (Bitmap bitmap = new Bitmap(2, 2, PixelFormat.Format32bppArgb))
@@ -55,12 +57,31 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 				bitmap.SetPixel(1, 1, translucent);
 				using (ImageX image = ImageX.FromBitmap(Ix, bitmap))
 				{
-					image.Save(PathOf("alpha.tif"));
+					image.Save(PathOf("alpha.tif"), new SaveOptions { Format = ImageXFormat.Tif });
 				}
 			}
 			using (ImageX saved = ImageX.FromFile(Ix, PathOf("alpha.tif")))
 			{
 				Assert.Equal(translucent.ToArgb(), saved.ToBitmap(false).GetPixel(1, 1).ToArgb());
+			}
+
+			// Associated alpha is stored multiplied into the colours, as ImageMagick can write it.
+			using (Tiff tiff = Tiff.Open(PathOf("associated.tif"), "w"))
+			{
+				tiff.SetField(TiffTag.IMAGEWIDTH, 1);
+				tiff.SetField(TiffTag.IMAGELENGTH, 1);
+				tiff.SetField(TiffTag.BITSPERSAMPLE, 8);
+				tiff.SetField(TiffTag.SAMPLESPERPIXEL, 4);
+				tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.RGB);
+				tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
+				tiff.SetField(TiffTag.EXTRASAMPLES, 1, new short[] { (short)ExtraSample.ASSOCALPHA });
+				tiff.WriteScanline(new byte[] { 110, 14, 4, 128 }, 0);
+			}
+			using (ImageX saved = ImageX.FromFile(Ix, PathOf("associated.tif")))
+			{
+				Color read = saved.ToBitmap(false).GetPixel(0, 0);
+				Assert.Equal(128, read.A);
+				Near(translucent, read, 1);
 			}
 		}
 
@@ -77,7 +98,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 		[Fact]
 		public void FromStreamLoadsLikeFromFile()
 		{
-			byte[] file = File.ReadAllBytes(SaveHalves("a.tif", PixelFormat.Format4bppIndexed));
+			byte[] file = File.ReadAllBytes(SaveHalves(ImageXFormat.Tif, PixelFormat.Format4bppIndexed));
 
 			foreach (ImageX image in new[] { ImageX.FromStream(Ix, new MemoryStream(file)), ImageX.FromStream(Ix, new MemoryStream(file), 0),
 				ImageX.FromStream(Ix, new MemoryStream(file), new LoadOptions()), ImageX.FromStream(Ix, new MemoryStream(file), 0, new LoadOptions()) })
@@ -90,7 +111,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 		[Fact]
 		public void QueriesGiveSizeDepthAndResolutionWithoutLoading()
 		{
-			string file = SaveHalves("a.png", PixelFormat.Format8bppIndexed);
+			string file = SaveHalves(ImageXFormat.Png, PixelFormat.Format8bppIndexed);
 			byte[] bytes = File.ReadAllBytes(file);
 
 			foreach (ImageXData data in new[] { ImageX.QueryFile(Ix, file), ImageX.QueryFile(Ix, file, 0, new LoadOptions()),
@@ -235,8 +256,8 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 					}
 				}
 
-				image.Save(PathOf("plain.xyz"));
-				Assert.Equal((byte)'B', File.ReadAllBytes(PathOf("plain.xyz"))[0]);
+				image.Save(PathOf("plain.png"));
+				Assert.Equal((byte)'B', File.ReadAllBytes(PathOf("plain.png"))[0]);
 				Assert.Throws<ImageXException>(() => image.Save(PathOf("missing/a.png")));
 			}
 		}
@@ -279,10 +300,10 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 				Assert.Equal(10, image.Resolution.Dimensions.Width, 3);
 				Assert.Equal(5, image.VerticalResolution(), 3);
 
-				foreach (string name in new[] { "r.bmp", "r.png", "r.jpg", "r.tif" })
+				foreach (ImageXFormat format in new[] { ImageXFormat.Bmp, ImageXFormat.Png, ImageXFormat.Jpeg, ImageXFormat.Tif })
 				{
-					image.Save(PathOf(name));
-					using (ImageX saved = ImageX.FromFile(Ix, PathOf(name)))
+					image.Save(PathOf("r"), new SaveOptions { Format = format });
+					using (ImageX saved = ImageX.FromFile(Ix, PathOf("r")))
 					{
 						saved.Resolution.Units = GraphicsUnit.Millimeter;
 						Assert.Equal(10, saved.HorizontalResolution(), 1);
@@ -320,23 +341,45 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 		}
 
 		[Fact]
-		public void LoadsAndSavesRaiseProgressAndStatusEventsForHandlers()
+		public void LoadsAndSavesRaiseProgressInStepsAndStatusEventsForHandlersAndStopWhenCancelled()
 		{
 			List<string> events = new List<string>();
 			ImagXpress.ProgressEventHandler progress = (sender, e) => events.Add("progress " + e.PercentDone + " " + e.IsComplete);
 			Ix.ProgressEvent += progress;
 			Ix.ImageStatusEvent += (sender, e) => events.Add(e.Loaded ? "loaded" : e.Saved ? "saved" : "?");
+			Ix.ProgressPercent = 30;
+			string[] steps = { "progress 30 False", "progress 60 False", "progress 90 False", "progress 100 True" };
 
-			string file = SaveHalves("a.png", PixelFormat.Format24bppRgb);
-			Assert.Equal(new[] { "progress 100 True", "saved" }, events);
+			string file = SaveHalves(ImageXFormat.Png, PixelFormat.Format24bppRgb);
+			Assert.Equal(steps.Concat(new[] { "saved" }), events);
 			events.Clear();
 			ImageX.FromFile(Ix, file).Dispose();
-			Assert.Equal(new[] { "progress 100 True", "loaded" }, events);
+			Assert.Equal(steps.Concat(new[] { "loaded" }), events);
 
 			events.Clear();
 			Ix.ProgressEvent -= progress;
 			ImageX.FromFile(Ix, file).Dispose();
 			Assert.Equal(new[] { "loaded" }, events);
+
+			// A handler that cancels at 60 percent stops a load, which leaves the image as it was,
+			// and a save, which writes no file.
+			Ix.ProgressEvent += progress;
+			using (ImageX image = ImageX.CadFileOpen(Ix, file))
+			{
+				Ix.ProgressEvent += (sender, e) => { if (e.PercentDone == 60) { image.Cancel(); } };
+				events.Clear();
+				Assert.Throws<ImageXException>(() => image.CadFileView());
+				Assert.Equal(steps.Take(2), events);
+				Assert.Equal(0, image.ImageXData.Width);
+
+				Ix.ProgressPercent = 100;
+				image.CadFileView();
+				Ix.ProgressPercent = 30;
+				events.Clear();
+				Assert.Throws<ImageXException>(() => image.Save(PathOf("cancelled.bmp")));
+				Assert.Equal(steps.Take(2), events);
+				Assert.False(File.Exists(PathOf("cancelled.bmp")));
+			}
 		}
 
 		[Fact]

@@ -79,11 +79,11 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 			string file = WriteTiff("pages.tif", Color.Red, Color.Lime, Color.Blue);
 			using (ImageX yellow = new ImageX(Ix, 9, 3, 24, Color.Yellow))
 			{
-				yellow.Save(PathOf("yellow.png"));
+				yellow.Save(PathOf("yellow.bmp"));
 			}
 
 			ImageX.DeletePage(Ix, file, 1);
-			ImageX.InsertPage(Ix, PathOf("yellow.png"), file, 1);
+			ImageX.InsertPage(Ix, PathOf("yellow.bmp"), file, 1);
 			ImageX.CompactFile(Ix, file, PathOf("compact.tif"));
 
 			foreach (string result in new[] { file, PathOf("compact.tif") })
@@ -94,7 +94,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 				AssertPage(result, 2, 6, Color.Blue);
 			}
 			Assert.Throws<ImageXException>(() => ImageX.DeletePage(Ix, file, 3));
-			Assert.Throws<ImageXException>(() => ImageX.InsertPage(Ix, PathOf("yellow.png"), file, 4));
+			Assert.Throws<ImageXException>(() => ImageX.InsertPage(Ix, PathOf("yellow.bmp"), file, 4));
 
 			byte[] single = File.ReadAllBytes(WriteTiff("single.tif", Color.Red));
 			Assert.Throws<ImageXException>(() => ImageX.DeletePage(Ix, PathOf("single.tif"), 0));
@@ -115,23 +115,25 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 
 			ImageXTagCollection tags = ImageX.GetTags(Ix, file, 1);
 			tags.NewAdd(new ImageXTag(65000, 0, new ushort[] { 1, 2, 3 }, TagTypes.Short));
+			tags.NewAdd(new ImageXTag(65001, 0, Encoding.ASCII.GetBytes("private\0"), TagTypes.Ascii));
 			ImageX.SetTags(Ix, tags, file, 1);
 
 			ImageXTag added = Find(ImageX.GetTags(Ix, file, 1), 65000);
 			Assert.Equal(new ushort[] { 1, 2, 3 }, added.GetUInt16Tag());
 			Assert.Equal(3, added.TagElementsCount);
+			Assert.Equal("private\0", Encoding.ASCII.GetString(Find(ImageX.GetTags(Ix, file, 1), 65001).GetTagBytes()));
 			Assert.Null(Find(ImageX.GetTags(Ix, file, 0), 65000));
 			AssertPage(file, 1, 5, Color.Lime);
 			Assert.Equal(2, ImageX.NumPages(Ix, file));
 
 			using (ImageX image = new ImageX(Ix, 3, 3, 8, Color.Gray))
 			{
-				image.Save(PathOf("plain.png"));
-				Assert.Throws<ImageXException>(() => ImageX.SetTags(Ix, tags, PathOf("plain.png"), 0));
+				image.Save(PathOf("plain.bmp"));
+				Assert.Throws<ImageXException>(() => ImageX.SetTags(Ix, tags, PathOf("plain.bmp"), 0));
 				ImageXTagCollection own = new ImageXTagCollection();
 				own.NewAdd(new ImageXTag(270, 0, Encoding.ASCII.GetBytes("described\0"), TagTypes.Ascii));
 				image.Tags = own;
-				image.Save(PathOf("own.tif"));
+				image.Save(PathOf("own.tif"), new SaveOptions { Format = ImageXFormat.Tif });
 			}
 			Assert.Equal("described\0", Encoding.ASCII.GetString(Find(ImageX.GetTags(Ix, PathOf("own.tif"), 0), 270).GetTagBytes()));
 		}
@@ -168,7 +170,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 				image.AddJpegComment(3, "dropped");
 				image.DeleteJpegComment(3);
 				Assert.Throws<ImageXException>(() => image.ReturnJpegComment(3));
-				image.Save(PathOf("comments.jpg"));
+				image.Save(PathOf("comments.jpg"), new SaveOptions { Format = ImageXFormat.Jpeg });
 			}
 			using (ImageX loaded = ImageX.FromFile(Ix, PathOf("comments.jpg")))
 			{
@@ -223,7 +225,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 				tags.Add(new ImageCalsTag("rtype", "1"));
 				tags.Add(new ImageCalsTag("rorient", "000,270"));
 				image.CalTags = tags;
-				image.Save(PathOf("cals.tif"));
+				image.Save(PathOf("cals.bmp"));
 
 				ImageCalsTag[] read = image.CalTags.Cast<ImageCalsTag>().ToArray();
 				Assert.Equal(new[] { "rtype", "rorient" }, read.Select(tag => tag.CalsId));
@@ -232,7 +234,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 				tags = image.CalTags;
 				tags.Add(new ImageCalsTag("rdensty", "200"));
 				image.CalTags = tags;
-				image.Save(PathOf("cals.tif"));
+				image.Save(PathOf("cals.bmp"));
 				Assert.Equal(new[] { "rtype", "rorient", "rdensty" }, image.CalTags.Cast<ImageCalsTag>().Select(tag => tag.CalsId));
 			}
 		}
@@ -242,18 +244,18 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 		{
 			using (ImageX image = new ImageX(Ix, 7, 2, 24, Color.Blue))
 			{
-				image.Save(PathOf("drawing.png"));
+				image.Save(PathOf("drawing.bmp"));
 			}
 			File.WriteAllText(PathOf("drawing.dwg"), "no raster");
 
-			using (ImageX cad = ImageX.CadFileOpen(Ix, PathOf("drawing.png")))
+			using (ImageX cad = ImageX.CadFileOpen(Ix, PathOf("drawing.bmp")))
 			{
 				cad.CadFileView();
 				Assert.Equal(7, cad.ImageXData.Width);
 				cad.CadFileClose();
 				Assert.Throws<ImageXException>(() => cad.CadFileView());
 			}
-			using (ImageX cad = ImageX.CadFileOpen(Ix, PathOf("drawing.png"), new LoadOptions()))
+			using (ImageX cad = ImageX.CadFileOpen(Ix, PathOf("drawing.bmp"), new LoadOptions()))
 			{
 				cad.CadFileView(new LoadOptions());
 				Near(Color.Blue, cad.ToBitmap(false).GetPixel(3, 1));

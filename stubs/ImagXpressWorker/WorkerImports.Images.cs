@@ -1,8 +1,9 @@
 // Stand-in for the native imaging engine of ImagXpress9 (see WorkerImports.cs): the image buffers.
 // GDI+ decodes BMP, JPEG, PNG and GIF and encodes JPEG, PNG and GIF; this code writes BMP files
 // itself; TIFF goes through WorkerImports.Metadata.cs. Resolution is written into BMP, JPEG and PNG
-// files by this code, since libgdiplus writes none; GIF has no resolution. Options carry no settings, operations run synchronously, and progress is
-// reported once, complete, after each load and save.
+// files by this code, since libgdiplus writes none; GIF has no resolution. Options carry no
+// settings. A load or save is done in one step: progress is reported in steps of ProgressPercent
+// after the work and before its result is kept, so that a handler can cancel it, then complete.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -219,6 +220,24 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				InvalidateViews(buffer.Id);
 			}
+		}
+
+		/// <summary>
+		/// Raises the progress of a load or save whose work is done and not yet kept, when the
+		/// workspace asks for it: a step each ProgressPercent below 100. False when a handler
+		/// cancelled the operation.
+		/// </summary>
+		private static bool Proceed(ImageBuffer buffer)
+		{
+			int step = buffer.Workspace.ProgressPercent;
+			for (int percent = step; percent < 100 && buffer.Events != null && buffer.Workspace.ProgressEnabled && !buffer.Cancelled; percent += step)
+			{
+				EventData data = new EventData();
+				data.Id = IxEventId.ProgressEvent;
+				data.progress.percentDone = percent;
+				buffer.Events(ref data);
+			}
+			return !buffer.Cancelled;
 		}
 
 		/// <summary>
@@ -667,11 +686,12 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				writer.Write(new byte[] { color.B, color.G, color.R, 0 });
 			}
+			// Only the bytes that hold pixels are copied: the padding after them stays zero.
 			byte[] row = new byte[stride];
 			BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, bitmap.PixelFormat);
 			for (int y = bitmap.Height - 1; y >= 0; y--)
 			{
-				Marshal.Copy(IntPtr.Add(bits.Scan0, y * bits.Stride), row, 0, Math.Min(stride, Math.Abs(bits.Stride)));
+				Marshal.Copy(IntPtr.Add(bits.Scan0, y * bits.Stride), row, 0, (bitmap.Width * bitsPerPixel + 7) / 8);
 				writer.Write(row);
 			}
 			bitmap.UnlockBits(bits);
@@ -869,6 +889,11 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Fail(buffer.Workspace, result, "IX_LoadFile", cause);
 			}
+			if (!Proceed(buffer))
+			{
+				picture.Bitmap.Dispose();
+				return Fail(buffer.Workspace, Result.ErrorFileRead, "IX_LoadFile", "cancelled");
+			}
 
 			buffer.FileName = fileName;
 			buffer.Format = FormatOf(data) ?? String.Empty;
@@ -1056,6 +1081,10 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		#region Save
 
+		/// <summary>
+		/// Saves the image as BMP, the default save format, whatever the file's name; other formats
+		/// are saved with options.
+		/// </summary>
 		internal static Result IX_SaveFile(IntPtr image, string filename, ref FormatOptionsData annotations)
 		{
 			ImageBuffer buffer = Find(_buffers, image);
@@ -1063,28 +1092,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Result.ErrorInternalFailure;
 			}
-			ImageXFormat format;
-			switch (Path.GetExtension(filename).ToLowerInvariant())
-			{
-				case ".jpg":
-				case ".jpeg":
-					format = ImageXFormat.Jpeg;
-					break;
-				case ".png":
-					format = ImageXFormat.Png;
-					break;
-				case ".gif":
-					format = ImageXFormat.Gif;
-					break;
-				case ".tif":
-				case ".tiff":
-					format = ImageXFormat.Tif;
-					break;
-				default:
-					format = ImageXFormat.Bmp;
-					break;
-			}
-			return Save(buffer, filename, format);
+			return Save(buffer, filename, ImageXFormat.Bmp);
 		}
 
 		internal static Result IX_SaveFileWithOptions(IntPtr image, string filename, ref FormatOptionsData internet, ref SaveOptionsData save, ref FormatOptionsData annotations, ref FormatOptionsData exif, ref FormatOptionsData gif, ref FormatOptionsData jls, ref FormatOptionsData jp2, ref FormatOptionsData jpeg, ref FormatOptionsData ljp, ref FormatOptionsData pdf, ref FormatOptionsData png, ref FormatOptionsData portable, ref FormatOptionsData tiff, ref FormatOptionsData wsq, ref FormatOptionsData jbig2, ref FormatOptionsData pic, ref FormatOptionsData dcx, ref FormatOptionsData icon, ref FormatOptionsData hdp)
@@ -1100,10 +1108,11 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 
 			byte[] bytes;
-			Result result = Encode(buffer, save.format, out bytes);
+			string cause;
+			Result result = Encode(buffer, save.format, out bytes, out cause);
 			if (result != Result.Ok)
 			{
-				return Fail(buffer.Workspace, result, "IX_SaveFileWithOptions", null);
+				return Fail(buffer.Workspace, result, "IX_SaveFileWithOptions", cause);
 			}
 			save.bufferHandle = Marshal.AllocHGlobal(bytes.Length);
 			Marshal.Copy(bytes, 0, save.bufferHandle, bytes.Length);
@@ -1137,12 +1146,12 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		private static Result Save(ImageBuffer buffer, string filename, ImageXFormat format)
 		{
-			buffer.Cancelled = false;
 			byte[] bytes;
-			Result result = Encode(buffer, format, out bytes);
+			string cause;
+			Result result = Encode(buffer, format, out bytes, out cause);
 			if (result != Result.Ok)
 			{
-				return Fail(buffer.Workspace, result, "IX_SaveFile", null);
+				return Fail(buffer.Workspace, result, "IX_SaveFile", cause);
 			}
 			try
 			{
@@ -1162,11 +1171,13 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		/// <summary>
 		/// Encodes the buffer's image in <paramref name="format"/> with its resolution and, for JPEG
-		/// and TIFF, its metadata.
+		/// and TIFF, its metadata, then raises the progress steps; gives the cause of an error result.
 		/// </summary>
-		private static Result Encode(ImageBuffer buffer, ImageXFormat format, out byte[] bytes)
+		private static Result Encode(ImageBuffer buffer, ImageXFormat format, out byte[] bytes, out string cause)
 		{
 			bytes = null;
+			cause = null;
+			buffer.Cancelled = false;
 			if (buffer.Bitmap == null)
 			{
 				return Result.ErrorNoImage;
@@ -1177,8 +1188,12 @@ namespace DorreVik.WinForms.ImagXpress9
 				case ImageXFormat.Tif:
 					Picture picture = new Picture { Bitmap = buffer.Bitmap, Dpi = dpi, Iptc = buffer.Iptc };
 					picture.Tags = ImageTags(buffer.Tags);
-					string cause;
-					return WriteTiff(new List<Picture> { picture }, out bytes, out cause);
+					Result result = WriteTiff(new List<Picture> { picture }, out bytes, out cause);
+					if (result != Result.Ok)
+					{
+						return result;
+					}
+					break;
 				case ImageXFormat.Jpeg:
 					bytes = WriteJpeg(GdiEncode(buffer.Bitmap, ImageFormat.Jpeg), dpi, buffer.Comments);
 					break;
@@ -1201,6 +1216,11 @@ namespace DorreVik.WinForms.ImagXpress9
 					writer.Write(dib);
 					bytes = file.ToArray();
 					break;
+			}
+			if (!Proceed(buffer))
+			{
+				cause = "cancelled";
+				return Result.ErrorFileWrite;
 			}
 			return Result.Ok;
 		}

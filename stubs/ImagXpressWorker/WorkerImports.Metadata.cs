@@ -305,8 +305,12 @@ namespace DorreVik.WinForms.ImagXpress9
 				{
 					// Read as stored, keeping the high byte of 16-bit samples (LibTiff hands them
 					// over little-endian): the RGBA interface below premultiplies straight alpha.
+					// Associated alpha is stored multiplied into the colours, which GDI+ keeps
+					// unmultiplied.
 					bitmap = new Bitmap(width, height, (samples == 4) ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb);
 					int size = bitsPerSample / 8;
+					FieldValue[] extraSamples = tiff.GetField(TiffTag.EXTRASAMPLES);
+					bool associated = samples == 4 && extraSamples != null && extraSamples[1].ToShortArray()[0] == (short)ExtraSample.ASSOCALPHA;
 					byte[] line = new byte[tiff.ScanlineSize()];
 					byte[] row = new byte[width * samples];
 					BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, bitmap.PixelFormat);
@@ -318,6 +322,13 @@ namespace DorreVik.WinForms.ImagXpress9
 							// GDI+ keeps blue, green, red and alpha; TIFF red, green, blue and alpha.
 							int channel = i % samples;
 							row[i] = line[(i - channel + ((channel < 3) ? 2 - channel : channel)) * size + size - 1];
+						}
+						for (int alpha = 3; associated && alpha < row.Length; alpha += 4)
+						{
+							for (int i = alpha - 3; row[alpha] > 0 && i < alpha; i++)
+							{
+								row[i] = (byte)Math.Min(255, (row[i] * 255 + row[alpha] / 2) / row[alpha]);
+							}
 						}
 						Marshal.Copy(row, 0, IntPtr.Add(bits.Scan0, y * bits.Stride), row.Length);
 					}
@@ -499,9 +510,10 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		/// <summary>
 		/// Sets a tag of the TIFF directory being written, making it known to LibTiff first when it
-		/// is not; false when LibTiff refuses it. Rationals are handed over as the floats LibTiff
-		/// takes. LibTiff takes the values of a tag it stores as a field of its own (PageNumber,
-		/// HalftoneHints) as separate arguments, and those of any other tag as one array.
+		/// is not, with a count passed first unless it is text; false when LibTiff refuses it.
+		/// Rationals are handed over as the floats LibTiff takes. LibTiff takes the values of a tag
+		/// it stores as a field of its own (PageNumber, HalftoneHints) as separate arguments, and
+		/// those of any other tag as one array.
 		/// </summary>
 		private static bool WriteTiffTag(Tiff tiff, ImageXTag tag)
 		{
@@ -509,7 +521,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			TiffFieldInfo info = tiff.FindFieldInfo(id, TiffType.ANY);
 			if (info == null)
 			{
-				info = new TiffFieldInfo(id, TiffFieldInfo.Variable, TiffFieldInfo.Variable, (TiffType)tag.TagType, FieldBit.Custom, true, true, "Tag" + tag.TagNumber);
+				info = new TiffFieldInfo(id, TiffFieldInfo.Variable, TiffFieldInfo.Variable, (TiffType)tag.TagType, FieldBit.Custom, true, tag.TagType != TagTypes.Ascii, "Tag" + tag.TagNumber);
 				tiff.MergeFieldInfo(new TiffFieldInfo[] { info }, 1);
 			}
 

@@ -2,7 +2,7 @@
 // DorreVik.WinForms.ImagXpress9 and does the engine's work in managed code with System.Drawing
 // (GDI+, libgdiplus under Mono) and BitMiracle.LibTiff.NET. This file holds the handles and the
 // workspace members. It loads no native DLL, writes debug output only as error lines to the log
-// file, and raises progress once per load or save.
+// file, and raises the progress of a load or save after its work is done.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
