@@ -100,6 +100,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 			{
 				// A pixel is drawn 2 wide against 3 high: the image is 40 by 37.5.
 				Near(Color.Red, shot.GetPixel(1, 64));
+				Near(Color.Red, shot.GetPixel(1, 98));
 				Near(Color.Lime, shot.GetPixel(1, 61));
 				Near(Color.Lime, shot.GetPixel(41, 98));
 			}
@@ -268,9 +269,18 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 			Application.ThreadException -= handler;
 			Assert.IsType<ImageXViewException>(thrown);
 
+			// A view with its default border leaves no window behind on a shown form: a window
+			// left behind would paint the disposed view without end, so its first fault ends the test.
 			ImageX image = new ImageX(Ix, 2, 2, 24, Color.Black);
 			ImageXView owner = new ImageXView(Ix) { Image = image, AutoImageDispose = true };
+			Form.Controls.Add(owner);
+			Pump();
+			handler = (sender, e) => { throw e.Exception; };
+			Application.ThreadException += handler;
+			Form.Controls.Remove(owner);
 			owner.Dispose();
+			Pump();
+			Application.ThreadException -= handler;
 			Assert.Throws<ImageXException>(() => image.PageCount);
 		}
 	}

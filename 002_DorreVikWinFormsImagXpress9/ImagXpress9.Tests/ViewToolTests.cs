@@ -18,6 +18,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 			View.ToolSet(Tool.ZoomRect, MouseButtons.Middle, Keys.None);
 			Assert.Equal(2, View.ToolGetAttribute(Tool.ZoomIn, ToolAttribute.ZoomInFactor));
 			View.ToolSetAttribute(Tool.ZoomIn, ToolAttribute.ZoomInFactor, 3);
+			Assert.Throws<ImageXViewException>(() => View.ToolSetAttribute(Tool.ZoomIn, ToolAttribute.ZoomInFactor, 0));
 
 			Assert.Equal(Tool.ZoomIn, View.ToolGet(MouseButtons.Left, Keys.None));
 			Assert.Equal(Tool.Hand, View.ToolGet(MouseButtons.Right, Keys.ControlKey | Keys.ShiftKey));
@@ -81,7 +82,11 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 		[Fact]
 		public void EveryToolCursorCanBeReplacedAndReset()
 		{
-			// The view shows the cursor of the tool on the left button.
+			// The view shows the cursor of the tool on the left button, and its own without one.
+			View.Cursor = Cursors.IBeam;
+			View.ToolSet(Tool.ZoomIn, MouseButtons.Left, Keys.None);
+			View.ToolSet(Tool.None, MouseButtons.Left, Keys.None);
+			Assert.Equal(Cursors.IBeam, View.Cursor);
 			View.ToolSet(Tool.Hand, MouseButtons.Left, Keys.None);
 			Assert.Equal(Cursors.Hand, View.Cursor);
 			View.SetToolCursor(ToolCursor.ToolHandOpen, Cursors.SizeAll);

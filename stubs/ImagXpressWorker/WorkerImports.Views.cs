@@ -95,6 +95,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			internal Point DragStart;
 			internal Point DragScroll;
 			internal Cursor ShownCursor;
+			internal Cursor OwnCursor;
 		}
 
 		#region View helpers
@@ -334,7 +335,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// <summary>
 		/// Gives the control the cursor of the tool on the left button without modifier keys: the
 		/// one set for it, else the stock Hand cursor for the hand tool and Cross for the others.
-		/// Without a tool the control gets back its own cursor.
+		/// Without a tool the control gets back its own cursor, the one it had before the tool's.
 		/// </summary>
 		private static void ShowToolCursor(View view)
 		{
@@ -352,11 +353,19 @@ namespace DorreVik.WinForms.ImagXpress9
 				MousePointer pointer = (MousePointer)((int)tool + ((tool > Tool.Hand) ? 1 : 0));
 				cursor = view.Cursors.TryGetValue(pointer, out handle) ? new Cursor(handle) : (tool == Tool.Hand) ? Cursors.Hand : Cursors.Cross;
 			}
-			if (cursor != null || control.Cursor == view.ShownCursor)
+			if (cursor != null && control.Cursor != view.ShownCursor)
+			{
+				view.OwnCursor = control.Cursor;
+			}
+			if (cursor != null)
 			{
 				control.Cursor = cursor;
-				view.ShownCursor = cursor;
 			}
+			else if (control.Cursor == view.ShownCursor)
+			{
+				control.Cursor = view.OwnCursor;
+			}
+			view.ShownCursor = cursor;
 		}
 
 		/// <summary>
@@ -518,8 +527,10 @@ namespace DorreVik.WinForms.ImagXpress9
 				}
 				control.ClientSizeChanged -= WindowResized;
 				control.ClientSizeChanged += WindowResized;
+				// The border is given once the window is made: Mono makes a new window for it, and
+				// one made while the first is still being made stays behind after a dispose.
+				control.BeginInvoke(new Action<View>(ShowBorder), found);
 			}
-			ShowBorder(found);
 			ShowToolCursor(found);
 			return Result.Ok;
 		}
@@ -624,9 +635,15 @@ namespace DorreVik.WinForms.ImagXpress9
 				{
 					graphics.InterpolationMode = found.Antialias ? InterpolationMode.HighQualityBicubic : found.Smoothing ? InterpolationMode.Bilinear : InterpolationMode.NearestNeighbor;
 					graphics.PixelOffsetMode = PixelOffsetMode.Half;
+					// Drawn onto three corners of the destination: libgdiplus ignores the scale of
+					// one axis of a destination rectangle when the other is drawn 1:1.
+					PointF[] corners = new PointF[3];
+					corners[0] = destination.Location;
+					corners[1] = new PointF(destination.Right, destination.Top);
+					corners[2] = new PointF(destination.Left, destination.Bottom);
 					using (Bitmap framed = Framed(found, ViewBitmap(found), source))
 					{
-						graphics.DrawImage(framed, destination, new Rectangle(1, 1, source.Width, source.Height), GraphicsUnit.Pixel);
+						graphics.DrawImage(framed, corners, new RectangleF(1, 1, source.Width, source.Height), GraphicsUnit.Pixel);
 					}
 				}
 			}
@@ -1837,14 +1854,23 @@ namespace DorreVik.WinForms.ImagXpress9
 			return ToolAttributeOf(found, tool, attribute);
 		}
 
+		/// <summary>
+		/// Sets a tool attribute; a zoom factor of 0 or less is refused, as a zoom of 0 or less is.
+		/// </summary>
 		internal static void PS_SetToolAttribute(IntPtr view, Tool tool, ToolAttribute attribute, int value)
 		{
 			View found = Find(_views, view);
-			if (found != null)
+			if (found == null)
 			{
-				found.ToolAttributes[AttributeKey(tool, attribute)] = value;
-				found.LastError = 0;
+				return;
 			}
+			if (attribute == ToolAttribute.ZoomInFactor && value <= 0)
+			{
+				found.LastError = (int)Fail(found.Workspace, Result.ErrorInvalidOption, "PS_SetToolAttribute", "the zoom factor must be above 0");
+				return;
+			}
+			found.ToolAttributes[AttributeKey(tool, attribute)] = value;
+			found.LastError = 0;
 		}
 
 		internal static void PS_SetCustomMousePointer(IntPtr view, MousePointer pointer, IntPtr hCursor)
