@@ -12,7 +12,9 @@ namespace FBShared
 		private string _outputFolder;
 		private string _errorFolder;
 
-		/// <summary>When the bot's configuration was created.</summary>
+		/// <summary>
+		/// When the bot's configuration was created.
+		/// </summary>
 		public DateTime TimeCreated
 		{
 			get
@@ -25,7 +27,9 @@ namespace FBShared
 			}
 		}
 
-		/// <summary>Folder the bot reads its files from.</summary>
+		/// <summary>
+		/// Folder the bot reads its files from.
+		/// </summary>
 		public string InputFolder
 		{
 			get
@@ -38,7 +42,9 @@ namespace FBShared
 			}
 		}
 
-		/// <summary>Folder the bot writes its results to.</summary>
+		/// <summary>
+		/// Folder the bot writes its results to.
+		/// </summary>
 		public string OutputFolder
 		{
 			get
@@ -51,7 +57,9 @@ namespace FBShared
 			}
 		}
 
-		/// <summary>Folder the bot moves failed files to.</summary>
+		/// <summary>
+		/// Folder the bot moves failed files to.
+		/// </summary>
 		public string ErrorFolder
 		{
 			get

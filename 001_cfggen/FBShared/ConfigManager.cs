@@ -23,13 +23,15 @@ namespace FBShared
 			foreach (var bot in XDocument.Load(path).Root.Elements(BotElement))
 			{
 				var timeCreated = (string)bot.Element("TimeCreated");
-				configs[(string)bot.Attribute(NameAttribute)] = new BotConfig
+				var config = new BotConfig();
+				if (timeCreated != null)
 				{
-					TimeCreated = timeCreated == null ? default(DateTime) : XmlConvert.ToDateTime(timeCreated, XmlDateTimeSerializationMode.RoundtripKind),
-					InputFolder = (string)bot.Element("InputFolder"),
-					OutputFolder = (string)bot.Element("OutputFolder"),
-					ErrorFolder = (string)bot.Element("ErrorFolder"),
-				};
+					config.TimeCreated = XmlConvert.ToDateTime(timeCreated, XmlDateTimeSerializationMode.RoundtripKind);
+				}
+				config.InputFolder = (string)bot.Element("InputFolder");
+				config.OutputFolder = (string)bot.Element("OutputFolder");
+				config.ErrorFolder = (string)bot.Element("ErrorFolder");
+				configs[(string)bot.Attribute(NameAttribute)] = config;
 			}
 			return configs;
 		}

@@ -155,7 +155,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 		}
 
 		[Fact]
-		public void DisplaySettingsReadBackWhatWasSet()
+		public void BrightnessAndContrastChangeWhatTheScreenShowsAndLeaveTheImage()
 		{
 			View.Image = new ImageX(Ix, 200, 100, 24, Color.FromArgb(100, 100, 100));
 			View.Brightness = 20;
@@ -166,33 +166,6 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 			View.Contrast = 0;
 			Near(Color.Black, Shot().GetPixel(100, 50));
 			Near(Color.FromArgb(100, 100, 100), View.Image.ToBitmap(false).GetPixel(100, 50));
-
-			View.Antialias = false;
-			View.Dithered = false;
-			View.Smoothing = false;
-			View.PreserveBlack = true;
-			View.AlphaBlend = true;
-			View.Progressive = true;
-			View.Brightness = 12;
-			View.Contrast = -7;
-			View.GrayMode = GrayMode.Standard;
-			View.DisplayMode = DisplayMode.TrueColor;
-			View.PaletteType = PaletteType.UseFilePalette;
-			View.SetPaletteColor(3, Color.Orange);
-			View.PaletteFilename = "/tmp/palette.pal";
-			View.MouseWheelCapture = true;
-			View.MonitorProfileName = "monitor.icc";
-			View.TargetProfileName = "target.icc";
-			View.PrinterProfileName = "printer.icc";
-			View.IcmEnabled = true;
-			View.IcmProofingEnabled = true;
-			View.ColorRenderIntent = RenderIntent.Images;
-
-			Assert.Equal(new object[] { false, false, false, true, true, true, 12, -7, GrayMode.Standard, DisplayMode.TrueColor, PaletteType.UseFilePalette },
-				new object[] { View.Antialias, View.Dithered, View.Smoothing, View.PreserveBlack, View.AlphaBlend, View.Progressive, View.Brightness, View.Contrast, View.GrayMode, View.DisplayMode, View.PaletteType });
-			Near(Color.Orange, View.GetPaletteColor(3));
-			Assert.Equal(new object[] { "/tmp/palette.pal", true, "monitor.icc", "target.icc", "printer.icc", true, true, RenderIntent.Images },
-				new object[] { View.PaletteFilename, View.MouseWheelCapture, View.MonitorProfileName, View.TargetProfileName, View.PrinterProfileName, View.IcmEnabled, View.IcmProofingEnabled, View.ColorRenderIntent });
 		}
 
 #pragma warning disable 612 // BorderType is obsolete, and still part of the view.

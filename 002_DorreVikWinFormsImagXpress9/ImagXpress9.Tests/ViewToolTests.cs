@@ -218,7 +218,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 		}
 
 		[Fact]
-		public void ImageInfoDescribesTheImageAndShowsNothingWithoutOne()
+		public void ImageInfoOpensItsWindowForAnImageAndNothingWithoutOne()
 		{
 			List<string> shown = new List<string>();
 			using (Timer timer = new Timer { Interval = 100 })

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -29,20 +30,18 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 		}
 
 		[Fact]
-		public void SettingsReadBackWhatWasSet()
+		public void ErrorsAreLoggedWithTheirCallAndCauseWhileDebugging()
 		{
+			string log = Path.GetTempFileName();
 			using (ImagXpress workspace = new ImagXpress())
 			{
 				workspace.Debug = true;
-				workspace.DebugLogFile = "/tmp/imagxpress.log";
+				workspace.DebugLogFile = log;
 				workspace.DebugErrorLevel = DebugErrorLevel.Detailed;
-				workspace.ProgressPercent = 25;
-
-				Assert.True(workspace.Debug);
-				Assert.Equal("/tmp/imagxpress.log", workspace.DebugLogFile);
-				Assert.Equal(DebugErrorLevel.Detailed, workspace.DebugErrorLevel);
-				Assert.Equal(25, workspace.ProgressPercent);
+				Assert.Throws<ImageXException>(() => ImageX.FromFile(workspace, "/missing.png"));
 			}
+			Assert.Contains("ErrorFileRead (6) in IX_LoadFile: no file /missing.png", File.ReadAllText(log));
+			File.Delete(log);
 		}
 
 		[Fact]

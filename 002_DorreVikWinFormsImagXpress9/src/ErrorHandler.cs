@@ -38,7 +38,11 @@ namespace DorreVik.WinForms.ImagXpress9
 				message = String.Format(CultureInfo.CurrentUICulture, "ImagXpress error {0} ({1}).", result, (int)result);
 			}
 
-			Type sourceType = (source as Type) ?? (source == null ? null : source.GetType());
+			Type sourceType = source as Type;
+			if (sourceType == null && source != null)
+			{
+				sourceType = source.GetType();
+			}
 
 			if (typeof(ImageXView).IsAssignableFrom(sourceType))
 			{
@@ -60,12 +64,16 @@ namespace DorreVik.WinForms.ImagXpress9
 	[Serializable]
 	public class ImagXpressException : Exception
 	{
-		/// <summary>Creates the exception with a message.</summary>
+		/// <summary>
+		/// Creates the exception with a message.
+		/// </summary>
 		public ImagXpressException(string message) : base(message)
 		{
 		}
 
-		/// <summary>Creates the exception with a message and the exception that caused it.</summary>
+		/// <summary>
+		/// Creates the exception with a message and the exception that caused it.
+		/// </summary>
 		public ImagXpressException(string message, Exception inner) : base(message, inner)
 		{
 		}
@@ -77,12 +85,16 @@ namespace DorreVik.WinForms.ImagXpress9
 	[Serializable]
 	public class ImageXException : Exception
 	{
-		/// <summary>Creates the exception with a message.</summary>
+		/// <summary>
+		/// Creates the exception with a message.
+		/// </summary>
 		public ImageXException(string message) : base(message)
 		{
 		}
 
-		/// <summary>Creates the exception with a message and the exception that caused it.</summary>
+		/// <summary>
+		/// Creates the exception with a message and the exception that caused it.
+		/// </summary>
 		public ImageXException(string message, Exception inner) : base(message, inner)
 		{
 		}
@@ -94,12 +106,16 @@ namespace DorreVik.WinForms.ImagXpress9
 	[Serializable]
 	public class ImageXViewException : Exception
 	{
-		/// <summary>Creates the exception with a message.</summary>
+		/// <summary>
+		/// Creates the exception with a message.
+		/// </summary>
 		public ImageXViewException(string message) : base(message)
 		{
 		}
 
-		/// <summary>Creates the exception with a message and the exception that caused it.</summary>
+		/// <summary>
+		/// Creates the exception with a message and the exception that caused it.
+		/// </summary>
 		public ImageXViewException(string message, Exception inner) : base(message, inner)
 		{
 		}

@@ -4,7 +4,9 @@ using System.Windows.Forms;
 
 namespace DorreVik.WinForms.ImagXpress9
 {
-	/// <summary>Data of <see cref="ImagXpress.ProgressEvent"/>.</summary>
+	/// <summary>
+	/// Data of <see cref="ImagXpress.ProgressEvent"/>.
+	/// </summary>
 	public class ProgressEventArgs : EventArgs
 	{
 		private int _percentDone;
@@ -16,7 +18,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			_isComplete = info.isComplete;
 		}
 
-		/// <summary>How much of the operation is done, in percent.</summary>
+		/// <summary>
+		/// How much of the operation is done, in percent.
+		/// </summary>
 		public int PercentDone
 		{
 			get
@@ -25,7 +29,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Whether the operation is complete.</summary>
+		/// <summary>
+		/// Whether the operation is complete.
+		/// </summary>
 		public bool IsComplete
 		{
 			get
@@ -35,7 +41,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 	}
 
-	/// <summary>Data of <see cref="ImagXpress.ImageStatusEvent"/>.</summary>
+	/// <summary>
+	/// Data of <see cref="ImagXpress.ImageStatusEvent"/>.
+	/// </summary>
 	public class ImageStatusEventArgs : EventArgs
 	{
 		private bool _loaded;
@@ -47,7 +55,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			_saved = info.saved;
 		}
 
-		/// <summary>Whether the image was loaded.</summary>
+		/// <summary>
+		/// Whether the image was loaded.
+		/// </summary>
 		public bool Loaded
 		{
 			get
@@ -56,7 +66,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Whether the image was saved.</summary>
+		/// <summary>
+		/// Whether the image was saved.
+		/// </summary>
 		public bool Saved
 		{
 			get
@@ -66,7 +78,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 	}
 
-	/// <summary>Data of <see cref="ImageXView.ScrollEvent"/>.</summary>
+	/// <summary>
+	/// Data of <see cref="ImageXView.ScrollEvent"/>.
+	/// </summary>
 	public class ScrollEventArgs : EventArgs
 	{
 		private ScrollBars _scrollBar;
@@ -80,7 +94,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			_scrollPosition = scrollPosition;
 		}
 
-		/// <summary>The scroll bar, or bars, that moved.</summary>
+		/// <summary>
+		/// The scroll bar, or bars, that moved.
+		/// </summary>
 		public ScrollBars ScrollBar
 		{
 			get
@@ -89,7 +105,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The kind of scroll.</summary>
+		/// <summary>
+		/// The kind of scroll.
+		/// </summary>
 		public ScrollEventType Type
 		{
 			get
@@ -98,7 +116,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The scroll position after the scroll.</summary>
+		/// <summary>
+		/// The scroll position after the scroll.
+		/// </summary>
 		public Point ScrollPosition
 		{
 			get
@@ -108,7 +128,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 	}
 
-	/// <summary>Data of <see cref="ImageXView.PaintImage"/>.</summary>
+	/// <summary>
+	/// Data of <see cref="ImageXView.PaintImage"/>.
+	/// </summary>
 	public class PaintImageEventArgs : EventArgs
 	{
 		private Graphics _graphics;
@@ -126,7 +148,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			_zoomFactor = zoomFactor;
 		}
 
-		/// <summary>The Graphics the view was painted with; drawing on it shows in the view.</summary>
+		/// <summary>
+		/// The Graphics the view was painted with; drawing on it shows in the view.
+		/// </summary>
 		public Graphics Graphics
 		{
 			get
@@ -135,7 +159,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The view's client rectangle.</summary>
+		/// <summary>
+		/// The view's client rectangle.
+		/// </summary>
 		public Rectangle ScreenRectangle
 		{
 			get
@@ -144,7 +170,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The part of the image shown, in image pixels.</summary>
+		/// <summary>
+		/// The part of the image shown, in image pixels.
+		/// </summary>
 		public Rectangle ImageRectangle
 		{
 			get
@@ -153,7 +181,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The part of the view that was painted.</summary>
+		/// <summary>
+		/// The part of the view that was painted.
+		/// </summary>
 		public Rectangle UpdateRectangle
 		{
 			get
@@ -162,7 +192,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The zoom the image was drawn at.</summary>
+		/// <summary>
+		/// The zoom the image was drawn at.
+		/// </summary>
 		public double ZoomFactor
 		{
 			get
@@ -172,7 +204,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 	}
 
-	/// <summary>Data of <see cref="ImageXView.PrintImage"/>.</summary>
+	/// <summary>
+	/// Data of <see cref="ImageXView.PrintImage"/>.
+	/// </summary>
 	public class PrintImageEventArgs : EventArgs
 	{
 		private Graphics _graphics;
@@ -190,7 +224,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			_printType = printType;
 		}
 
-		/// <summary>The Graphics the image was printed on.</summary>
+		/// <summary>
+		/// The Graphics the image was printed on.
+		/// </summary>
 		public Graphics Graphics
 		{
 			get
@@ -199,7 +235,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Where the image was printed, in <see cref="Units"/>.</summary>
+		/// <summary>
+		/// Where the image was printed, in <see cref="Units"/>.
+		/// </summary>
 		public Rectangle PrintRectangle
 		{
 			get
@@ -208,7 +246,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The unit of <see cref="PrintRectangle"/>.</summary>
+		/// <summary>
+		/// The unit of <see cref="PrintRectangle"/>.
+		/// </summary>
 		public GraphicsUnit Units
 		{
 			get
@@ -217,7 +257,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The part of the image printed, in image pixels.</summary>
+		/// <summary>
+		/// The part of the image printed, in image pixels.
+		/// </summary>
 		public Rectangle ImageRectangle
 		{
 			get
@@ -226,7 +268,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The print type asked for.</summary>
+		/// <summary>
+		/// The print type asked for.
+		/// </summary>
 		public PrintType PrintType
 		{
 			get
@@ -236,7 +280,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 	}
 
-	/// <summary>Data of <see cref="ImageXView.ToolbarContextMenuSelectEvent"/>.</summary>
+	/// <summary>
+	/// Data of <see cref="ImageXView.ToolbarContextMenuSelectEvent"/>.
+	/// </summary>
 	public class ToolbarContextMenuEventArgs : EventArgs
 	{
 		internal ToolbarContextMenuEventArgs(ToolbarEventInfo info)
@@ -244,7 +290,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 	}
 
-	/// <summary>Data of <see cref="ImageXView.ToolbarEvent"/>.</summary>
+	/// <summary>
+	/// Data of <see cref="ImageXView.ToolbarEvent"/>.
+	/// </summary>
 	public class ToolbarEventArgs : EventArgs
 	{
 		internal ToolbarEventArgs(ToolbarEventInfo info)
@@ -252,7 +300,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 	}
 
-	/// <summary>Data of <see cref="ImageXView.ToolbarOpenEvent"/>.</summary>
+	/// <summary>
+	/// Data of <see cref="ImageXView.ToolbarOpenEvent"/>.
+	/// </summary>
 	public class ToolbarOpenEventArgs : EventArgs
 	{
 		internal ToolbarOpenEventArgs(ToolbarEventInfo info)
@@ -260,7 +310,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 	}
 
-	/// <summary>Data of <see cref="ImageXView.ToolbarCloseEvent"/>.</summary>
+	/// <summary>
+	/// Data of <see cref="ImageXView.ToolbarCloseEvent"/>.
+	/// </summary>
 	public class ToolbarCloseEventArgs : EventArgs
 	{
 		internal ToolbarCloseEventArgs(ToolbarEventInfo info)
@@ -268,7 +320,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 	}
 
-	/// <summary>Data of <see cref="ImageXView.ToolEvent"/>.</summary>
+	/// <summary>
+	/// Data of <see cref="ImageXView.ToolEvent"/>.
+	/// </summary>
 	public class ToolEventArgs : EventArgs
 	{
 		private Tool _tool;
@@ -278,7 +332,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			_tool = info.tool;
 		}
 
-		/// <summary>The tool that was used.</summary>
+		/// <summary>
+		/// The tool that was used.
+		/// </summary>
 		public Tool Tool
 		{
 			get
@@ -288,7 +344,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 	}
 
-	/// <summary>Data of <see cref="ImageXView.AutoResizeChanged"/>.</summary>
+	/// <summary>
+	/// Data of <see cref="ImageXView.AutoResizeChanged"/>.
+	/// </summary>
 	public class AutoResizeChangedEventArgs : EventArgs
 	{
 		private AutoResizeType _autoResize;
@@ -298,7 +356,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			_autoResize = info.autoResize;
 		}
 
-		/// <summary>The new resize mode.</summary>
+		/// <summary>
+		/// The new resize mode.
+		/// </summary>
 		public AutoResizeType AutoResize
 		{
 			get
@@ -308,7 +368,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 	}
 
-	/// <summary>Data of <see cref="ImageXView.ZoomFactorChanged"/>.</summary>
+	/// <summary>
+	/// Data of <see cref="ImageXView.ZoomFactorChanged"/>.
+	/// </summary>
 	public class ZoomFactorChangedEventArgs : EventArgs
 	{
 		private double _zoomFactor;
@@ -318,7 +380,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			_zoomFactor = info.zoomFactor;
 		}
 
-		/// <summary>The new zoom.</summary>
+		/// <summary>
+		/// The new zoom.
+		/// </summary>
 		public double ZoomFactor
 		{
 			get
@@ -328,7 +392,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 	}
 
-	/// <summary>Data of <see cref="ImageXView.ScrollbarVisibleChanged"/>.</summary>
+	/// <summary>
+	/// Data of <see cref="ImageXView.ScrollbarVisibleChanged"/>.
+	/// </summary>
 	public class ScrollbarVisibleChangedEventArgs : EventArgs
 	{
 		internal ScrollbarVisibleChangedEventArgs(ScrollbarVisibleChangedEventInfo info)
@@ -336,7 +402,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 	}
 
-	/// <summary>Data of <see cref="ImageXView.Resized"/>.</summary>
+	/// <summary>
+	/// Data of <see cref="ImageXView.Resized"/>.
+	/// </summary>
 	public class ResizedEventArgs : EventArgs
 	{
 		private int _width;
@@ -348,7 +416,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			_height = info.height;
 		}
 
-		/// <summary>The new client width of the view.</summary>
+		/// <summary>
+		/// The new client width of the view.
+		/// </summary>
 		public int Width
 		{
 			get
@@ -357,7 +427,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The new client height of the view.</summary>
+		/// <summary>
+		/// The new client height of the view.
+		/// </summary>
 		public int Height
 		{
 			get

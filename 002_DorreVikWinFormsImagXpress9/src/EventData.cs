@@ -21,7 +21,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		ZoomFactorChangedEvent = 11,
 		ScrollbarVisibleChangedEvent = 12,
 		ResizedEvent = 13,
-		/// <summary>Equal to WM_PAINT, the id under which the view enables this event.</summary>
+		/// <summary>
+		/// Equal to WM_PAINT, the id under which the view enables this event.
+		/// </summary>
 		PaintImageEvent = 0x000F,
 	}
 
@@ -66,21 +68,27 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 	}
 
-	/// <summary>Progress of a load or save.</summary>
+	/// <summary>
+	/// Progress of a load or save.
+	/// </summary>
 	internal struct ProgressEventInfo
 	{
 		internal int percentDone;
 		internal bool isComplete;
 	}
 
-	/// <summary>A change of an image's status: it was loaded or saved.</summary>
+	/// <summary>
+	/// A change of an image's status: it was loaded or saved.
+	/// </summary>
 	internal struct ImageStatusEventInfo
 	{
 		internal bool loaded;
 		internal bool saved;
 	}
 
-	/// <summary>A scroll of the view: the WinForms scroll event type, the bar (0 when none is named) and the moves.</summary>
+	/// <summary>
+	/// A scroll of the view: the WinForms scroll event type, the bar (0 when none is named) and the moves.
+	/// </summary>
 	internal struct ScrollEventInfo
 	{
 		internal int ScrollBarCode;
@@ -89,7 +97,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal int nDeltaY;
 	}
 
-	/// <summary>A paint of the view: the device context drawn on and the rectangles of the paint.</summary>
+	/// <summary>
+	/// A paint of the view: the device context drawn on and the rectangles of the paint.
+	/// </summary>
 	internal struct PaintImageEventInfo
 	{
 		internal IntPtr hDC;
@@ -99,7 +109,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal double zoomFactor;
 	}
 
-	/// <summary>A print of the view's image: the device context and the rectangles of the print.</summary>
+	/// <summary>
+	/// A print of the view's image: the device context and the rectangles of the print.
+	/// </summary>
 	internal struct PrintImageEventInfo
 	{
 		internal IntPtr hDC;
@@ -109,35 +121,47 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal PrintType printType;
 	}
 
-	/// <summary>An event of the engine's floating toolbar or its menu, which carries no data.</summary>
+	/// <summary>
+	/// An event of the engine's floating toolbar or its menu, which carries no data.
+	/// </summary>
 	internal struct ToolbarEventInfo
 	{
 	}
 
-	/// <summary>The tool that was used.</summary>
+	/// <summary>
+	/// The tool that was used.
+	/// </summary>
 	internal struct ToolEventInfo
 	{
 		internal Tool tool;
 	}
 
-	/// <summary>The new resize mode of the view.</summary>
+	/// <summary>
+	/// The new resize mode of the view.
+	/// </summary>
 	internal struct AutoResizeChangedEventInfo
 	{
 		internal AutoResizeType autoResize;
 	}
 
-	/// <summary>The new zoom of the view.</summary>
+	/// <summary>
+	/// The new zoom of the view.
+	/// </summary>
 	internal struct ZoomFactorChangedEventInfo
 	{
 		internal double zoomFactor;
 	}
 
-	/// <summary>A change of the view's scroll bars, which carries no data.</summary>
+	/// <summary>
+	/// A change of the view's scroll bars, which carries no data.
+	/// </summary>
 	internal struct ScrollbarVisibleChangedEventInfo
 	{
 	}
 
-	/// <summary>The new client size of the view.</summary>
+	/// <summary>
+	/// The new client size of the view.
+	/// </summary>
 	internal struct ResizedEventInfo
 	{
 		internal int width;

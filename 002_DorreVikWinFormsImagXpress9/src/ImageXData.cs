@@ -11,7 +11,7 @@ namespace DorreVik.WinForms.ImagXpress9
 	public class Resolution
 	{
 		internal ResolutionData _data;
-		private readonly IntPtr _record;
+		private IntPtr _record;
 
 		/// <summary>
 		/// Creates a resolution of <paramref name="x"/> by <paramref name="y"/> dots per <paramref name="units"/>.
@@ -88,7 +88,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		{
 			get
 			{
-				return (_record == IntPtr.Zero) ? _data : ImageXData.ReadRecord(_record).resolution;
+				if (_record == IntPtr.Zero)
+				{
+					return _data;
+				}
+				return ImageXData.ReadRecord(_record).resolution;
 			}
 			set
 			{
@@ -147,7 +151,7 @@ namespace DorreVik.WinForms.ImagXpress9
 	{
 		internal ImageXDataData _data;
 		internal IntPtr _handle;
-		private readonly IntPtr _record;
+		private IntPtr _record;
 		private ImageXDataData _queried;
 		private Resolution _resolution;
 
@@ -178,7 +182,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			_resolution = new Resolution(_data.resolution.x, _data.resolution.y, _data.resolution.units);
 		}
 
-		/// <summary>The width of the image, in pixels.</summary>
+		/// <summary>
+		/// The width of the image, in pixels.
+		/// </summary>
 		public int Width
 		{
 			get
@@ -187,7 +193,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The height of the image, in pixels.</summary>
+		/// <summary>
+		/// The height of the image, in pixels.
+		/// </summary>
 		public int Height
 		{
 			get
@@ -196,7 +204,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The color depth of the image, in bits per pixel.</summary>
+		/// <summary>
+		/// The color depth of the image, in bits per pixel.
+		/// </summary>
 		public int BitsPerPixel
 		{
 			get
@@ -205,7 +215,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The resolution of the image.</summary>
+		/// <summary>
+		/// The resolution of the image.
+		/// </summary>
 		public Resolution Resolution
 		{
 			get
@@ -218,7 +230,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		{
 			get
 			{
-				return (_record == IntPtr.Zero) ? _queried : ReadRecord(_record);
+				if (_record == IntPtr.Zero)
+				{
+					return _queried;
+				}
+				return ReadRecord(_record);
 			}
 		}
 

@@ -8,29 +8,53 @@ namespace DorreVik.WinForms.ImagXpress9
 	/// </summary>
 	public enum TagTypes
 	{
-		/// <summary>8-bit unsigned integers.</summary>
+		/// <summary>
+		/// 8-bit unsigned integers.
+		/// </summary>
 		Byte = 1,
-		/// <summary>7-bit ASCII text ending in NUL.</summary>
+		/// <summary>
+		/// 7-bit ASCII text ending in NUL.
+		/// </summary>
 		Ascii = 2,
-		/// <summary>16-bit unsigned integers.</summary>
+		/// <summary>
+		/// 16-bit unsigned integers.
+		/// </summary>
 		Short = 3,
-		/// <summary>32-bit unsigned integers.</summary>
+		/// <summary>
+		/// 32-bit unsigned integers.
+		/// </summary>
 		Long = 4,
-		/// <summary>Fractions of two 32-bit unsigned integers.</summary>
+		/// <summary>
+		/// Fractions of two 32-bit unsigned integers.
+		/// </summary>
 		Rational = 5,
-		/// <summary>8-bit signed integers.</summary>
+		/// <summary>
+		/// 8-bit signed integers.
+		/// </summary>
 		Sbyte = 6,
-		/// <summary>Bytes of any meaning.</summary>
+		/// <summary>
+		/// Bytes of any meaning.
+		/// </summary>
 		Undefine = 7,
-		/// <summary>16-bit signed integers.</summary>
+		/// <summary>
+		/// 16-bit signed integers.
+		/// </summary>
 		Sshort = 8,
-		/// <summary>32-bit signed integers.</summary>
+		/// <summary>
+		/// 32-bit signed integers.
+		/// </summary>
 		Slong = 9,
-		/// <summary>Fractions of two 32-bit signed integers.</summary>
+		/// <summary>
+		/// Fractions of two 32-bit signed integers.
+		/// </summary>
 		Srational = 10,
-		/// <summary>Single precision floating point numbers.</summary>
+		/// <summary>
+		/// Single precision floating point numbers.
+		/// </summary>
 		Float = 11,
-		/// <summary>Double precision floating point numbers.</summary>
+		/// <summary>
+		/// Double precision floating point numbers.
+		/// </summary>
 		Double = 12,
 	}
 
@@ -45,7 +69,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		private byte _tagLevel;
 		private TagTypes _tagType;
 
-		private readonly object _data;
+		private object _data;
 
 		/// <summary>
 		/// Creates a tag.
@@ -62,7 +86,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			_data = data;
 		}
 
-		/// <summary>The tag number.</summary>
+		/// <summary>
+		/// The tag number.
+		/// </summary>
 		public int TagNumber
 		{
 			get
@@ -71,7 +97,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The level of the tag.</summary>
+		/// <summary>
+		/// The level of the tag.
+		/// </summary>
 		public byte TagLevel
 		{
 			get
@@ -80,7 +108,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The type of the tag data.</summary>
+		/// <summary>
+		/// The type of the tag data.
+		/// </summary>
 		public TagTypes TagType
 		{
 			get
@@ -89,7 +119,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The tag data.</summary>
+		/// <summary>
+		/// The tag data.
+		/// </summary>
 		public object Data
 		{
 			get
@@ -98,59 +130,81 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The number of values of the tag; a rational counts as one value.</summary>
+		/// <summary>
+		/// The number of values of the tag; a rational counts as one value.
+		/// </summary>
 		public int TagElementsCount
 		{
 			get
 			{
 				int length = ((Array)_data).Length;
-				return (TagType == TagTypes.Rational || TagType == TagTypes.Srational) ? length / 2 : length;
+				if (TagType == TagTypes.Rational || TagType == TagTypes.Srational)
+				{
+					return length / 2;
+				}
+				return length;
 			}
 		}
 
-		/// <summary>The data of an Sbyte tag.</summary>
+		/// <summary>
+		/// The data of an Sbyte tag.
+		/// </summary>
 		public sbyte[] GetSBytesTag()
 		{
 			return (sbyte[])_data;
 		}
 
-		/// <summary>The data of a Byte, Ascii or Undefine tag.</summary>
+		/// <summary>
+		/// The data of a Byte, Ascii or Undefine tag.
+		/// </summary>
 		public byte[] GetTagBytes()
 		{
 			return (byte[])_data;
 		}
 
-		/// <summary>The data of an Sshort tag.</summary>
+		/// <summary>
+		/// The data of an Sshort tag.
+		/// </summary>
 		public short[] GetTagInt16()
 		{
 			return (short[])_data;
 		}
 
-		/// <summary>The data of a Short tag.</summary>
+		/// <summary>
+		/// The data of a Short tag.
+		/// </summary>
 		public ushort[] GetUInt16Tag()
 		{
 			return (ushort[])_data;
 		}
 
-		/// <summary>The data of a Long or Rational tag.</summary>
+		/// <summary>
+		/// The data of a Long or Rational tag.
+		/// </summary>
 		public uint[] GetUint32Tag()
 		{
 			return (uint[])_data;
 		}
 
-		/// <summary>The data of an Slong or Srational tag.</summary>
+		/// <summary>
+		/// The data of an Slong or Srational tag.
+		/// </summary>
 		public int[] GetTagInt32()
 		{
 			return (int[])_data;
 		}
 
-		/// <summary>The data of a Float tag.</summary>
+		/// <summary>
+		/// The data of a Float tag.
+		/// </summary>
 		public float[] GetTagFloat()
 		{
 			return (float[])_data;
 		}
 
-		/// <summary>The data of a Double tag.</summary>
+		/// <summary>
+		/// The data of a Double tag.
+		/// </summary>
 		public double[] GetTagDouble()
 		{
 			return (double[])_data;
@@ -162,7 +216,9 @@ namespace DorreVik.WinForms.ImagXpress9
 	/// </summary>
 	public class ImageXTagCollection : CollectionBase
 	{
-		/// <summary>Adds a tag to the collection.</summary>
+		/// <summary>
+		/// Adds a tag to the collection.
+		/// </summary>
 		public void NewAdd(ImageXTag tag)
 		{
 			List.Add(tag);
@@ -196,7 +252,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			_dataField = data;
 		}
 
-		/// <summary>The IPTC record number.</summary>
+		/// <summary>
+		/// The IPTC record number.
+		/// </summary>
 		public byte Record
 		{
 			get
@@ -205,7 +263,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The data set number within the record.</summary>
+		/// <summary>
+		/// The data set number within the record.
+		/// </summary>
 		public byte DataSet
 		{
 			get
@@ -214,16 +274,24 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The type of the data: Ascii for text, Undefine for bytes.</summary>
+		/// <summary>
+		/// The type of the data: Ascii for text, Undefine for bytes.
+		/// </summary>
 		public TagTypes DataSetType
 		{
 			get
 			{
-				return (DataField is string) ? TagTypes.Ascii : TagTypes.Undefine;
+				if (DataField is string)
+				{
+					return TagTypes.Ascii;
+				}
+				return TagTypes.Undefine;
 			}
 		}
 
-		/// <summary>The length of the data, in bytes.</summary>
+		/// <summary>
+		/// The length of the data, in bytes.
+		/// </summary>
 		public int DataSetLength
 		{
 			get
@@ -232,7 +300,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The data.</summary>
+		/// <summary>
+		/// The data.
+		/// </summary>
 		public object DataField
 		{
 			get
@@ -247,7 +317,9 @@ namespace DorreVik.WinForms.ImagXpress9
 	/// </summary>
 	public class ImageXIptcCollection : CollectionBase
 	{
-		/// <summary>Adds a data set to the collection.</summary>
+		/// <summary>
+		/// Adds a data set to the collection.
+		/// </summary>
 		public void Add(ImageXIptcData data)
 		{
 			List.Add(data);
@@ -262,14 +334,18 @@ namespace DorreVik.WinForms.ImagXpress9
 		private string _calsId;
 		private string _calsData;
 
-		/// <summary>Creates a CALS tag.</summary>
+		/// <summary>
+		/// Creates a CALS tag.
+		/// </summary>
 		public ImageCalsTag(string calsId, string calsData)
 		{
 			_calsId = calsId;
 			_calsData = calsData;
 		}
 
-		/// <summary>The tag id.</summary>
+		/// <summary>
+		/// The tag id.
+		/// </summary>
 		public string CalsId
 		{
 			get
@@ -278,7 +354,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>The tag data.</summary>
+		/// <summary>
+		/// The tag data.
+		/// </summary>
 		public string CalsData
 		{
 			get
@@ -293,7 +371,9 @@ namespace DorreVik.WinForms.ImagXpress9
 	/// </summary>
 	public class ImageCalsCollection : CollectionBase
 	{
-		/// <summary>Adds a CALS tag to the collection.</summary>
+		/// <summary>
+		/// Adds a CALS tag to the collection.
+		/// </summary>
 		public void Add(ImageCalsTag tag)
 		{
 			List.Add(tag);

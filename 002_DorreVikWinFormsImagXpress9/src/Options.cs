@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 
 namespace DorreVik.WinForms.ImagXpress9
 {
@@ -20,7 +19,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		private CadOptions _cad;
 		private FormatOptions _hdPhoto;
 
-		/// <summary>Creates load options with the defaults.</summary>
+		/// <summary>
+		/// Creates load options with the defaults.
+		/// </summary>
 		public LoadOptions()
 		{
 			_internet = new FormatOptions();
@@ -43,7 +44,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		{
 		}
 
-		/// <summary>Options for images read over the internet.</summary>
+		/// <summary>
+		/// Options for images read over the internet.
+		/// </summary>
 		public FormatOptions Internet
 		{
 			get
@@ -52,7 +55,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for JPEG images.</summary>
+		/// <summary>
+		/// Options for JPEG images.
+		/// </summary>
 		public FormatOptions Jpeg
 		{
 			get
@@ -61,7 +66,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for metafiles.</summary>
+		/// <summary>
+		/// Options for metafiles.
+		/// </summary>
 		public FormatOptions Metafile
 		{
 			get
@@ -70,7 +77,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for PDF documents.</summary>
+		/// <summary>
+		/// Options for PDF documents.
+		/// </summary>
 		public FormatOptions Pdf
 		{
 			get
@@ -79,7 +88,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for PIC images.</summary>
+		/// <summary>
+		/// Options for PIC images.
+		/// </summary>
 		public FormatOptions Pic
 		{
 			get
@@ -88,7 +99,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for raw images.</summary>
+		/// <summary>
+		/// Options for raw images.
+		/// </summary>
 		public FormatOptions Raw
 		{
 			get
@@ -97,7 +110,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for TIFF images.</summary>
+		/// <summary>
+		/// Options for TIFF images.
+		/// </summary>
 		public FormatOptions Tiff
 		{
 			get
@@ -106,7 +121,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for JBIG2 images.</summary>
+		/// <summary>
+		/// Options for JBIG2 images.
+		/// </summary>
 		public FormatOptions Jbig2
 		{
 			get
@@ -115,7 +132,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for CAD files.</summary>
+		/// <summary>
+		/// Options for CAD files.
+		/// </summary>
 		public CadOptions Cad
 		{
 			get
@@ -124,7 +143,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for HD Photo images.</summary>
+		/// <summary>
+		/// Options for HD Photo images.
+		/// </summary>
 		public FormatOptions HdPhoto
 		{
 			get
@@ -160,7 +181,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		private FormatOptions _icon;
 		private FormatOptions _hdp;
 
-		/// <summary>Creates save options with the defaults; the format is BMP.</summary>
+		/// <summary>
+		/// Creates save options with the defaults; the format is BMP.
+		/// </summary>
 		public SaveOptions()
 		{
 			_internet = new FormatOptions();
@@ -183,7 +206,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			_hdp = new FormatOptions();
 		}
 
-		/// <summary>The format the image is saved in.</summary>
+		/// <summary>
+		/// The format the image is saved in.
+		/// </summary>
 		public ImageXFormat Format
 		{
 			get
@@ -205,7 +230,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			_data.format = Format;
 		}
 
-		/// <summary>Options for images written over the internet.</summary>
+		/// <summary>
+		/// Options for images written over the internet.
+		/// </summary>
 		public FormatOptions Internet
 		{
 			get
@@ -214,7 +241,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for the annotations saved with the image.</summary>
+		/// <summary>
+		/// Options for the annotations saved with the image.
+		/// </summary>
 		public SaveOptionsAnnotations Annotations
 		{
 			get
@@ -223,7 +252,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for EXIF images.</summary>
+		/// <summary>
+		/// Options for EXIF images.
+		/// </summary>
 		public FormatOptions Exif
 		{
 			get
@@ -232,7 +263,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for GIF images.</summary>
+		/// <summary>
+		/// Options for GIF images.
+		/// </summary>
 		public FormatOptions Gif
 		{
 			get
@@ -241,7 +274,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for JPEG-LS images.</summary>
+		/// <summary>
+		/// Options for JPEG-LS images.
+		/// </summary>
 		public FormatOptions Jls
 		{
 			get
@@ -250,7 +285,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for JPEG 2000 images.</summary>
+		/// <summary>
+		/// Options for JPEG 2000 images.
+		/// </summary>
 		public FormatOptions Jp2
 		{
 			get
@@ -259,7 +296,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for JPEG images.</summary>
+		/// <summary>
+		/// Options for JPEG images.
+		/// </summary>
 		public FormatOptions Jpeg
 		{
 			get
@@ -268,7 +307,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for lossless JPEG images.</summary>
+		/// <summary>
+		/// Options for lossless JPEG images.
+		/// </summary>
 		public FormatOptions Ljp
 		{
 			get
@@ -277,7 +318,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for PDF documents.</summary>
+		/// <summary>
+		/// Options for PDF documents.
+		/// </summary>
 		public FormatOptions Pdf
 		{
 			get
@@ -286,7 +329,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for PNG images.</summary>
+		/// <summary>
+		/// Options for PNG images.
+		/// </summary>
 		public FormatOptions Png
 		{
 			get
@@ -295,7 +340,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for portable bitmaps.</summary>
+		/// <summary>
+		/// Options for portable bitmaps.
+		/// </summary>
 		public FormatOptions Portable
 		{
 			get
@@ -304,7 +351,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for TIFF images.</summary>
+		/// <summary>
+		/// Options for TIFF images.
+		/// </summary>
 		public FormatOptions Tiff
 		{
 			get
@@ -313,7 +362,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for WSQ images.</summary>
+		/// <summary>
+		/// Options for WSQ images.
+		/// </summary>
 		public FormatOptions Wsq
 		{
 			get
@@ -322,7 +373,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for JBIG2 images.</summary>
+		/// <summary>
+		/// Options for JBIG2 images.
+		/// </summary>
 		public FormatOptions Jbig2
 		{
 			get
@@ -331,7 +384,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for PIC images.</summary>
+		/// <summary>
+		/// Options for PIC images.
+		/// </summary>
 		public FormatOptions Pic
 		{
 			get
@@ -340,7 +395,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for DCX images.</summary>
+		/// <summary>
+		/// Options for DCX images.
+		/// </summary>
 		public FormatOptions Dcx
 		{
 			get
@@ -349,7 +406,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for icons.</summary>
+		/// <summary>
+		/// Options for icons.
+		/// </summary>
 		public FormatOptions Icon
 		{
 			get
@@ -358,7 +417,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
-		/// <summary>Options for HD Photo images.</summary>
+		/// <summary>
+		/// Options for HD Photo images.
+		/// </summary>
 		public FormatOptions Hdp
 		{
 			get
@@ -376,7 +437,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal FormatOptionsData _data;
 		private ImageXView _view;
 
-		/// <summary>The view whose annotations are saved with the image.</summary>
+		/// <summary>
+		/// The view whose annotations are saved with the image.
+		/// </summary>
 		public ImageXView View
 		{
 			get
@@ -406,15 +469,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal CadOptionsData _data;
 
 		/// <summary>
-		/// Frees the CAD data the engine handed back with a load, open or view.
+		/// Frees the CAD data the engine handed back with a load, open or view; the engine
+		/// stand-in hands back none.
 		/// </summary>
 		internal void CloseCadDataHandle()
 		{
-			if (_data.dataHandle != IntPtr.Zero)
-			{
-				Marshal.FreeHGlobal(_data.dataHandle);
-				_data.dataHandle = IntPtr.Zero;
-			}
 		}
 	}
 
@@ -423,15 +482,25 @@ namespace DorreVik.WinForms.ImagXpress9
 	/// </summary>
 	public enum ImageXFormat
 	{
-		/// <summary>Windows bitmap.</summary>
+		/// <summary>
+		/// Windows bitmap.
+		/// </summary>
 		Bmp = 0,
-		/// <summary>JPEG.</summary>
+		/// <summary>
+		/// JPEG.
+		/// </summary>
 		Jpeg,
-		/// <summary>TIFF.</summary>
+		/// <summary>
+		/// TIFF.
+		/// </summary>
 		Tif,
-		/// <summary>PNG.</summary>
+		/// <summary>
+		/// PNG.
+		/// </summary>
 		Png,
-		/// <summary>GIF.</summary>
+		/// <summary>
+		/// GIF.
+		/// </summary>
 		Gif,
 	}
 
@@ -452,6 +521,5 @@ namespace DorreVik.WinForms.ImagXpress9
 
 	internal struct CadOptionsData
 	{
-		internal IntPtr dataHandle;
 	}
 }

@@ -17,39 +17,39 @@ namespace DorreVik.WinForms.ImagXpress9
 {
 	internal partial class WorkerImports
 	{
-		private static readonly Dictionary<IntPtr, ImageBuffer> _buffers = new Dictionary<IntPtr, ImageBuffer>();
-		private static readonly Dictionary<IntPtr, int> _savedBlocks = new Dictionary<IntPtr, int>();
+		private static Dictionary<IntPtr, ImageBuffer> _buffers = new Dictionary<IntPtr, ImageBuffer>();
+		private static Dictionary<IntPtr, int> _savedBlocks = new Dictionary<IntPtr, int>();
 		private static int _lastImageId;
 
 		/// <summary>
 		/// The state of one image buffer. Its record, at the image pointer, always describes
-		/// <see cref="Bitmap"/>.
+		/// <see cref="_bitmap"/>.
 		/// </summary>
 		private class ImageBuffer
 		{
-			internal int Id;
-			internal IntPtr Record;
-			internal Workspace Workspace;
-			internal ImageX.ImageXEventsDelegate Events;
-			internal ImageX.ImageChangedDelegate Changed;
-			internal Bitmap Bitmap;
-			internal Bitmap Undo;
-			internal bool UndoEnabled;
-			internal bool EditingPalette;
-			internal bool AutoInvalidate = true;
-			internal bool Cancelled;
-			internal string FileName = String.Empty;
-			internal string Format = String.Empty;
-			internal int PageCount;
-			internal List<ImageXTag> Tags = new List<ImageXTag>();
-			internal int TagIndex = -1;
-			internal List<ImageXIptcData> Iptc = new List<ImageXIptcData>();
-			internal int IptcIndex = -1;
-			internal List<ImageCalsTag> Cals = new List<ImageCalsTag>();
-			internal int CalsIndex = -1;
-			internal List<string> Comments = new List<string>();
-			internal IntPtr CommentBstr;
-			internal string CadFile;
+			internal int _id;
+			internal IntPtr _record;
+			internal Workspace _workspace;
+			internal ImageX.ImageXEventsDelegate _events;
+			internal ImageX.ImageChangedDelegate _changed;
+			internal Bitmap _bitmap;
+			internal Bitmap _undo;
+			internal bool _undoEnabled;
+			internal bool _editingPalette;
+			internal bool _autoInvalidate = true;
+			internal bool _cancelled;
+			internal string _fileName = String.Empty;
+			internal string _format = String.Empty;
+			internal int _pageCount;
+			internal List<ImageXTag> _tags = new List<ImageXTag>();
+			internal int _tagIndex = -1;
+			internal List<ImageXIptcData> _iptc = new List<ImageXIptcData>();
+			internal int _iptcIndex = -1;
+			internal List<ImageCalsTag> _cals = new List<ImageCalsTag>();
+			internal int _calsIndex = -1;
+			internal List<string> _comments = new List<string>();
+			internal IntPtr _commentBstr;
+			internal string _cadFile;
 		}
 
 		/// <summary>
@@ -57,11 +57,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private class Picture
 		{
-			internal Bitmap Bitmap;
-			internal SizeF Dpi;
-			internal List<ImageXTag> Tags = new List<ImageXTag>();
-			internal List<ImageXIptcData> Iptc = new List<ImageXIptcData>();
-			internal List<string> Comments = new List<string>();
+			internal Bitmap _bitmap;
+			internal SizeF _dpi;
+			internal List<ImageXTag> _tags = new List<ImageXTag>();
+			internal List<ImageXIptcData> _iptc = new List<ImageXIptcData>();
+			internal List<string> _comments = new List<string>();
 		}
 
 		private static ImageBuffer FindBuffer(int imageId)
@@ -70,7 +70,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				foreach (ImageBuffer buffer in _buffers.Values)
 				{
-					if (buffer.Id == imageId)
+					if (buffer._id == imageId)
 					{
 						return buffer;
 					}
@@ -80,6 +80,18 @@ namespace DorreVik.WinForms.ImagXpress9
 		}
 
 		#region Buffer helpers
+
+		/// <summary>
+		/// The workspace of <paramref name="buffer"/>; null when there is no buffer.
+		/// </summary>
+		private static Workspace WorkspaceOf(ImageBuffer buffer)
+		{
+			if (buffer == null)
+			{
+				return null;
+			}
+			return buffer._workspace;
+		}
 
 		private static PixelFormat PixelFormatOf(int bitsPerPixel)
 		{
@@ -146,16 +158,20 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		private static int ByteSize(Bitmap bitmap)
 		{
-			return (bitmap == null) ? 0 : (bitmap.Width * Image.GetPixelFormatSize(bitmap.PixelFormat) + 31) / 32 * 4 * bitmap.Height;
+			if (bitmap == null)
+			{
+				return 0;
+			}
+			return (bitmap.Width * Image.GetPixelFormatSize(bitmap.PixelFormat) + 31) / 32 * 4 * bitmap.Height;
 		}
 
 		private static void SetResolution(ImageBuffer buffer, float x, float y, GraphicsUnit units)
 		{
-			ImageXDataData record = ImageXData.ReadRecord(buffer.Record);
+			ImageXDataData record = ImageXData.ReadRecord(buffer._record);
 			record.resolution.x = x;
 			record.resolution.y = y;
 			record.resolution.units = units;
-			Marshal.StructureToPtr(record, buffer.Record, false);
+			Marshal.StructureToPtr(record, buffer._record, false);
 		}
 
 		/// <summary>
@@ -163,7 +179,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static SizeF Dpi(ImageBuffer buffer)
 		{
-			ResolutionData data = ImageXData.ReadRecord(buffer.Record).resolution;
+			ResolutionData data = ImageXData.ReadRecord(buffer._record).resolution;
 			Resolution resolution = new Resolution(data.x, data.y, data.units);
 			resolution.Units = GraphicsUnit.Inch;
 			return resolution.Dimensions;
@@ -175,28 +191,28 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static void Replace(ImageBuffer buffer, Bitmap bitmap, bool undoable)
 		{
-			if (undoable && buffer.UndoEnabled)
+			if (undoable && buffer._undoEnabled)
 			{
-				if (buffer.Undo != null)
+				if (buffer._undo != null)
 				{
-					buffer.Undo.Dispose();
+					buffer._undo.Dispose();
 				}
-				buffer.Undo = buffer.Bitmap;
+				buffer._undo = buffer._bitmap;
 			}
 			else
 			{
-				if (buffer.Bitmap != null)
+				if (buffer._bitmap != null)
 				{
-					buffer.Bitmap.Dispose();
+					buffer._bitmap.Dispose();
 				}
-				if (buffer.Undo != null && !undoable)
+				if (buffer._undo != null && !undoable)
 				{
-					buffer.Undo.Dispose();
-					buffer.Undo = null;
+					buffer._undo.Dispose();
+					buffer._undo = null;
 				}
 			}
-			buffer.Bitmap = bitmap;
-			buffer.EditingPalette = false;
+			buffer._bitmap = bitmap;
+			buffer._editingPalette = false;
 			ImageChanged(buffer);
 		}
 
@@ -206,19 +222,28 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static void ImageChanged(ImageBuffer buffer)
 		{
-			ImageXDataData record = ImageXData.ReadRecord(buffer.Record);
-			record.width = (buffer.Bitmap == null) ? 0 : buffer.Bitmap.Width;
-			record.height = (buffer.Bitmap == null) ? 0 : buffer.Bitmap.Height;
-			record.bitsPerPixel = (buffer.Bitmap == null) ? 0 : Image.GetPixelFormatSize(buffer.Bitmap.PixelFormat);
-			Marshal.StructureToPtr(record, buffer.Record, false);
-
-			if (buffer.Changed != null)
+			ImageXDataData record = ImageXData.ReadRecord(buffer._record);
+			if (buffer._bitmap == null)
 			{
-				buffer.Changed(ByteSize(buffer.Bitmap), ByteSize(buffer.Undo));
+				record.width = 0;
+				record.height = 0;
+				record.bitsPerPixel = 0;
 			}
-			if (buffer.AutoInvalidate)
+			else
 			{
-				InvalidateViews(buffer.Id);
+				record.width = buffer._bitmap.Width;
+				record.height = buffer._bitmap.Height;
+				record.bitsPerPixel = Image.GetPixelFormatSize(buffer._bitmap.PixelFormat);
+			}
+			Marshal.StructureToPtr(record, buffer._record, false);
+
+			if (buffer._changed != null)
+			{
+				buffer._changed(ByteSize(buffer._bitmap), ByteSize(buffer._undo));
+			}
+			if (buffer._autoInvalidate)
+			{
+				InvalidateViews(buffer._id);
 			}
 		}
 
@@ -229,15 +254,15 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static bool Proceed(ImageBuffer buffer)
 		{
-			int step = buffer.Workspace.ProgressPercent;
-			for (int percent = step; percent < 100 && buffer.Events != null && buffer.Workspace.ProgressEnabled && !buffer.Cancelled; percent += step)
+			int step = buffer._workspace._progressPercent;
+			for (int percent = step; percent < 100 && buffer._events != null && buffer._workspace._progressEnabled && !buffer._cancelled; percent += step)
 			{
 				EventData data = new EventData();
 				data.Id = IxEventId.ProgressEvent;
 				data.progress.percentDone = percent;
-				buffer.Events(ref data);
+				buffer._events(ref data);
 			}
-			return !buffer.Cancelled;
+			return !buffer._cancelled;
 		}
 
 		/// <summary>
@@ -246,23 +271,23 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static void RaiseDone(ImageBuffer buffer, bool loaded)
 		{
-			if (buffer.Events == null)
+			if (buffer._events == null)
 			{
 				return;
 			}
 			EventData data = new EventData();
-			if (buffer.Workspace.ProgressEnabled)
+			if (buffer._workspace._progressEnabled)
 			{
 				data.Id = IxEventId.ProgressEvent;
 				data.progress.percentDone = 100;
 				data.progress.isComplete = true;
-				buffer.Events(ref data);
+				buffer._events(ref data);
 			}
 			data = new EventData();
 			data.Id = IxEventId.ImageStatusEvent;
 			data.imageStatus.loaded = loaded;
 			data.imageStatus.saved = !loaded;
-			buffer.Events(ref data);
+			buffer._events(ref data);
 		}
 
 		#endregion
@@ -280,18 +305,18 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 
 			ImageBuffer buffer = new ImageBuffer();
-			buffer.Workspace = workspace;
-			buffer.Record = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(ImageXDataData)));
+			buffer._workspace = workspace;
+			buffer._record = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(ImageXDataData)));
 			ImageXDataData record = new ImageXDataData();
 			record.resolution.units = GraphicsUnit.Inch;
-			Marshal.StructureToPtr(record, buffer.Record, false);
+			Marshal.StructureToPtr(record, buffer._record, false);
 			lock (_sync)
 			{
-				buffer.Id = ++_lastImageId;
-				_buffers.Add(buffer.Record, buffer);
+				buffer._id = ++_lastImageId;
+				_buffers.Add(buffer._record, buffer);
 			}
-			imageId = buffer.Id;
-			imagePointer = buffer.Record;
+			imageId = buffer._id;
+			imagePointer = buffer._record;
 			return Result.Ok;
 		}
 
@@ -302,7 +327,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Result.ErrorInternalFailure;
 			}
-			buffer.Events = callback;
+			buffer._events = callback;
 			return Result.Ok;
 		}
 
@@ -313,7 +338,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Result.ErrorInternalFailure;
 			}
-			buffer.Changed = callback;
+			buffer._changed = callback;
 			return Result.Ok;
 		}
 
@@ -322,8 +347,8 @@ namespace DorreVik.WinForms.ImagXpress9
 			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer != null)
 			{
-				buffer.Events = null;
-				buffer.Changed = null;
+				buffer._events = null;
+				buffer._changed = null;
 			}
 		}
 
@@ -338,19 +363,19 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				_buffers.Remove(image);
 			}
-			if (buffer.Bitmap != null)
+			if (buffer._bitmap != null)
 			{
-				buffer.Bitmap.Dispose();
+				buffer._bitmap.Dispose();
 			}
-			if (buffer.Undo != null)
+			if (buffer._undo != null)
 			{
-				buffer.Undo.Dispose();
+				buffer._undo.Dispose();
 			}
-			if (buffer.CommentBstr != IntPtr.Zero)
+			if (buffer._commentBstr != IntPtr.Zero)
 			{
-				Marshal.FreeBSTR(buffer.CommentBstr);
+				Marshal.FreeBSTR(buffer._commentBstr);
 			}
-			Marshal.FreeHGlobal(buffer.Record);
+			Marshal.FreeHGlobal(buffer._record);
 		}
 
 		/// <summary>
@@ -362,7 +387,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			ImageBuffer buffer = FindBuffer(imageId);
 			if (buffer != null)
 			{
-				IX_DisposeImageBuffer(buffer.Record);
+				IX_DisposeImageBuffer(buffer._record);
 			}
 		}
 
@@ -375,23 +400,27 @@ namespace DorreVik.WinForms.ImagXpress9
 				return Result.ErrorInternalFailure;
 			}
 
-			Marshal.StructureToPtr(ImageXData.ReadRecord(source.Record), destination.Record, false);
-			destination.FileName = source.FileName;
-			destination.Format = source.Format;
-			destination.PageCount = source.PageCount;
-			destination.Tags = new List<ImageXTag>(source.Tags);
-			destination.Iptc = new List<ImageXIptcData>(source.Iptc);
-			destination.Cals = new List<ImageCalsTag>(source.Cals);
-			destination.Comments = new List<string>(source.Comments);
-			Replace(destination, Copy(source.Bitmap), false);
+			Marshal.StructureToPtr(ImageXData.ReadRecord(source._record), destination._record, false);
+			destination._fileName = source._fileName;
+			destination._format = source._format;
+			destination._pageCount = source._pageCount;
+			destination._tags = new List<ImageXTag>(source._tags);
+			destination._iptc = new List<ImageXIptcData>(source._iptc);
+			destination._cals = new List<ImageCalsTag>(source._cals);
+			destination._comments = new List<string>(source._comments);
+			Replace(destination, Copy(source._bitmap), false);
 			return Result.Ok;
 		}
 
 		internal static Result IX_GetImageAutoInvalidate(IntPtr image, out bool value)
 		{
 			ImageBuffer buffer = Find(_buffers, image);
-			value = buffer != null && buffer.AutoInvalidate;
-			return (buffer == null) ? Result.ErrorInternalFailure : Result.Ok;
+			value = buffer != null && buffer._autoInvalidate;
+			if (buffer == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			return Result.Ok;
 		}
 
 		internal static Result IX_SetImageAutoInvalidate(IntPtr image, bool value)
@@ -401,7 +430,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Result.ErrorInternalFailure;
 			}
-			buffer.AutoInvalidate = value;
+			buffer._autoInvalidate = value;
 			return Result.Ok;
 		}
 
@@ -410,16 +439,20 @@ namespace DorreVik.WinForms.ImagXpress9
 			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer != null)
 			{
-				buffer.EditingPalette = false;
-				InvalidateViews(buffer.Id);
+				buffer._editingPalette = false;
+				InvalidateViews(buffer._id);
 			}
 		}
 
 		internal static Result IX_GetUndoEnabled(IntPtr image, out bool value)
 		{
 			ImageBuffer buffer = Find(_buffers, image);
-			value = buffer != null && buffer.UndoEnabled;
-			return (buffer == null) ? Result.ErrorInternalFailure : Result.Ok;
+			value = buffer != null && buffer._undoEnabled;
+			if (buffer == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			return Result.Ok;
 		}
 
 		internal static Result IX_SetUndoEnabled(IntPtr image, bool value)
@@ -429,11 +462,11 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Result.ErrorInternalFailure;
 			}
-			buffer.UndoEnabled = value;
-			if (!value && buffer.Undo != null)
+			buffer._undoEnabled = value;
+			if (!value && buffer._undo != null)
 			{
-				buffer.Undo.Dispose();
-				buffer.Undo = null;
+				buffer._undo.Dispose();
+				buffer._undo = null;
 				ImageChanged(buffer);
 			}
 			return Result.Ok;
@@ -446,13 +479,13 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Result.ErrorInternalFailure;
 			}
-			if (buffer.Undo == null)
+			if (buffer._undo == null)
 			{
-				return Fail(buffer.Workspace, Result.ErrorNoImage, "IX_Undo", "there is no change to undo");
+				return Fail(buffer._workspace, Result.ErrorNoImage, "IX_Undo", "there is no change to undo");
 			}
-			Bitmap current = buffer.Bitmap;
-			buffer.Bitmap = buffer.Undo;
-			buffer.Undo = null;
+			Bitmap current = buffer._bitmap;
+			buffer._bitmap = buffer._undo;
+			buffer._undo = null;
 			if (current != null)
 			{
 				current.Dispose();
@@ -468,7 +501,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Result.ErrorInternalFailure;
 			}
-			buffer.Cancelled = true;
+			buffer._cancelled = true;
 			return Result.Ok;
 		}
 
@@ -486,7 +519,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			PixelFormat format = PixelFormatOf(bitsPerPixel);
 			if (format == PixelFormat.Undefined || width < 1 || height < 1)
 			{
-				return Fail(buffer.Workspace, Result.ErrorInvalidOption, "IX_CreateImage", "size or depth out of range");
+				return Fail(buffer._workspace, Result.ErrorInvalidOption, "IX_CreateImage", "size or depth out of range");
 			}
 
 			Color color = ColorTranslator.FromOle(oleBackColor);
@@ -507,9 +540,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 
 			SetResolution(buffer, resolution.x, resolution.y, resolution.units);
-			buffer.FileName = String.Empty;
-			buffer.Format = String.Empty;
-			buffer.PageCount = 1;
+			buffer._fileName = String.Empty;
+			buffer._format = String.Empty;
+			buffer._pageCount = 1;
 			Replace(buffer, bitmap, false);
 			return Result.Ok;
 		}
@@ -524,7 +557,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			PixelFormat format = PixelFormatOf(bitsPerPixel);
 			if (format == PixelFormat.Undefined)
 			{
-				return Fail(buffer.Workspace, Result.ErrorInvalidOption, "IX_LoadBitmap", "depth out of range");
+				return Fail(buffer._workspace, Result.ErrorInvalidOption, "IX_LoadBitmap", "depth out of range");
 			}
 
 			Bitmap bitmap = new Bitmap(width, height, format);
@@ -548,7 +581,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 			bitmap.UnlockBits(bits);
 
-			buffer.PageCount = 1;
+			buffer._pageCount = 1;
 			Replace(buffer, bitmap, false);
 			return Result.Ok;
 		}
@@ -575,20 +608,33 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 			if (hBitmap == IntPtr.Zero)
 			{
-				return Fail(buffer.Workspace, Result.ErrorInvalidOption, "IX_LoadHBitmap", "no HBITMAP");
+				return Fail(buffer._workspace, Result.ErrorInvalidOption, "IX_LoadHBitmap", "no HBITMAP");
 			}
-			Bitmap bitmap = (hPalette == IntPtr.Zero) ? Image.FromHbitmap(hBitmap) : Image.FromHbitmap(hBitmap, hPalette);
+			Bitmap bitmap;
+			if (hPalette == IntPtr.Zero)
+			{
+				bitmap = Image.FromHbitmap(hBitmap);
+			}
+			else
+			{
+				bitmap = Image.FromHbitmap(hBitmap, hPalette);
+			}
 			int bitsPerPixel = Image.GetPixelFormatSize(bitmap.PixelFormat);
 			if (PixelFormatOf(bitsPerPixel) != bitmap.PixelFormat)
 			{
 				// Depths other than 1, 4, 8, 24 and 32 with alpha become 24 bits, or 32 with alpha.
-				Bitmap converted = ConvertTo(bitmap, (bitsPerPixel >= 32 || Image.IsAlphaPixelFormat(bitmap.PixelFormat)) ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb);
+				PixelFormat format = PixelFormat.Format24bppRgb;
+				if (bitsPerPixel >= 32 || Image.IsAlphaPixelFormat(bitmap.PixelFormat))
+				{
+					format = PixelFormat.Format32bppArgb;
+				}
+				Bitmap converted = ConvertTo(bitmap, format);
 				converted.SetResolution(bitmap.HorizontalResolution, bitmap.VerticalResolution);
 				bitmap.Dispose();
 				bitmap = converted;
 			}
 			SetResolution(buffer, bitmap.HorizontalResolution, bitmap.VerticalResolution, GraphicsUnit.Inch);
-			buffer.PageCount = 1;
+			buffer._pageCount = 1;
 			Replace(buffer, bitmap, undoable);
 			return Result.Ok;
 		}
@@ -597,16 +643,16 @@ namespace DorreVik.WinForms.ImagXpress9
 		{
 			ImageBuffer buffer = Find(_buffers, image);
 			hBitmap = IntPtr.Zero;
-			if (buffer == null || buffer.Bitmap == null)
+			if (buffer == null || buffer._bitmap == null)
 			{
-				return Fail(buffer == null ? null : buffer.Workspace, Result.ErrorNoImage, "IX_GetHBitmap", null);
+				return Fail(WorkspaceOf(buffer), Result.ErrorNoImage, "IX_GetHBitmap", null);
 			}
 			SizeF dpi = Dpi(buffer);
 			if (dpi.Width > 0 && dpi.Height > 0)
 			{
-				buffer.Bitmap.SetResolution(dpi.Width, dpi.Height);
+				buffer._bitmap.SetResolution(dpi.Width, dpi.Height);
 			}
-			hBitmap = buffer.Bitmap.GetHbitmap();
+			hBitmap = buffer._bitmap.GetHbitmap();
 			if (release)
 			{
 				Replace(buffer, null, false);
@@ -625,8 +671,20 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal static Result IX_DisposeGDIResource(IntPtr hGdiObject)
 		{
-			bool freed = (Type.GetType("Mono.Runtime") != null) ? GdipDisposeImage(hGdiObject) == 0 : DeleteObject(hGdiObject);
-			return freed ? Result.Ok : Result.ErrorInvalidOption;
+			bool freed;
+			if (Type.GetType("Mono.Runtime") != null)
+			{
+				freed = GdipDisposeImage(hGdiObject) == 0;
+			}
+			else
+			{
+				freed = DeleteObject(hGdiObject);
+			}
+			if (freed)
+			{
+				return Result.Ok;
+			}
+			return Result.ErrorInvalidOption;
 		}
 
 		/// <summary>
@@ -636,9 +694,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		{
 			ImageBuffer buffer = Find(_buffers, image);
 			hDib = IntPtr.Zero;
-			if (buffer == null || buffer.Bitmap == null)
+			if (buffer == null || buffer._bitmap == null)
 			{
-				return Fail(buffer == null ? null : buffer.Workspace, Result.ErrorNoImage, "IX_GetDib", null);
+				return Fail(WorkspaceOf(buffer), Result.ErrorNoImage, "IX_GetDib", null);
 			}
 
 			byte[] bytes = PackedDib(buffer);
@@ -657,7 +715,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static byte[] PackedDib(ImageBuffer buffer)
 		{
-			Bitmap bitmap = buffer.Bitmap;
+			Bitmap bitmap = buffer._bitmap;
 			int bitsPerPixel = Image.GetPixelFormatSize(bitmap.PixelFormat);
 			bool converted = PixelFormatOf(bitsPerPixel) != bitmap.PixelFormat;
 			if (converted)
@@ -665,7 +723,15 @@ namespace DorreVik.WinForms.ImagXpress9
 				bitmap = ConvertTo(bitmap, PixelFormat.Format32bppArgb);
 				bitsPerPixel = 32;
 			}
-			Color[] colors = ((bitmap.PixelFormat & PixelFormat.Indexed) != 0) ? bitmap.Palette.Entries : new Color[0];
+			Color[] colors;
+			if ((bitmap.PixelFormat & PixelFormat.Indexed) != 0)
+			{
+				colors = bitmap.Palette.Entries;
+			}
+			else
+			{
+				colors = new Color[0];
+			}
 			int stride = (bitmap.Width * bitsPerPixel + 31) / 32 * 4;
 			SizeF dpi = Dpi(buffer);
 
@@ -720,12 +786,20 @@ namespace DorreVik.WinForms.ImagXpress9
 			PixelFormat format = PixelFormatOf(bitsPerPixel);
 			if (format == PixelFormat.Undefined || Marshal.ReadInt32(hDib, 16) != 0)
 			{
-				return Fail(buffer.Workspace, Result.ErrorUnsupported, "IX_LoadHDib", "only uncompressed DIBs of 1, 4, 8, 24 or 32 bits are read");
+				return Fail(buffer._workspace, Result.ErrorUnsupported, "IX_LoadHDib", "only uncompressed DIBs of 1, 4, 8, 24 or 32 bits are read");
 			}
 
 			int rows = Math.Abs(height);
 			Bitmap bitmap = new Bitmap(width, rows, format);
-			int colors = (colorsUsed == 0 && bitsPerPixel <= 8) ? 1 << bitsPerPixel : colorsUsed;
+			int colors;
+			if (colorsUsed == 0 && bitsPerPixel <= 8)
+			{
+				colors = 1 << bitsPerPixel;
+			}
+			else
+			{
+				colors = colorsUsed;
+			}
 			if ((format & PixelFormat.Indexed) != 0)
 			{
 				ColorPalette palette = bitmap.Palette;
@@ -742,7 +816,15 @@ namespace DorreVik.WinForms.ImagXpress9
 			BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, width, rows), ImageLockMode.WriteOnly, format);
 			for (int y = 0; y < rows; y++)
 			{
-				int source = (height > 0) ? rows - 1 - y : y;
+				int source;
+				if (height > 0)
+				{
+					source = rows - 1 - y;
+				}
+				else
+				{
+					source = y;
+				}
 				Marshal.Copy(IntPtr.Add(pixels, source * stride), row, 0, stride);
 				Marshal.Copy(row, 0, IntPtr.Add(bits.Scan0, y * bits.Stride), Math.Min(stride, bits.Stride));
 			}
@@ -753,7 +835,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				Marshal.FreeHGlobal(hDib);
 			}
-			buffer.PageCount = 1;
+			buffer._pageCount = 1;
 			Replace(buffer, bitmap, false);
 			return Result.Ok;
 		}
@@ -769,7 +851,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			Result result = PaletteOf(buffer, "IX_GetNumberPaletteEntries");
 			if (result == Result.Ok)
 			{
-				entries = buffer.Bitmap.Palette.Entries.Length;
+				entries = buffer._bitmap.Palette.Entries.Length;
 			}
 			return result;
 		}
@@ -781,10 +863,10 @@ namespace DorreVik.WinForms.ImagXpress9
 			Result result = PaletteOf(buffer, "IX_GetPaletteColor");
 			if (result == Result.Ok)
 			{
-				Color[] entries = buffer.Bitmap.Palette.Entries;
+				Color[] entries = buffer._bitmap.Palette.Entries;
 				if (index < 0 || index >= entries.Length)
 				{
-					return Fail(buffer.Workspace, Result.ErrorInvalidOption, "IX_GetPaletteColor", "index out of range");
+					return Fail(buffer._workspace, Result.ErrorInvalidOption, "IX_GetPaletteColor", "index out of range");
 				}
 				win32Color = ColorTranslator.ToWin32(entries[index]);
 			}
@@ -803,34 +885,34 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return result;
 			}
-			ColorPalette palette = buffer.Bitmap.Palette;
+			ColorPalette palette = buffer._bitmap.Palette;
 			if (index < 0 || index >= palette.Entries.Length)
 			{
-				return Fail(buffer.Workspace, Result.ErrorInvalidOption, "IX_SetPaletteColor", "index out of range");
+				return Fail(buffer._workspace, Result.ErrorInvalidOption, "IX_SetPaletteColor", "index out of range");
 			}
-			if (buffer.UndoEnabled && !buffer.EditingPalette)
+			if (buffer._undoEnabled && !buffer._editingPalette)
 			{
-				if (buffer.Undo != null)
+				if (buffer._undo != null)
 				{
-					buffer.Undo.Dispose();
+					buffer._undo.Dispose();
 				}
-				buffer.Undo = Copy(buffer.Bitmap);
-				buffer.EditingPalette = true;
+				buffer._undo = Copy(buffer._bitmap);
+				buffer._editingPalette = true;
 			}
 			palette.Entries[index] = ColorTranslator.FromWin32(win32Color);
-			buffer.Bitmap.Palette = palette;
+			buffer._bitmap.Palette = palette;
 			return Result.Ok;
 		}
 
 		private static Result PaletteOf(ImageBuffer buffer, string call)
 		{
-			if (buffer == null || buffer.Bitmap == null)
+			if (buffer == null || buffer._bitmap == null)
 			{
-				return Fail(buffer == null ? null : buffer.Workspace, Result.ErrorNoImage, call, null);
+				return Fail(WorkspaceOf(buffer), Result.ErrorNoImage, call, null);
 			}
-			if ((buffer.Bitmap.PixelFormat & PixelFormat.Indexed) == 0)
+			if ((buffer._bitmap.PixelFormat & PixelFormat.Indexed) == 0)
 			{
-				return Fail(buffer.Workspace, Result.ErrorUnsupported, call, "the image has no palette");
+				return Fail(buffer._workspace, Result.ErrorUnsupported, call, "the image has no palette");
 			}
 			return Result.Ok;
 		}
@@ -848,7 +930,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 			if (!File.Exists(filename))
 			{
-				return Fail(buffer.Workspace, Result.ErrorFileRead, "IX_LoadFile", "no file " + filename);
+				return Fail(buffer._workspace, Result.ErrorFileRead, "IX_LoadFile", "no file " + filename);
 			}
 			return Load(buffer, File.ReadAllBytes(filename), page, filename);
 		}
@@ -880,30 +962,34 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static Result Load(ImageBuffer buffer, byte[] data, int page, string fileName)
 		{
-			buffer.Cancelled = false;
+			buffer._cancelled = false;
 			Picture picture;
 			int pages;
 			string cause;
 			Result result = ReadPicture(data, page, out picture, out pages, out cause);
 			if (result != Result.Ok)
 			{
-				return Fail(buffer.Workspace, result, "IX_LoadFile", cause);
+				return Fail(buffer._workspace, result, "IX_LoadFile", cause);
 			}
 			if (!Proceed(buffer))
 			{
-				picture.Bitmap.Dispose();
-				return Fail(buffer.Workspace, Result.ErrorFileRead, "IX_LoadFile", "cancelled");
+				picture._bitmap.Dispose();
+				return Fail(buffer._workspace, Result.ErrorFileRead, "IX_LoadFile", "cancelled");
 			}
 
-			buffer.FileName = fileName;
-			buffer.Format = FormatOf(data) ?? String.Empty;
-			buffer.PageCount = pages;
-			buffer.Tags = picture.Tags;
-			buffer.Iptc = picture.Iptc;
-			buffer.Comments = picture.Comments;
-			buffer.Cals = new List<ImageCalsTag>();
-			SetResolution(buffer, picture.Dpi.Width, picture.Dpi.Height, GraphicsUnit.Inch);
-			Replace(buffer, picture.Bitmap, false);
+			buffer._fileName = fileName;
+			buffer._format = FormatOf(data);
+			if (buffer._format == null)
+			{
+				buffer._format = String.Empty;
+			}
+			buffer._pageCount = pages;
+			buffer._tags = picture._tags;
+			buffer._iptc = picture._iptc;
+			buffer._comments = picture._comments;
+			buffer._cals = new List<ImageCalsTag>();
+			SetResolution(buffer, picture._dpi.Width, picture._dpi.Height, GraphicsUnit.Inch);
+			Replace(buffer, picture._bitmap, false);
 			RaiseDone(buffer, true);
 			return Result.Ok;
 		}
@@ -944,21 +1030,26 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Fail(workspace, result, "IX_QueryFile", cause);
 			}
-			data.width = picture.Bitmap.Width;
-			data.height = picture.Bitmap.Height;
-			data.bitsPerPixel = Image.GetPixelFormatSize(picture.Bitmap.PixelFormat);
-			data.resolution.x = picture.Dpi.Width;
-			data.resolution.y = picture.Dpi.Height;
+			data.width = picture._bitmap.Width;
+			data.height = picture._bitmap.Height;
+			data.bitsPerPixel = Image.GetPixelFormatSize(picture._bitmap.PixelFormat);
+			data.resolution.x = picture._dpi.Width;
+			data.resolution.y = picture._dpi.Height;
 			data.resolution.units = GraphicsUnit.Inch;
-			picture.Bitmap.Dispose();
+			picture._bitmap.Dispose();
 			return Result.Ok;
 		}
 
 		internal static Result IX_GetPages(IntPtr image, out int pages)
 		{
 			ImageBuffer buffer = Find(_buffers, image);
-			pages = (buffer == null) ? 0 : buffer.PageCount;
-			return (buffer == null) ? Result.ErrorInternalFailure : Result.Ok;
+			if (buffer == null)
+			{
+				pages = 0;
+				return Result.ErrorInternalFailure;
+			}
+			pages = buffer._pageCount;
+			return Result.Ok;
 		}
 
 		internal static Result IX_NumPages(IntPtr worker, string filename, out int pages)
@@ -980,7 +1071,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Fail(workspace, result, "IX_NumPages", cause);
 			}
-			picture.Bitmap.Dispose();
+			picture._bitmap.Dispose();
 			return Result.Ok;
 		}
 
@@ -1049,24 +1140,24 @@ namespace DorreVik.WinForms.ImagXpress9
 					{
 						decoded.SelectActiveFrame(FrameDimension.Page, page);
 					}
-					picture.Bitmap = Copy(decoded);
-					picture.Dpi = new SizeF(decoded.HorizontalResolution, decoded.VerticalResolution);
+					picture._bitmap = Copy(decoded);
+					picture._dpi = new SizeF(decoded.HorizontalResolution, decoded.VerticalResolution);
 					foreach (PropertyItem item in decoded.PropertyItems)
 					{
 						int size = TagTypeSize(item.Type);
 						if (size > 0 && item.Value != null)
 						{
-							picture.Tags.Add(new ImageXTag(item.Id, 0, TagData(item.Value, 0, item.Type, item.Len / size, false), (TagTypes)item.Type));
+							picture._tags.Add(new ImageXTag(item.Id, 0, TagData(item.Value, 0, item.Type, item.Len / size, false), (TagTypes)item.Type));
 						}
 					}
 				}
 				if (format == "Bmp" && data.Length >= 46)
 				{
-					picture.Dpi = new SizeF(BitConverter.ToInt32(data, 38) * 0.0254f, BitConverter.ToInt32(data, 42) * 0.0254f);
+					picture._dpi = new SizeF(BitConverter.ToInt32(data, 38) * 0.0254f, BitConverter.ToInt32(data, 42) * 0.0254f);
 				}
 				if (format == "Jpeg")
 				{
-					picture.Comments = ReadJpegComments(data);
+					picture._comments = ReadJpegComments(data);
 				}
 				return Result.Ok;
 			}
@@ -1112,7 +1203,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			Result result = Encode(buffer, save.format, out bytes, out cause);
 			if (result != Result.Ok)
 			{
-				return Fail(buffer.Workspace, result, "IX_SaveFileWithOptions", cause);
+				return Fail(buffer._workspace, result, "IX_SaveFileWithOptions", cause);
 			}
 			save.bufferHandle = Marshal.AllocHGlobal(bytes.Length);
 			Marshal.Copy(bytes, 0, save.bufferHandle, bytes.Length);
@@ -1129,7 +1220,11 @@ namespace DorreVik.WinForms.ImagXpress9
 			lock (_sync)
 			{
 				data = hGlobal;
-				return _savedBlocks.TryGetValue(hGlobal, out size) ? Result.Ok : Result.ErrorInvalidOption;
+				if (_savedBlocks.TryGetValue(hGlobal, out size))
+				{
+					return Result.Ok;
+				}
+				return Result.ErrorInvalidOption;
 			}
 		}
 
@@ -1151,7 +1246,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			Result result = Encode(buffer, format, out bytes, out cause);
 			if (result != Result.Ok)
 			{
-				return Fail(buffer.Workspace, result, "IX_SaveFile", cause);
+				return Fail(buffer._workspace, result, "IX_SaveFile", cause);
 			}
 			try
 			{
@@ -1163,7 +1258,7 @@ namespace DorreVik.WinForms.ImagXpress9
 				{
 					throw;
 				}
-				return Fail(buffer.Workspace, Result.ErrorFileWrite, "IX_SaveFile", e.Message);
+				return Fail(buffer._workspace, Result.ErrorFileWrite, "IX_SaveFile", e.Message);
 			}
 			RaiseDone(buffer, false);
 			return Result.Ok;
@@ -1177,8 +1272,8 @@ namespace DorreVik.WinForms.ImagXpress9
 		{
 			bytes = null;
 			cause = null;
-			buffer.Cancelled = false;
-			if (buffer.Bitmap == null)
+			buffer._cancelled = false;
+			if (buffer._bitmap == null)
 			{
 				return Result.ErrorNoImage;
 			}
@@ -1186,22 +1281,27 @@ namespace DorreVik.WinForms.ImagXpress9
 			switch (format)
 			{
 				case ImageXFormat.Tif:
-					Picture picture = new Picture { Bitmap = buffer.Bitmap, Dpi = dpi, Iptc = buffer.Iptc };
-					picture.Tags = ImageTags(buffer.Tags);
-					Result result = WriteTiff(new List<Picture> { picture }, out bytes, out cause);
+					Picture picture = new Picture();
+					picture._bitmap = buffer._bitmap;
+					picture._dpi = dpi;
+					picture._iptc = buffer._iptc;
+					picture._tags = ImageTags(buffer._tags);
+					List<Picture> pictures = new List<Picture>();
+					pictures.Add(picture);
+					Result result = WriteTiff(pictures, out bytes, out cause);
 					if (result != Result.Ok)
 					{
 						return result;
 					}
 					break;
 				case ImageXFormat.Jpeg:
-					bytes = WriteJpeg(GdiEncode(buffer.Bitmap, ImageFormat.Jpeg), dpi, buffer.Comments);
+					bytes = WriteJpeg(GdiEncode(buffer._bitmap, ImageFormat.Jpeg), dpi, buffer._comments);
 					break;
 				case ImageXFormat.Png:
-					bytes = WritePng(GdiEncode(buffer.Bitmap, ImageFormat.Png), dpi);
+					bytes = WritePng(GdiEncode(buffer._bitmap, ImageFormat.Png), dpi);
 					break;
 				case ImageXFormat.Gif:
-					bytes = GdiEncode(buffer.Bitmap, ImageFormat.Gif);
+					bytes = GdiEncode(buffer._bitmap, ImageFormat.Gif);
 					break;
 				default:
 					// A BMP file is a file header followed by the packed DIB; libgdiplus writes rows
@@ -1334,7 +1434,14 @@ namespace DorreVik.WinForms.ImagXpress9
 				crc ^= value;
 				for (int bit = 0; bit < 8; bit++)
 				{
-					crc = ((crc & 1) != 0) ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+					if ((crc & 1) != 0)
+					{
+						crc = 0xEDB88320 ^ (crc >> 1);
+					}
+					else
+					{
+						crc = crc >> 1;
+					}
 				}
 			}
 			return ~crc;

@@ -22,7 +22,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// Tags that the TIFF encoder writes itself, that describe how the source stored its pixels
 		/// (which the encoder stores anew), or that point into the file they came from.
 		/// </summary>
-		private static readonly int[] _encoderTags =
+		private static int[] _encoderTags =
 		{
 			254, 255, 256, 257, 258, 259, 262, 264, 265, 266, 273, 274, 277, 278, 279, 280, 281, 282,
 			283, 284, 288, 289, 290, 291, 296, 300, 301, 317, 320, 322, 323, 324, 325, 330, 332, 333,
@@ -85,8 +85,13 @@ namespace DorreVik.WinForms.ImagXpress9
 		private static Array TagData(byte[] raw, int offset, int type, int count, bool bigEndian)
 		{
 			bool rational = (type == 5 || type == 10);
-			int size = rational ? 4 : TagTypeSize(type);
-			int length = rational ? count * 2 : count;
+			int size = TagTypeSize(type);
+			int length = count;
+			if (rational)
+			{
+				size = 4;
+				length = count * 2;
+			}
 			Array data;
 			switch (type)
 			{
@@ -122,7 +127,11 @@ namespace DorreVik.WinForms.ImagXpress9
 				ulong value = 0;
 				for (int b = 0; b < size; b++)
 				{
-					int shift = 8 * (bigEndian ? size - 1 - b : b);
+					int shift = 8 * b;
+					if (bigEndian)
+					{
+						shift = 8 * (size - 1 - b);
+					}
 					value |= (ulong)raw[offset + i * size + b] << shift;
 				}
 				switch (type)
@@ -163,7 +172,12 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static long ReadNumber(byte[] data, long offset, int size, bool bigEndian)
 		{
-			return Convert.ToInt64(TagData(data, (int)offset, (size == 2) ? 3 : 4, 1, bigEndian).GetValue(0));
+			int type = 4;
+			if (size == 2)
+			{
+				type = 3;
+			}
+			return Convert.ToInt64(TagData(data, (int)offset, type, 1, bigEndian).GetValue(0));
 		}
 
 		/// <summary>
@@ -185,18 +199,26 @@ namespace DorreVik.WinForms.ImagXpress9
 				int type = (int)ReadNumber(data, entry + 2, 2, bigEndian);
 				int count = (int)ReadNumber(data, entry + 4, 4, bigEndian);
 				long size = (long)TagTypeSize(type) * count;
-				long offset = (size <= 4) ? entry + 8 : ReadNumber(data, entry + 8, 4, bigEndian);
+				long offset;
+				if (size <= 4)
+				{
+					offset = entry + 8;
+				}
+				else
+				{
+					offset = ReadNumber(data, entry + 8, 4, bigEndian);
+				}
 				if (size == 0 || offset + size > data.Length)
 				{
 					continue;
 				}
 				if (tag == IptcTag)
 				{
-					picture.Iptc = ReadIptc(data, (int)offset, (int)size);
+					picture._iptc = ReadIptc(data, (int)offset, (int)size);
 				}
 				else
 				{
-					picture.Tags.Add(new ImageXTag(tag, 0, TagData(data, (int)offset, type, count, bigEndian), (TagTypes)type));
+					picture._tags.Add(new ImageXTag(tag, 0, TagData(data, (int)offset, type, count, bigEndian), (TagTypes)type));
 				}
 			}
 		}
@@ -233,7 +255,12 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		private static byte[] IptcBytes(ImageXIptcData dataSet)
 		{
-			return (dataSet.DataField as byte[]) ?? Encoding.UTF8.GetBytes(Convert.ToString(dataSet.DataField));
+			byte[] bytes = dataSet.DataField as byte[];
+			if (bytes == null)
+			{
+				bytes = Encoding.UTF8.GetBytes(Convert.ToString(dataSet.DataField));
+			}
+			return bytes;
 		}
 
 		#endregion
@@ -268,7 +295,15 @@ namespace DorreVik.WinForms.ImagXpress9
 				int bitsPerSample = tiff.GetFieldDefaulted(TiffTag.BITSPERSAMPLE)[0].ToInt();
 				int samples = tiff.GetFieldDefaulted(TiffTag.SAMPLESPERPIXEL)[0].ToInt();
 				FieldValue[] field = tiff.GetField(TiffTag.PHOTOMETRIC);
-				Photometric photometric = (field == null) ? Photometric.MINISWHITE : (Photometric)field[0].ToInt();
+				Photometric photometric;
+				if (field == null)
+				{
+					photometric = Photometric.MINISWHITE;
+				}
+				else
+				{
+					photometric = (Photometric)field[0].ToInt();
+				}
 				Bitmap bitmap;
 
 				if (samples == 1 && (bitsPerSample == 1 || bitsPerSample == 4 || bitsPerSample == 8) && !tiff.IsTiled() &&
@@ -286,7 +321,14 @@ namespace DorreVik.WinForms.ImagXpress9
 						else
 						{
 							int gray = i * 255 / (palette.Entries.Length - 1);
-							gray = (photometric == Photometric.MINISWHITE) ? 255 - gray : gray;
+							if (photometric == Photometric.MINISWHITE)
+							{
+								gray = 255 - gray;
+							}
+							else
+							{
+								gray = gray;
+							}
 							palette.Entries[i] = Color.FromArgb(gray, gray, gray);
 						}
 					}
@@ -307,7 +349,12 @@ namespace DorreVik.WinForms.ImagXpress9
 					// over little-endian): the RGBA interface below premultiplies straight alpha.
 					// Associated alpha is stored multiplied into the colours, which GDI+ keeps
 					// unmultiplied.
-					bitmap = new Bitmap(width, height, (samples == 4) ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb);
+					PixelFormat format = PixelFormat.Format24bppRgb;
+					if (samples == 4)
+					{
+						format = PixelFormat.Format32bppArgb;
+					}
+					bitmap = new Bitmap(width, height, format);
 					int size = bitsPerSample / 8;
 					FieldValue[] extraSamples = tiff.GetField(TiffTag.EXTRASAMPLES);
 					bool associated = samples == 4 && extraSamples != null && extraSamples[1].ToShortArray()[0] == (short)ExtraSample.ASSOCALPHA;
@@ -321,7 +368,12 @@ namespace DorreVik.WinForms.ImagXpress9
 						{
 							// GDI+ keeps blue, green, red and alpha; TIFF red, green, blue and alpha.
 							int channel = i % samples;
-							row[i] = line[(i - channel + ((channel < 3) ? 2 - channel : channel)) * size + size - 1];
+							int sample = channel;
+							if (channel < 3)
+							{
+								sample = 2 - channel;
+							}
+							row[i] = line[(i - channel + sample) * size + size - 1];
 						}
 						for (int alpha = 3; associated && alpha < row.Length; alpha += 4)
 						{
@@ -358,11 +410,30 @@ namespace DorreVik.WinForms.ImagXpress9
 					}
 				}
 
-				picture = new Picture { Bitmap = bitmap };
+				picture = new Picture();
+				picture._bitmap = bitmap;
 				FieldValue[] x = tiff.GetField(TiffTag.XRESOLUTION);
 				FieldValue[] y2 = tiff.GetField(TiffTag.YRESOLUTION);
-				float perInch = (tiff.GetFieldDefaulted(TiffTag.RESOLUTIONUNIT)[0].ToInt() == (int)ResUnit.CENTIMETER) ? 2.54f : 1f;
-				picture.Dpi = new SizeF(x == null ? 0 : x[0].ToFloat() * perInch, y2 == null ? 0 : y2[0].ToFloat() * perInch);
+				float perInch;
+				if (tiff.GetFieldDefaulted(TiffTag.RESOLUTIONUNIT)[0].ToInt() == (int)ResUnit.CENTIMETER)
+				{
+					perInch = 2.54f;
+				}
+				else
+				{
+					perInch = 1f;
+				}
+				float dpiX = 0;
+				if (x != null)
+				{
+					dpiX = x[0].ToFloat() * perInch;
+				}
+				float dpiY = 0;
+				if (y2 != null)
+				{
+					dpiY = y2[0].ToFloat() * perInch;
+				}
+				picture._dpi = new SizeF(dpiX, dpiY);
 			}
 			ReadTiffTags(data, page, picture);
 			return Result.Ok;
@@ -407,7 +478,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static string WriteTiffPage(Tiff tiff, Picture picture, bool multiPage)
 		{
-			Bitmap bitmap = picture.Bitmap;
+			Bitmap bitmap = picture._bitmap;
 			int bitsPerPixel = Image.GetPixelFormatSize(bitmap.PixelFormat);
 			if (PixelFormatOf(bitsPerPixel) != bitmap.PixelFormat)
 			{
@@ -427,10 +498,10 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				tiff.SetField(TiffTag.SUBFILETYPE, FileType.PAGE);
 			}
-			if (picture.Dpi.Width > 0 && picture.Dpi.Height > 0)
+			if (picture._dpi.Width > 0 && picture._dpi.Height > 0)
 			{
-				tiff.SetField(TiffTag.XRESOLUTION, picture.Dpi.Width);
-				tiff.SetField(TiffTag.YRESOLUTION, picture.Dpi.Height);
+				tiff.SetField(TiffTag.XRESOLUTION, picture._dpi.Width);
+				tiff.SetField(TiffTag.YRESOLUTION, picture._dpi.Height);
 				tiff.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
 			}
 			if (bitsPerPixel <= 8)
@@ -458,17 +529,17 @@ namespace DorreVik.WinForms.ImagXpress9
 					tiff.SetField(TiffTag.EXTRASAMPLES, 1, new short[] { (short)ExtraSample.UNASSALPHA });
 				}
 			}
-			foreach (ImageXTag tag in picture.Tags)
+			foreach (ImageXTag tag in picture._tags)
 			{
 				if (Array.IndexOf(_encoderTags, tag.TagNumber) < 0 && !WriteTiffTag(tiff, tag))
 				{
 					refused = "tag " + tag.TagNumber;
 				}
 			}
-			if (picture.Iptc.Count > 0)
+			if (picture._iptc.Count > 0)
 			{
 				MemoryStream iptc = new MemoryStream();
-				foreach (ImageXIptcData dataSet in picture.Iptc)
+				foreach (ImageXIptcData dataSet in picture._iptc)
 				{
 					byte[] bytes = IptcBytes(dataSet);
 					iptc.Write(new byte[] { 0x1C, dataSet.Record, dataSet.DataSet }, 0, 3);
@@ -497,7 +568,7 @@ namespace DorreVik.WinForms.ImagXpress9
 				}
 			}
 			bitmap.UnlockBits(bits);
-			if (bitmap != picture.Bitmap)
+			if (bitmap != picture._bitmap)
 			{
 				bitmap.Dispose();
 			}
@@ -505,7 +576,11 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				refused = "the page's directory";
 			}
-			return (refused == null) ? null : "LibTiff refused " + refused;
+			if (refused == null)
+			{
+				return null;
+			}
+			return "LibTiff refused " + refused;
 		}
 
 		/// <summary>
@@ -643,10 +718,13 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 			foreach (Picture picture in pictures)
 			{
-				picture.Bitmap.Dispose();
+				picture._bitmap.Dispose();
 			}
-			ImageBuffer buffer = Find(_buffers, image);
-			return (result == Result.Ok) ? result : Fail(buffer == null ? null : buffer.Workspace, result, call, cause);
+			if (result != Result.Ok)
+			{
+				return Fail(WorkspaceOf(Find(_buffers, image)), result, call, cause);
+			}
+			return result;
 		}
 
 		#endregion
@@ -664,7 +742,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 			if (result == Result.Ok)
 			{
-				pictures[page].Bitmap.Dispose();
+				pictures[page]._bitmap.Dispose();
 				pictures.RemoveAt(page);
 			}
 			return WriteTiffPages(image, "IX_DeletePage", pictures, filename, result, cause);
@@ -677,8 +755,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			Result result = ReadPages(srcFilename, out inserted, out cause);
 			if (result != Result.Ok)
 			{
-				ImageBuffer buffer = Find(_buffers, image);
-				return Fail(buffer == null ? null : buffer.Workspace, result, "IX_InsertPage", cause);
+				return Fail(WorkspaceOf(Find(_buffers, image)), result, "IX_InsertPage", cause);
 			}
 			List<Picture> pictures;
 			result = ReadTiffPages(image, dstFilename, true, out pictures, out cause);
@@ -694,7 +771,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				foreach (Picture picture in inserted)
 				{
-					picture.Bitmap.Dispose();
+					picture._bitmap.Dispose();
 				}
 			}
 			return WriteTiffPages(image, "IX_InsertPage", pictures, dstFilename, result, cause);
@@ -721,7 +798,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 			if (!File.Exists(filename))
 			{
-				return Fail(buffer.Workspace, Result.ErrorFileRead, "IX_MetaGetPicList", "no file " + filename);
+				return Fail(buffer._workspace, Result.ErrorFileRead, "IX_MetaGetPicList", "no file " + filename);
 			}
 			Picture picture;
 			int pages;
@@ -729,11 +806,11 @@ namespace DorreVik.WinForms.ImagXpress9
 			Result result = ReadPicture(File.ReadAllBytes(filename), page, out picture, out pages, out cause);
 			if (result != Result.Ok)
 			{
-				return Fail(buffer.Workspace, result, "IX_MetaGetPicList", cause);
+				return Fail(buffer._workspace, result, "IX_MetaGetPicList", cause);
 			}
-			picture.Bitmap.Dispose();
-			buffer.Tags = picture.Tags;
-			buffer.Iptc = picture.Iptc;
+			picture._bitmap.Dispose();
+			buffer._tags = picture._tags;
+			buffer._iptc = picture._iptc;
 			return Result.Ok;
 		}
 
@@ -753,8 +830,8 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 			if (result == Result.Ok)
 			{
-				pictures[page].Tags = ImageTags(buffer.Tags);
-				pictures[page].Iptc = new List<ImageXIptcData>(buffer.Iptc);
+				pictures[page]._tags = ImageTags(buffer._tags);
+				pictures[page]._iptc = new List<ImageXIptcData>(buffer._iptc);
 			}
 			return WriteTiffPages(image, "IX_MetaSetPicList", pictures, filename, result, cause);
 		}
@@ -794,7 +871,11 @@ namespace DorreVik.WinForms.ImagXpress9
 
 		private static ImageXTag CurrentTag(ImageBuffer buffer)
 		{
-			return (buffer == null || buffer.TagIndex < 0 || buffer.TagIndex >= buffer.Tags.Count) ? null : buffer.Tags[buffer.TagIndex];
+			if (buffer == null || buffer._tagIndex < 0 || buffer._tagIndex >= buffer._tags.Count)
+			{
+				return null;
+			}
+			return buffer._tags[buffer._tagIndex];
 		}
 
 		/// <summary>
@@ -807,8 +888,12 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Result.ErrorInternalFailure;
 			}
-			buffer.TagIndex = TagIndexOfLevel(buffer.Tags, 0, tagLevel);
-			return (buffer.TagIndex < 0) ? Result.ErrorNoMoreItems : Result.Ok;
+			buffer._tagIndex = TagIndexOfLevel(buffer._tags, 0, tagLevel);
+			if (buffer._tagIndex < 0)
+			{
+				return Result.ErrorNoMoreItems;
+			}
+			return Result.Ok;
 		}
 
 		/// <summary>
@@ -822,26 +907,45 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Result.ErrorNoMoreItems;
 			}
-			buffer.TagIndex = TagIndexOfLevel(buffer.Tags, buffer.TagIndex + 1, current.TagLevel);
-			return (buffer.TagIndex < 0) ? Result.ErrorNoMoreItems : Result.Ok;
+			buffer._tagIndex = TagIndexOfLevel(buffer._tags, buffer._tagIndex + 1, current.TagLevel);
+			if (buffer._tagIndex < 0)
+			{
+				return Result.ErrorNoMoreItems;
+			}
+			return Result.Ok;
 		}
 
 		internal static int IX_GetTagNumber(IntPtr image)
 		{
 			ImageXTag current = CurrentTag(Find(_buffers, image));
-			return (current == null) ? 0 : current.TagNumber;
+			if (current == null)
+			{
+				return 0;
+			}
+			return current.TagNumber;
 		}
 
 		internal static int IX_GetTagType(IntPtr image)
 		{
 			ImageXTag current = CurrentTag(Find(_buffers, image));
-			return (current == null) ? 0 : (int)current.TagType;
+			if (current == null)
+			{
+				return 0;
+			}
+			return (int)current.TagType;
 		}
 
 		internal static void IX_GetTagDataPtr(IntPtr image, out object data)
 		{
 			ImageXTag current = CurrentTag(Find(_buffers, image));
-			data = (current == null) ? null : current.Data;
+			if (current == null)
+			{
+				data = null;
+			}
+			else
+			{
+				data = current.Data;
+			}
 		}
 
 		internal static void IX_DeleteAllTags(IntPtr image)
@@ -849,8 +953,8 @@ namespace DorreVik.WinForms.ImagXpress9
 			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer != null)
 			{
-				buffer.Tags = new List<ImageXTag>();
-				buffer.TagIndex = -1;
+				buffer._tags = new List<ImageXTag>();
+				buffer._tagIndex = -1;
 			}
 		}
 
@@ -859,7 +963,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer != null)
 			{
-				buffer.Tags.Add(new ImageXTag(tagNumber, tagLevel, data, (TagTypes)tagType));
+				buffer._tags.Add(new ImageXTag(tagNumber, tagLevel, data, (TagTypes)tagType));
 			}
 		}
 
@@ -872,8 +976,8 @@ namespace DorreVik.WinForms.ImagXpress9
 			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer != null)
 			{
-				buffer.Iptc = new List<ImageXIptcData>();
-				buffer.IptcIndex = -1;
+				buffer._iptc = new List<ImageXIptcData>();
+				buffer._iptcIndex = -1;
 			}
 		}
 
@@ -882,7 +986,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer != null)
 			{
-				buffer.Iptc.Add(new ImageXIptcData(record, dataSet, dataSetLength, 0, dataField));
+				buffer._iptc.Add(new ImageXIptcData(record, dataSet, dataSetLength, 0, dataField));
 			}
 		}
 
@@ -893,8 +997,12 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Result.ErrorInternalFailure;
 			}
-			buffer.IptcIndex = 0;
-			return (buffer.Iptc.Count > 0) ? Result.Ok : Result.ErrorNoMoreItems;
+			buffer._iptcIndex = 0;
+			if (buffer._iptc.Count > 0)
+			{
+				return Result.Ok;
+			}
+			return Result.ErrorNoMoreItems;
 		}
 
 		/// <summary>
@@ -909,15 +1017,15 @@ namespace DorreVik.WinForms.ImagXpress9
 			length = 0;
 			dataOffset = 0;
 			data = null;
-			if (buffer == null || buffer.IptcIndex < 0 || buffer.IptcIndex >= buffer.Iptc.Count)
+			if (buffer == null || buffer._iptcIndex < 0 || buffer._iptcIndex >= buffer._iptc.Count)
 			{
 				return Result.ErrorNoMoreItems;
 			}
-			for (int i = 0; i < buffer.IptcIndex; i++)
+			for (int i = 0; i < buffer._iptcIndex; i++)
 			{
-				dataOffset += 5 + IptcBytes(buffer.Iptc[i]).Length;
+				dataOffset += 5 + IptcBytes(buffer._iptc[i]).Length;
 			}
-			ImageXIptcData current = buffer.Iptc[buffer.IptcIndex];
+			ImageXIptcData current = buffer._iptc[buffer._iptcIndex];
 			record = current.Record;
 			dataSet = current.DataSet;
 			length = IptcBytes(current).Length;
@@ -933,8 +1041,12 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Result.ErrorInternalFailure;
 			}
-			buffer.IptcIndex++;
-			return (buffer.IptcIndex < buffer.Iptc.Count) ? Result.Ok : Result.ErrorNoMoreItems;
+			buffer._iptcIndex++;
+			if (buffer._iptcIndex < buffer._iptc.Count)
+			{
+				return Result.Ok;
+			}
+			return Result.ErrorNoMoreItems;
 		}
 
 		#endregion
@@ -950,17 +1062,17 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 			// A CALS header holds each record once: a record the buffer holds gets the new data.
 			int index = 0;
-			while (index < buffer.Cals.Count && buffer.Cals[index].CalsId != calsId)
+			while (index < buffer._cals.Count && buffer._cals[index].CalsId != calsId)
 			{
 				index++;
 			}
-			if (index < buffer.Cals.Count)
+			if (index < buffer._cals.Count)
 			{
-				buffer.Cals[index] = new ImageCalsTag(calsId, calsData);
+				buffer._cals[index] = new ImageCalsTag(calsId, calsData);
 			}
 			else
 			{
-				buffer.Cals.Add(new ImageCalsTag(calsId, calsData));
+				buffer._cals.Add(new ImageCalsTag(calsId, calsData));
 			}
 		}
 
@@ -971,8 +1083,12 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Result.ErrorInternalFailure;
 			}
-			buffer.CalsIndex = 0;
-			return (buffer.Cals.Count > 0) ? Result.Ok : Result.ErrorNoMoreItems;
+			buffer._calsIndex = 0;
+			if (buffer._cals.Count > 0)
+			{
+				return Result.Ok;
+			}
+			return Result.ErrorNoMoreItems;
 		}
 
 		internal static Result IX_CALSGetCurrentTag(IntPtr image, out string calsId, out string calsData)
@@ -980,12 +1096,12 @@ namespace DorreVik.WinForms.ImagXpress9
 			ImageBuffer buffer = Find(_buffers, image);
 			calsId = null;
 			calsData = null;
-			if (buffer == null || buffer.CalsIndex < 0 || buffer.CalsIndex >= buffer.Cals.Count)
+			if (buffer == null || buffer._calsIndex < 0 || buffer._calsIndex >= buffer._cals.Count)
 			{
 				return Result.ErrorNoMoreItems;
 			}
-			calsId = buffer.Cals[buffer.CalsIndex].CalsId;
-			calsData = buffer.Cals[buffer.CalsIndex].CalsData;
+			calsId = buffer._cals[buffer._calsIndex].CalsId;
+			calsData = buffer._cals[buffer._calsIndex].CalsData;
 			return Result.Ok;
 		}
 
@@ -996,8 +1112,12 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Result.ErrorInternalFailure;
 			}
-			buffer.CalsIndex++;
-			return (buffer.CalsIndex < buffer.Cals.Count) ? Result.Ok : Result.ErrorNoMoreItems;
+			buffer._calsIndex++;
+			if (buffer._calsIndex < buffer._cals.Count)
+			{
+				return Result.Ok;
+			}
+			return Result.ErrorNoMoreItems;
 		}
 
 		#endregion
@@ -1007,8 +1127,13 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static Result IX_GetJpgCmtCount(IntPtr image, out int count)
 		{
 			ImageBuffer buffer = Find(_buffers, image);
-			count = (buffer == null) ? 0 : buffer.Comments.Count;
-			return (buffer == null) ? Result.ErrorInternalFailure : Result.Ok;
+			if (buffer == null)
+			{
+				count = 0;
+				return Result.ErrorInternalFailure;
+			}
+			count = buffer._comments.Count;
+			return Result.Ok;
 		}
 
 		/// <summary>
@@ -1018,15 +1143,15 @@ namespace DorreVik.WinForms.ImagXpress9
 		{
 			ImageBuffer buffer = Find(_buffers, image);
 			bstr = IntPtr.Zero;
-			Result result = CommentIndex(buffer, index, buffer == null ? 0 : buffer.Comments.Count, "IX_GetJpegCmt");
+			Result result = CommentIndex(buffer, index, 0, "IX_GetJpegCmt");
 			if (result == Result.Ok)
 			{
-				if (buffer.CommentBstr != IntPtr.Zero)
+				if (buffer._commentBstr != IntPtr.Zero)
 				{
-					Marshal.FreeBSTR(buffer.CommentBstr);
+					Marshal.FreeBSTR(buffer._commentBstr);
 				}
-				buffer.CommentBstr = Marshal.StringToBSTR(buffer.Comments[index]);
-				bstr = buffer.CommentBstr;
+				buffer._commentBstr = Marshal.StringToBSTR(buffer._comments[index]);
+				bstr = buffer._commentBstr;
 			}
 			return result;
 		}
@@ -1034,10 +1159,10 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static Result IX_JpegCmtDelete(IntPtr image, int index)
 		{
 			ImageBuffer buffer = Find(_buffers, image);
-			Result result = CommentIndex(buffer, index, buffer == null ? 0 : buffer.Comments.Count, "IX_JpegCmtDelete");
+			Result result = CommentIndex(buffer, index, 0, "IX_JpegCmtDelete");
 			if (result == Result.Ok)
 			{
-				buffer.Comments.RemoveAt(index);
+				buffer._comments.RemoveAt(index);
 			}
 			return result;
 		}
@@ -1045,21 +1170,28 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static Result IX_JpegCmtAdd(IntPtr image, int index, string comment)
 		{
 			ImageBuffer buffer = Find(_buffers, image);
-			Result result = CommentIndex(buffer, index, buffer == null ? 0 : buffer.Comments.Count + 1, "IX_JpegCmtAdd");
+			Result result = CommentIndex(buffer, index, 1, "IX_JpegCmtAdd");
 			if (result == Result.Ok)
 			{
-				buffer.Comments.Insert(index, comment);
+				buffer._comments.Insert(index, comment);
 			}
 			return result;
 		}
 
-		private static Result CommentIndex(ImageBuffer buffer, int index, int limit, string call)
+		/// <summary>
+		/// Checks that a comment index is below the count of the buffer's comments plus <paramref name="extra"/>.
+		/// </summary>
+		private static Result CommentIndex(ImageBuffer buffer, int index, int extra, string call)
 		{
 			if (buffer == null)
 			{
 				return Result.ErrorInternalFailure;
 			}
-			return (index < 0 || index >= limit) ? Fail(buffer.Workspace, Result.ErrorInvalidOption, call, "no comment " + index) : Result.Ok;
+			if (index < 0 || index >= buffer._comments.Count + extra)
+			{
+				return Fail(buffer._workspace, Result.ErrorInvalidOption, call, "no comment " + index);
+			}
+			return Result.Ok;
 		}
 
 		#endregion
@@ -1075,9 +1207,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 			if (!File.Exists(filename))
 			{
-				return Fail(buffer.Workspace, Result.ErrorFileRead, "IX_CadOpen", "no file " + filename);
+				return Fail(buffer._workspace, Result.ErrorFileRead, "IX_CadOpen", "no file " + filename);
 			}
-			buffer.CadFile = filename;
+			buffer._cadFile = filename;
 			return Result.Ok;
 		}
 
@@ -1093,11 +1225,11 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Result.ErrorInternalFailure;
 			}
-			if (buffer.CadFile == null)
+			if (buffer._cadFile == null)
 			{
-				return Fail(buffer.Workspace, Result.ErrorCadFileOpenNotCalled, "IX_CadView", null);
+				return Fail(buffer._workspace, Result.ErrorCadFileOpenNotCalled, "IX_CadView", null);
 			}
-			return IX_LoadFile(image, buffer.CadFile, 0);
+			return IX_LoadFile(image, buffer._cadFile, 0);
 		}
 
 		internal static Result IX_CadViewWithOptions(IntPtr image, ref LoadOptionsData load, ref CadOptionsData cad)
@@ -1110,7 +1242,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			ImageBuffer buffer = Find(_buffers, image);
 			if (buffer != null)
 			{
-				buffer.CadFile = null;
+				buffer._cadFile = null;
 			}
 		}
 

@@ -30,7 +30,10 @@ namespace DorreVik.WinForms.ImagXpress9
 		private const int WM_MBUTTONUP = 0x0208;
 		private const int WM_MOUSEWHEEL = 0x020A;
 		private const short MouseWheelButton = 8;
-		private static readonly Dictionary<IntPtr, View> _views = new Dictionary<IntPtr, View>();
+		private const int TOOL_MouseWheelVertScroll = 101;
+		private const int TOOL_MouseWheelHorizScroll = 102;
+		private const int TOOL_MouseWheelZoom = 103;
+		private static Dictionary<IntPtr, View> _views = new Dictionary<IntPtr, View>();
 		private static Bitmap _copiedImage;
 
 		/// <summary>
@@ -38,78 +41,81 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private class View
 		{
-			internal Workspace Workspace;
-			internal IntPtr Window;
-			internal ImageXView.ImageXViewEventsDelegate Events;
-			internal List<int> EnabledEvents = new List<int>();
-			internal bool UserMode;
-			internal bool AutoClose;
-			internal bool ContextMenuEnabled = true;
-			internal int ProcessBufferId;
-			internal int ViewBufferId;
-			internal Color BackColor = SystemColors.Control;
-			internal double Zoom = 1.0;
-			internal AutoResizeType AutoSize = AutoResizeType.CropImage;
-			internal int AspectX = 1;
-			internal int AspectY = 1;
-			internal short AlignH = (short)AlignHorizontal.Center;
-			internal short AlignV = (short)AlignVertical.Center;
-			internal Size Minimum = new Size(1, 1);
-			internal Size Maximum;
-			internal Point Scroll;
-			internal short ScrollBars = (short)System.Windows.Forms.ScrollBars.Both;
-			internal Rectangle Crop;
-			internal bool Update = true;
-			internal bool Antialias = true;
-			internal bool Dithered = true;
-			internal bool Smoothing = true;
-			internal bool PreserveBlack;
-			internal bool AlphaBlend;
-			internal bool Progressive;
-			internal bool WheelCapture;
-			internal short Brightness;
-			internal short Contrast;
-			internal short DisplayMode;
-			internal short Palette;
-			internal short BorderType = (short)ImagXpress9.BorderType.Inset;
-			internal GrayMode GrayMode;
-			internal Dictionary<short, int> PaletteColors = new Dictionary<short, int>();
-			internal IntPtr PaletteFile;
-			internal IntPtr MonitorProfile;
-			internal IntPtr TargetProfile;
-			internal IntPtr PrinterProfile;
-			internal bool Icm;
-			internal bool IcmProofing;
-			internal RenderIntent RenderIntent;
-			internal Dictionary<int, Tool> Tools = new Dictionary<int, Tool>();
-			internal Dictionary<long, int> ToolAttributes = new Dictionary<long, int>();
-			internal Dictionary<MousePointer, IntPtr> Cursors = new Dictionary<MousePointer, IntPtr>();
-			internal Rectangle PrinterTwips;
-			internal ClipboardFormat ClipboardFormat;
-			internal int LastError;
-			internal Size LastClient;
-			internal AutoResizeType ReportedMode = AutoResizeType.CropImage;
-			internal double ReportedZoom = 1.0;
-			internal Tool DragTool;
-			internal short DragButton;
-			internal Point DragStart;
-			internal Point DragScroll;
-			internal Cursor ShownCursor;
-			internal Cursor OwnCursor;
+			internal Workspace _workspace;
+			internal IntPtr _window;
+			internal ImageXView.ImageXViewEventsDelegate _events;
+			internal List<int> _enabledEvents = new List<int>();
+			internal int _viewBufferId;
+			internal Color _backColor = SystemColors.Control;
+			internal double _zoom = 1.0;
+			internal AutoResizeType _autoSize = AutoResizeType.CropImage;
+			internal int _aspectX = 1;
+			internal int _aspectY = 1;
+			internal short _alignH = (short)AlignHorizontal.Center;
+			internal short _alignV = (short)AlignVertical.Center;
+			internal Size _minimum = new Size(1, 1);
+			internal Size _maximum;
+			internal Point _scroll;
+			internal short _scrollBars = (short)System.Windows.Forms.ScrollBars.Both;
+			internal Rectangle _crop;
+			internal bool _update = true;
+			internal bool _antialias = true;
+			internal bool _dithered = true;
+			internal bool _smoothing = true;
+			internal bool _preserveBlack;
+			internal bool _alphaBlend;
+			internal bool _progressive;
+			internal bool _wheelCapture;
+			internal short _brightness;
+			internal short _contrast;
+			internal short _displayMode;
+			internal short _palette;
+			internal short _borderType = (short)ImagXpress9.BorderType.Inset;
+			internal GrayMode _grayMode;
+			internal Dictionary<short, int> _paletteColors = new Dictionary<short, int>();
+			internal IntPtr _paletteFile;
+			internal IntPtr _monitorProfile;
+			internal IntPtr _targetProfile;
+			internal IntPtr _printerProfile;
+			internal bool _icm;
+			internal bool _icmProofing;
+			internal RenderIntent _renderIntent;
+			internal Dictionary<int, Tool> _tools = new Dictionary<int, Tool>();
+			internal Dictionary<long, int> _toolAttributes = new Dictionary<long, int>();
+			internal Dictionary<MousePointer, IntPtr> _cursors = new Dictionary<MousePointer, IntPtr>();
+			internal Rectangle _printerTwips;
+			internal int _lastError;
+			internal Size _lastClient;
+			internal AutoResizeType _reportedMode = AutoResizeType.CropImage;
+			internal double _reportedZoom = 1.0;
+			internal Tool _dragTool;
+			internal short _dragButton;
+			internal Point _dragStart;
+			internal Point _dragScroll;
+			internal Cursor _shownCursor;
+			internal Cursor _ownCursor;
 		}
 
 		#region View helpers
 
 		private static Bitmap ViewBitmap(View view)
 		{
-			ImageBuffer buffer = FindBuffer(view.ViewBufferId);
-			return (buffer == null) ? null : buffer.Bitmap;
+			ImageBuffer buffer = FindBuffer(view._viewBufferId);
+			if (buffer == null)
+			{
+				return null;
+			}
+			return buffer._bitmap;
 		}
 
 		private static Size ClientSizeOf(View view)
 		{
-			Control control = Control.FromHandle(view.Window);
-			return (control == null) ? view.LastClient : control.ClientSize;
+			Control control = Control.FromHandle(view._window);
+			if (control == null)
+			{
+				return view._lastClient;
+			}
+			return control.ClientSize;
 		}
 
 		/// <summary>
@@ -124,21 +130,22 @@ namespace DorreVik.WinForms.ImagXpress9
 			Bitmap bitmap = ViewBitmap(view);
 			destination = RectangleF.Empty;
 			source = Rectangle.Empty;
-			zoomX = zoomY = view.Zoom;
+			zoomX = view._zoom;
+			zoomY = view._zoom;
 			if (bitmap == null)
 			{
 				return false;
 			}
 
 			source = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
-			if (view.Crop.Width > 0 && view.Crop.Height > 0)
+			if (view._crop.Width > 0 && view._crop.Height > 0)
 			{
-				source.Intersect(view.Crop);
+				source.Intersect(view._crop);
 			}
 			double aspect = Aspect(view);
 			double fitX = client.Width / (double)Math.Max(1, source.Width);
 			double fitY = client.Height / (Math.Max(1, source.Height) * aspect);
-			switch (view.AutoSize)
+			switch (view._autoSize)
 			{
 				case AutoResizeType.BestFit:
 					zoomX = Math.Min(fitX, fitY);
@@ -153,14 +160,37 @@ namespace DorreVik.WinForms.ImagXpress9
 					zoomX = fitX;
 					break;
 			}
-			zoomY = (view.AutoSize == AutoResizeType.ResizeImage) ? fitY * aspect : zoomX * aspect;
+			if (view._autoSize == AutoResizeType.ResizeImage)
+			{
+				zoomY = fitY * aspect;
+			}
+			else
+			{
+				zoomY = zoomX * aspect;
+			}
 
 			double width = source.Width * zoomX;
 			double height = source.Height * zoomY;
-			view.Scroll.X = (int)Math.Max(0, Math.Min(view.Scroll.X, width - client.Width));
-			view.Scroll.Y = (int)Math.Max(0, Math.Min(view.Scroll.Y, height - client.Height));
-			double x = (width <= client.Width) ? (client.Width - width) * view.AlignH / 2 : -view.Scroll.X;
-			double y = (height <= client.Height) ? (client.Height - height) * view.AlignV / 2 : -view.Scroll.Y;
+			view._scroll.X = (int)Math.Max(0, Math.Min(view._scroll.X, width - client.Width));
+			view._scroll.Y = (int)Math.Max(0, Math.Min(view._scroll.Y, height - client.Height));
+			double x;
+			if (width <= client.Width)
+			{
+				x = (client.Width - width) * view._alignH / 2;
+			}
+			else
+			{
+				x = -view._scroll.X;
+			}
+			double y;
+			if (height <= client.Height)
+			{
+				y = (client.Height - height) * view._alignV / 2;
+			}
+			else
+			{
+				y = -view._scroll.Y;
+			}
 			destination = new RectangleF((float)x, (float)y, (float)width, (float)height);
 			return true;
 		}
@@ -170,14 +200,19 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static double Aspect(View view)
 		{
-			return (view.AspectX > 0 && view.AspectY > 0) ? view.AspectY / (double)view.AspectX : 1;
+			if (view._aspectX > 0 && view._aspectY > 0)
+			{
+				return view._aspectY / (double)view._aspectX;
+			}
+			return 1;
 		}
 
 		private static double EffectiveZoom(View view)
 		{
 			RectangleF destination;
 			Rectangle source;
-			double zoomX, zoomY;
+			double zoomX;
+			double zoomY;
 			Place(view, ClientSizeOf(view), out destination, out source, out zoomX, out zoomY);
 			return zoomX;
 		}
@@ -189,26 +224,41 @@ namespace DorreVik.WinForms.ImagXpress9
 		{
 			RectangleF destination;
 			Rectangle source;
-			double zoomX, zoomY;
+			double zoomX;
+			double zoomY;
 			if (!Place(view, ClientSizeOf(view), out destination, out source, out zoomX, out zoomY))
 			{
 				return value;
 			}
-			double zoom = horizontal ? zoomX : zoomY;
-			double origin = horizontal ? destination.X : destination.Y;
-			double start = horizontal ? source.X : source.Y;
-			return toImage ? (value - origin) / zoom + start : (value - start) * zoom + origin;
+			double zoom = zoomY;
+			double origin = destination.Y;
+			double start = source.Y;
+			if (horizontal)
+			{
+				zoom = zoomX;
+				origin = destination.X;
+				start = source.X;
+			}
+			if (toImage)
+			{
+				return (value - origin) / zoom + start;
+			}
+			return (value - start) * zoom + origin;
 		}
 
 		private static Point CursorOf(View view)
 		{
-			Control control = Control.FromHandle(view.Window);
-			return (control == null) ? Point.Empty : control.PointToClient(Control.MousePosition);
+			Control control = Control.FromHandle(view._window);
+			if (control == null)
+			{
+				return Point.Empty;
+			}
+			return control.PointToClient(Control.MousePosition);
 		}
 
 		private static void Invalidate(View view)
 		{
-			Control control = Control.FromHandle(view.Window);
+			Control control = Control.FromHandle(view._window);
 			if (control != null)
 			{
 				control.Invalidate();
@@ -224,7 +274,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 			foreach (View view in views)
 			{
-				if (view.ViewBufferId == imageId)
+				if (view._viewBufferId == imageId)
 				{
 					Invalidate(view);
 				}
@@ -236,9 +286,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static void Raise(View view, EventData data, bool always)
 		{
-			if (view.Events != null && (always || view.EnabledEvents.Contains((int)data.Id)))
+			if (view._events != null && (always || view._enabledEvents.Contains((int)data.Id)))
 			{
-				view.Events(ref data);
+				view._events(ref data);
 			}
 		}
 
@@ -249,18 +299,18 @@ namespace DorreVik.WinForms.ImagXpress9
 		private static void LayoutChanged(View view)
 		{
 			EventData data = new EventData();
-			if (view.AutoSize != view.ReportedMode)
+			if (view._autoSize != view._reportedMode)
 			{
-				view.ReportedMode = view.AutoSize;
+				view._reportedMode = view._autoSize;
 				data.Id = IxEventId.AutoSizeChangedEvent;
-				data.autoSizeChanged.autoResize = view.AutoSize;
+				data.autoSizeChanged.autoResize = view._autoSize;
 				Raise(view, data, false);
 			}
-			if (EffectiveZoom(view) != view.ReportedZoom)
+			if (EffectiveZoom(view) != view._reportedZoom)
 			{
-				view.ReportedZoom = EffectiveZoom(view);
+				view._reportedZoom = EffectiveZoom(view);
 				data.Id = IxEventId.ZoomFactorChangedEvent;
-				data.zoomFactorChanged.zoomFactor = view.ReportedZoom;
+				data.zoomFactorChanged.zoomFactor = view._reportedZoom;
 				Raise(view, data, false);
 			}
 			Invalidate(view);
@@ -271,14 +321,14 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static void SetZoom(View view, double zoom)
 		{
-			view.AutoSize = AutoResizeType.CropImage;
-			view.Zoom = zoom;
+			view._autoSize = AutoResizeType.CropImage;
+			view._zoom = zoom;
 			LayoutChanged(view);
 		}
 
 		private static void ScrollTo(View view, int x, int y)
 		{
-			view.Scroll = new Point(x, y);
+			view._scroll = new Point(x, y);
 			EffectiveZoom(view);
 			Invalidate(view);
 		}
@@ -288,13 +338,13 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static void Scrolled(View view, Point before)
 		{
-			if (view.Scroll != before)
+			if (view._scroll != before)
 			{
 				EventData data = new EventData();
 				data.Id = IxEventId.ScrollEvent;
 				data.scroll.ScrollBarCode = (int)ScrollEventType.ThumbPosition;
-				data.scroll.nDeltaX = view.Scroll.X - before.X;
-				data.scroll.nDeltaY = view.Scroll.Y - before.Y;
+				data.scroll.nDeltaX = view._scroll.X - before.X;
+				data.scroll.nDeltaY = view._scroll.Y - before.Y;
 				Raise(view, data, true);
 			}
 		}
@@ -325,9 +375,17 @@ namespace DorreVik.WinForms.ImagXpress9
 		private static int ToolAttributeOf(View view, Tool tool, ToolAttribute attribute)
 		{
 			int value;
-			if (!view.ToolAttributes.TryGetValue(AttributeKey(tool, attribute), out value))
+			if (!view._toolAttributes.TryGetValue(AttributeKey(tool, attribute), out value))
 			{
-				value = (attribute == ToolAttribute.ZoomInFactor) ? 2 : ((int)attribute == 103) ? 25 : 40;
+				value = 40;
+				if (attribute == ToolAttribute.ZoomInFactor)
+				{
+					value = 2;
+				}
+				else if ((int)attribute == TOOL_MouseWheelZoom)
+				{
+					value = 25;
+				}
 			}
 			return value;
 		}
@@ -339,33 +397,48 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static void ShowToolCursor(View view)
 		{
-			Control control = Control.FromHandle(view.Window);
+			Control control = Control.FromHandle(view._window);
 			if (control == null)
 			{
 				return;
 			}
 			Tool tool;
-			view.Tools.TryGetValue(ToolKey(1, 0), out tool);
+			view._tools.TryGetValue(ToolKey(1, 0), out tool);
 			Cursor cursor = null;
 			if (tool != Tool.None)
 			{
+				MousePointer pointer = (MousePointer)tool;
+				if (tool > Tool.Hand)
+				{
+					pointer = (MousePointer)((int)tool + 1);
+				}
 				IntPtr handle;
-				MousePointer pointer = (MousePointer)((int)tool + ((tool > Tool.Hand) ? 1 : 0));
-				cursor = view.Cursors.TryGetValue(pointer, out handle) ? new Cursor(handle) : (tool == Tool.Hand) ? Cursors.Hand : Cursors.Cross;
+				if (view._cursors.TryGetValue(pointer, out handle))
+				{
+					cursor = new Cursor(handle);
+				}
+				else if (tool == Tool.Hand)
+				{
+					cursor = Cursors.Hand;
+				}
+				else
+				{
+					cursor = Cursors.Cross;
+				}
 			}
-			if (cursor != null && control.Cursor != view.ShownCursor)
+			if (cursor != null && control.Cursor != view._shownCursor)
 			{
-				view.OwnCursor = control.Cursor;
+				view._ownCursor = control.Cursor;
 			}
 			if (cursor != null)
 			{
 				control.Cursor = cursor;
 			}
-			else if (control.Cursor == view.ShownCursor)
+			else if (control.Cursor == view._shownCursor)
 			{
-				control.Cursor = view.OwnCursor;
+				control.Cursor = view._ownCursor;
 			}
-			view.ShownCursor = cursor;
+			view._shownCursor = cursor;
 		}
 
 		/// <summary>
@@ -374,10 +447,19 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static void ShowBorder(View view)
 		{
-			UserControl control = Control.FromHandle(view.Window) as UserControl;
+			UserControl control = Control.FromHandle(view._window) as UserControl;
 			if (control != null)
 			{
-				control.BorderStyle = (view.BorderType == (short)BorderType.None) ? BorderStyle.None : (view.BorderType == (short)BorderType.Flat) ? BorderStyle.FixedSingle : BorderStyle.Fixed3D;
+				BorderStyle style = BorderStyle.Fixed3D;
+				if (view._borderType == (short)BorderType.None)
+				{
+					style = BorderStyle.None;
+				}
+				else if (view._borderType == (short)BorderType.Flat)
+				{
+					style = BorderStyle.FixedSingle;
+				}
+				control.BorderStyle = style;
 				ClientResized(view);
 			}
 		}
@@ -394,7 +476,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 			foreach (View view in views)
 			{
-				if (Control.FromHandle(view.Window) == sender)
+				if (Control.FromHandle(view._window) == sender)
 				{
 					ClientResized(view);
 				}
@@ -408,9 +490,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		private static void ClientResized(View view)
 		{
 			Size client = ClientSizeOf(view);
-			if (client != view.LastClient)
+			if (client != view._lastClient)
 			{
-				view.LastClient = client;
+				view._lastClient = client;
 				LayoutChanged(view);
 				EventData data = new EventData();
 				data.Id = IxEventId.ResizedEvent;
@@ -435,7 +517,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			view = NewHandle();
 			lock (_sync)
 			{
-				_views.Add(view, new View { Workspace = workspace });
+				View found = new View();
+				found._workspace = workspace;
+				_views.Add(view, found);
 			}
 			return 0;
 		}
@@ -447,17 +531,15 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Result.ErrorInternalFailure;
 			}
-			found.Events = callback;
+			found._events = callback;
 			return Result.Ok;
 		}
 
+		/// <summary>
+		/// The context menu is the control's own: the engine keeps nothing for it.
+		/// </summary>
 		internal static void IX_SetContextMenuEnabled(IntPtr view, bool enabled)
 		{
-			View found = Find(_views, view);
-			if (found != null)
-			{
-				found.ContextMenuEnabled = enabled;
-			}
 		}
 
 		/// <summary>
@@ -465,7 +547,14 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal static void IX_GetEventData(IntPtr lParam, out EventData data)
 		{
-			data = (lParam == IntPtr.Zero) ? new EventData() : (EventData)Marshal.PtrToStructure(lParam, typeof(EventData));
+			if (lParam == IntPtr.Zero)
+			{
+				data = new EventData();
+			}
+			else
+			{
+				data = (EventData)Marshal.PtrToStructure(lParam, typeof(EventData));
+			}
 		}
 
 		/// <summary>
@@ -476,22 +565,18 @@ namespace DorreVik.WinForms.ImagXpress9
 			return false;
 		}
 
+		/// <summary>
+		/// Views here draw the same at design and run time: the mode is not kept.
+		/// </summary>
 		internal static void PS_InitAmbientUserMode(IntPtr view, bool userMode)
 		{
-			View found = Find(_views, view);
-			if (found != null)
-			{
-				found.UserMode = userMode;
-			}
 		}
 
+		/// <summary>
+		/// The view is destroyed with its control in every case: the setting is not kept.
+		/// </summary>
 		internal static void PS_SetAutoClose(IntPtr view, bool autoClose)
 		{
-			View found = Find(_views, view);
-			if (found != null)
-			{
-				found.AutoClose = autoClose;
-			}
 		}
 
 		internal static void PS_SetBackColor(IntPtr view, int oleColor)
@@ -499,7 +584,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.BackColor = ColorTranslator.FromOle(oleColor);
+				found._backColor = ColorTranslator.FromOle(oleColor);
 				Invalidate(found);
 			}
 		}
@@ -515,15 +600,15 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Result.ErrorInternalFailure;
 			}
-			found.Window = hWnd;
+			found._window = hWnd;
 			Control control = Control.FromHandle(hWnd);
 			if (control != null)
 			{
 				// Mono makes a new window when the border changes and binds it here again: the size
 				// from before the change is kept, so that the change is followed.
-				if (found.LastClient.IsEmpty)
+				if (found._lastClient.IsEmpty)
 				{
-					found.LastClient = control.ClientSize;
+					found._lastClient = control.ClientSize;
 				}
 				control.ClientSizeChanged -= WindowResized;
 				control.ClientSizeChanged += WindowResized;
@@ -538,7 +623,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static IntPtr PS_HWnd(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? IntPtr.Zero : found.Window;
+			if (found == null)
+			{
+				return IntPtr.Zero;
+			}
+			return found._window;
 		}
 
 		internal static void PS_DestroyWindow(IntPtr view, bool flag)
@@ -546,7 +635,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.Window = IntPtr.Zero;
+				found._window = IntPtr.Zero;
 			}
 		}
 
@@ -561,10 +650,10 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				_views.Remove(view);
 			}
-			SetString(ref found.PaletteFile, null);
-			SetString(ref found.MonitorProfile, null);
-			SetString(ref found.TargetProfile, null);
-			SetString(ref found.PrinterProfile, null);
+			SetString(ref found._paletteFile, null);
+			SetString(ref found._monitorProfile, null);
+			SetString(ref found._targetProfile, null);
+			SetString(ref found._printerProfile, null);
 			return Result.Ok;
 		}
 
@@ -575,21 +664,19 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return (int)Result.ErrorInternalFailure;
 			}
-			found.EnabledEvents.Remove(eventId);
+			found._enabledEvents.Remove(eventId);
 			if (enabled)
 			{
-				found.EnabledEvents.Add(eventId);
+				found._enabledEvents.Add(eventId);
 			}
 			return 0;
 		}
 
+		/// <summary>
+		/// The engine processes no image for a view: only the image it shows is kept.
+		/// </summary>
 		internal static void PS_SetProcessBufferID(IntPtr view, int imageId)
 		{
-			View found = Find(_views, view);
-			if (found != null)
-			{
-				found.ProcessBufferId = imageId;
-			}
 		}
 
 		internal static void PS_SetViewBufferID(IntPtr view, int imageId)
@@ -597,7 +684,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.ViewBufferId = imageId;
+				found._viewBufferId = imageId;
 				LayoutChanged(found);
 			}
 		}
@@ -619,21 +706,30 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 			RectangleF destination;
 			Rectangle source;
-			double zoomX, zoomY;
+			double zoomX;
+			double zoomY;
 			bool placed = Place(found, clientRect.Size, out destination, out source, out zoomX, out zoomY);
 			destination.Offset(clientRect.Location);
 			using (Graphics graphics = Graphics.FromHdc(hdc))
 			{
 				if (paintBackground)
 				{
-					using (SolidBrush brush = new SolidBrush(found.BackColor))
+					using (SolidBrush brush = new SolidBrush(found._backColor))
 					{
 						graphics.FillRectangle(brush, clipRect);
 					}
 				}
 				if (placed && source.Width > 0 && source.Height > 0)
 				{
-					graphics.InterpolationMode = found.Antialias ? InterpolationMode.HighQualityBicubic : found.Smoothing ? InterpolationMode.Bilinear : InterpolationMode.NearestNeighbor;
+					graphics.InterpolationMode = InterpolationMode.NearestNeighbor;
+					if (found._antialias)
+					{
+						graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
+					}
+					else if (found._smoothing)
+					{
+						graphics.InterpolationMode = InterpolationMode.Bilinear;
+					}
 					graphics.PixelOffsetMode = PixelOffsetMode.Half;
 					// Drawn onto three corners of the destination: libgdiplus ignores the scale of
 					// one axis of a destination rectangle when the other is drawn 1:1.
@@ -689,7 +785,7 @@ namespace DorreVik.WinForms.ImagXpress9
 					graphics.DrawImage(bitmap, new Rectangle(to[x], to[y], size[x], size[y]), from[x], from[y], size[x], size[y], GraphicsUnit.Pixel);
 				}
 			}
-			if (view.Brightness != 0 || view.Contrast != 0)
+			if (view._brightness != 0 || view._contrast != 0)
 			{
 				Adjust(view, framed);
 			}
@@ -705,10 +801,10 @@ namespace DorreVik.WinForms.ImagXpress9
 		private static void Adjust(View view, Bitmap bitmap)
 		{
 			byte[] table = new byte[256];
-			double scale = Math.Max(0, 1 + view.Contrast / 100.0);
+			double scale = Math.Max(0, 1 + view._contrast / 100.0);
 			for (int i = 0; i < table.Length; i++)
 			{
-				double value = ((i / 255.0 - 0.5) * scale + 0.5 + view.Brightness / 100.0) * 255;
+				double value = ((i / 255.0 - 0.5) * scale + 0.5 + view._brightness / 100.0) * 255;
 				table[i] = (byte)Math.Max(0, Math.Min(255, Math.Round(value)));
 			}
 			BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
@@ -748,7 +844,20 @@ namespace DorreVik.WinForms.ImagXpress9
 				return -1;
 			}
 			long word = wParam.ToInt64();
-			short modifiers = (short)(((word & 0x4) != 0 ? 1 : 0) | ((word & 0x8) != 0 ? 2 : 0) | ((Control.ModifierKeys & Keys.Alt) != 0 ? 4 : 0));
+			// The modifier keys as the tools are bound to them: 1 Shift, 2 Control, 4 Alt.
+			short modifiers = 0;
+			if ((word & 0x4) != 0)
+			{
+				modifiers |= 1;
+			}
+			if ((word & 0x8) != 0)
+			{
+				modifiers |= 2;
+			}
+			if ((Control.ModifierKeys & Keys.Alt) != 0)
+			{
+				modifiers |= 4;
+			}
 			Point point = new Point((short)lParam.ToInt64(), (short)(lParam.ToInt64() >> 16));
 			switch (msg)
 			{
@@ -776,7 +885,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		private static int TurnWheel(View found, int delta, short modifiers)
 		{
 			Tool tool;
-			if (!found.Tools.TryGetValue(ToolKey(MouseWheelButton, modifiers), out tool) || tool == Tool.None)
+			if (!found._tools.TryGetValue(ToolKey(MouseWheelButton, modifiers), out tool) || tool == Tool.None)
 			{
 				return -1;
 			}
@@ -786,27 +895,31 @@ namespace DorreVik.WinForms.ImagXpress9
 
 			EventData data = new EventData();
 			data.Id = IxEventId.ScrollEvent;
-			data.scroll.ScrollBarCode = (int)((delta > 0) ? ScrollEventType.SmallDecrement : ScrollEventType.SmallIncrement);
-			Point before = found.Scroll;
+			data.scroll.ScrollBarCode = (int)ScrollEventType.SmallIncrement;
+			if (delta > 0)
+			{
+				data.scroll.ScrollBarCode = (int)ScrollEventType.SmallDecrement;
+			}
+			Point before = found._scroll;
 			switch ((int)tool)
 			{
-				case 101:
+				case TOOL_MouseWheelVertScroll:
 					data.scroll.ScrollBar = (int)ScrollBars.Vertical;
-					ScrollTo(found, found.Scroll.X, found.Scroll.Y - step);
+					ScrollTo(found, found._scroll.X, found._scroll.Y - step);
 					break;
-				case 102:
+				case TOOL_MouseWheelHorizScroll:
 					data.scroll.ScrollBar = (int)ScrollBars.Horizontal;
-					ScrollTo(found, found.Scroll.X - step, found.Scroll.Y);
+					ScrollTo(found, found._scroll.X - step, found._scroll.Y);
 					break;
-				case 103:
+				case TOOL_MouseWheelZoom:
 					SetZoom(found, EffectiveZoom(found) * Math.Pow(1 + attribute / 100.0, notches));
 					break;
 				default:
 					return -1;
 			}
-			data.scroll.nDeltaX = found.Scroll.X - before.X;
-			data.scroll.nDeltaY = found.Scroll.Y - before.Y;
-			if ((int)tool != 103)
+			data.scroll.nDeltaX = found._scroll.X - before.X;
+			data.scroll.nDeltaY = found._scroll.Y - before.Y;
+			if ((int)tool != TOOL_MouseWheelZoom)
 			{
 				Raise(found, data, true);
 			}
@@ -823,19 +936,23 @@ namespace DorreVik.WinForms.ImagXpress9
 		private static int PressButton(View view, short button, short modifiers, Point point)
 		{
 			Tool tool;
-			view.Tools.TryGetValue(ToolKey(button, modifiers), out tool);
+			view._tools.TryGetValue(ToolKey(button, modifiers), out tool);
 			if (tool < Tool.ZoomIn || tool > Tool.Hand)
 			{
 				return -1;
 			}
-			view.DragTool = tool;
-			view.DragButton = button;
-			view.DragStart = point;
-			view.DragScroll = view.Scroll;
+			view._dragTool = tool;
+			view._dragButton = button;
+			view._dragStart = point;
+			view._dragScroll = view._scroll;
 			if (tool == Tool.ZoomIn || tool == Tool.ZoomOut)
 			{
 				double factor = ToolAttributeOf(view, Tool.ZoomIn, ToolAttribute.ZoomInFactor);
-				double zoom = EffectiveZoom(view) * ((tool == Tool.ZoomIn) ? factor : 1 / factor);
+				if (tool == Tool.ZoomOut)
+				{
+					factor = 1 / factor;
+				}
+				double zoom = EffectiveZoom(view) * factor;
 				ZoomOnto(view, zoom, Translate(view, point.X, true, true), Translate(view, point.Y, false, true), point.X, point.Y);
 				ToolUsed(view, tool);
 			}
@@ -847,12 +964,12 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static int MoveMouse(View view, Point point)
 		{
-			if (view.DragTool != Tool.Hand)
+			if (view._dragTool != Tool.Hand)
 			{
 				return -1;
 			}
-			Point before = view.Scroll;
-			ScrollTo(view, view.DragScroll.X - (point.X - view.DragStart.X), view.DragScroll.Y - (point.Y - view.DragStart.Y));
+			Point before = view._scroll;
+			ScrollTo(view, view._dragScroll.X - (point.X - view._dragStart.X), view._dragScroll.Y - (point.Y - view._dragStart.Y));
 			Scrolled(view, before);
 			return 0;
 		}
@@ -862,13 +979,13 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static int ReleaseButton(View view, short button, Point point)
 		{
-			Tool tool = view.DragTool;
-			if (tool == Tool.None || button != view.DragButton)
+			Tool tool = view._dragTool;
+			if (tool == Tool.None || button != view._dragButton)
 			{
 				return -1;
 			}
-			view.DragTool = Tool.None;
-			Rectangle dragged = Rectangle.FromLTRB(Math.Min(point.X, view.DragStart.X), Math.Min(point.Y, view.DragStart.Y), Math.Max(point.X, view.DragStart.X), Math.Max(point.Y, view.DragStart.Y));
+			view._dragTool = Tool.None;
+			Rectangle dragged = Rectangle.FromLTRB(Math.Min(point.X, view._dragStart.X), Math.Min(point.Y, view._dragStart.Y), Math.Max(point.X, view._dragStart.X), Math.Max(point.Y, view._dragStart.Y));
 			if (tool == Tool.ZoomRect && dragged.Width > 0 && dragged.Height > 0)
 			{
 				double left = Translate(view, dragged.Left, true, true);
@@ -892,9 +1009,9 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static void ZoomOnto(View view, double zoom, double x, double y, double toX, double toY)
 		{
-			Point before = view.Scroll;
+			Point before = view._scroll;
 			SetZoom(view, zoom);
-			ScrollTo(view, view.Scroll.X + (int)Math.Round(Translate(view, x, true, false) - toX), view.Scroll.Y + (int)Math.Round(Translate(view, y, false, false) - toY));
+			ScrollTo(view, view._scroll.X + (int)Math.Round(Translate(view, x, true, false) - toX), view._scroll.Y + (int)Math.Round(Translate(view, y, false, false) - toY));
 			Scrolled(view, before);
 		}
 
@@ -907,7 +1024,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.PrinterTwips.X = twips;
+				found._printerTwips.X = twips;
 			}
 		}
 
@@ -916,7 +1033,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.PrinterTwips.Y = twips;
+				found._printerTwips.Y = twips;
 			}
 		}
 
@@ -925,7 +1042,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.PrinterTwips.Width = twips;
+				found._printerTwips.Width = twips;
 			}
 		}
 
@@ -934,7 +1051,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.PrinterTwips.Height = twips;
+				found._printerTwips.Height = twips;
 			}
 		}
 
@@ -946,20 +1063,28 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.LastError = (int)PrintTo(found, hdc, found.PrinterTwips, GraphicsUnit.Pixel, PrintType.Normal, true);
+				found._lastError = (int)PrintTo(found, hdc, found._printerTwips, GraphicsUnit.Pixel, PrintType.Normal, true);
 			}
 		}
 
 		internal static int PS_GetIXError(IntPtr view, bool flag)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? (int)Result.ErrorInternalFailure : found.LastError;
+			if (found == null)
+			{
+				return (int)Result.ErrorInternalFailure;
+			}
+			return found._lastError;
 		}
 
 		internal static Result PS_PrintImage(IntPtr view, IntPtr hdc, int left, int top, int width, int height, GraphicsUnit unit, PrintType printType)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? Result.ErrorInternalFailure : PrintTo(found, hdc, new Rectangle(left, top, width, height), unit, printType, false);
+			if (found == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			return PrintTo(found, hdc, new Rectangle(left, top, width, height), unit, printType, false);
 		}
 
 		/// <summary>
@@ -972,11 +1097,18 @@ namespace DorreVik.WinForms.ImagXpress9
 			Bitmap bitmap = ViewBitmap(view);
 			if (bitmap == null)
 			{
-				return Fail(view.Workspace, Result.ErrorNoImage, "PS_PrintImage", null);
+				return Fail(view._workspace, Result.ErrorNoImage, "PS_PrintImage", null);
 			}
 			using (Graphics graphics = Graphics.FromHdc(hdc))
 			{
-				graphics.PageUnit = (unit == GraphicsUnit.World) ? GraphicsUnit.Pixel : unit;
+				if (unit == GraphicsUnit.World)
+				{
+					graphics.PageUnit = GraphicsUnit.Pixel;
+				}
+				else
+				{
+					graphics.PageUnit = unit;
+				}
 				if (twips)
 				{
 					rectangle = Rectangle.Round(new RectangleF(rectangle.X * graphics.DpiX / 1440, rectangle.Y * graphics.DpiY / 1440,
@@ -1005,10 +1137,15 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static void Capture(View view, Rectangle screen)
 		{
-			ImageBuffer buffer = FindBuffer(view.ViewBufferId);
+			ImageBuffer buffer = FindBuffer(view._viewBufferId);
 			if (buffer == null || screen.Width <= 0 || screen.Height <= 0)
 			{
-				view.LastError = (int)Fail(view.Workspace, buffer == null ? Result.ErrorNoImage : Result.ErrorInvalidOption, "PS_Capture", null);
+				Result error = Result.ErrorInvalidOption;
+				if (buffer == null)
+				{
+					error = Result.ErrorNoImage;
+				}
+				view._lastError = (int)Fail(view._workspace, error, "PS_Capture", null);
 				return;
 			}
 			Bitmap bitmap = new Bitmap(screen.Width, screen.Height, PixelFormat.Format24bppRgb);
@@ -1016,9 +1153,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				graphics.CopyFromScreen(screen.Location, Point.Empty, screen.Size);
 			}
-			buffer.PageCount = 1;
+			buffer._pageCount = 1;
 			Replace(buffer, bitmap, true);
-			view.LastError = 0;
+			view._lastError = 0;
 		}
 
 		internal static void PS_Capture(IntPtr view)
@@ -1048,20 +1185,26 @@ namespace DorreVik.WinForms.ImagXpress9
 			Control window = Control.FromHandle(hWnd);
 			if (window == null)
 			{
-				found.LastError = (int)Fail(found.Workspace, Result.ErrorInvalidOption, "PS_CaptureWindow", "not a window of this program");
+				found._lastError = (int)Fail(found._workspace, Result.ErrorInvalidOption, "PS_CaptureWindow", "not a window of this program");
 				return;
 			}
-			Rectangle area = (width == -1 || height == -1) ? window.ClientRectangle : new Rectangle(x, y, width, height);
+			Rectangle area;
+			if (width == -1 || height == -1)
+			{
+				area = window.ClientRectangle;
+			}
+			else
+			{
+				area = new Rectangle(x, y, width, height);
+			}
 			Capture(found, window.RectangleToScreen(area));
 		}
 
+		/// <summary>
+		/// Images go to the clipboard as bitmaps in every format: the format is not kept.
+		/// </summary>
 		internal static void PS_SetClipboardFormat(IntPtr view, ClipboardFormat format)
 		{
-			View found = Find(_views, view);
-			if (found != null)
-			{
-				found.ClipboardFormat = format;
-			}
 		}
 
 		internal static void PS_Copy(IntPtr view)
@@ -1074,7 +1217,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			Bitmap bitmap = ViewBitmap(found);
 			if (bitmap == null)
 			{
-				found.LastError = (int)Fail(found.Workspace, Result.ErrorNoImage, "PS_Copy", null);
+				found._lastError = (int)Fail(found._workspace, Result.ErrorNoImage, "PS_Copy", null);
 				return;
 			}
 			lock (_sync)
@@ -1086,7 +1229,7 @@ namespace DorreVik.WinForms.ImagXpress9
 				_copiedImage = Copy(bitmap);
 			}
 			Clipboard.SetImage(Copy(bitmap));
-			found.LastError = 0;
+			found._lastError = 0;
 		}
 
 		internal static void PS_Paste(IntPtr view)
@@ -1096,21 +1239,42 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return;
 			}
-			ImageBuffer buffer = FindBuffer(found.ViewBufferId);
-			Image pasted = Clipboard.ContainsImage() ? Clipboard.GetImage() : null;
+			ImageBuffer buffer = FindBuffer(found._viewBufferId);
+			Image image = null;
+			if (Clipboard.ContainsImage())
+			{
+				image = Clipboard.GetImage();
+			}
+			Bitmap pasted = image as Bitmap;
+			if (pasted == null && image != null)
+			{
+				pasted = new Bitmap(image);
+			}
 			Bitmap bitmap;
 			lock (_sync)
 			{
-				bitmap = (pasted == null) ? Copy(_copiedImage) : Copy((pasted as Bitmap) ?? new Bitmap(pasted));
+				if (pasted == null)
+				{
+					bitmap = Copy(_copiedImage);
+				}
+				else
+				{
+					bitmap = Copy(pasted);
+				}
 			}
 			if (buffer == null || bitmap == null)
 			{
-				found.LastError = (int)Fail(found.Workspace, buffer == null ? Result.ErrorNoImage : Result.ErrorNoMoreItems, "PS_Paste", "nothing to paste into or from");
+				Result error = Result.ErrorNoMoreItems;
+				if (buffer == null)
+				{
+					error = Result.ErrorNoImage;
+				}
+				found._lastError = (int)Fail(found._workspace, error, "PS_Paste", "nothing to paste into or from");
 				return;
 			}
-			buffer.PageCount = 1;
+			buffer._pageCount = 1;
 			Replace(buffer, bitmap, true);
-			found.LastError = 0;
+			found._lastError = 0;
 		}
 
 		/// <summary>
@@ -1124,12 +1288,12 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return;
 			}
-			ImageXDataData record = ImageXData.ReadRecord(buffer.Record);
+			ImageXDataData record = ImageXData.ReadRecord(buffer._record);
 			string text = String.Format(CultureInfo.CurrentCulture,
 				"File name: {0}\nDepth: {1} bits per pixel\nFormat: {2}\nLibrary version: {3}\nMemory size: {4} bytes\nX resolution: {5} per {7}\nY resolution: {6} per {7}",
-				buffer.FileName, record.bitsPerPixel, buffer.Format, typeof(ImagXpress).Assembly.GetName().Version,
-				ByteSize(buffer.Bitmap), record.resolution.x, record.resolution.y, record.resolution.units);
-			MessageBox.Show(Control.FromHandle(found.Window), text, "Image Info");
+				buffer._fileName, record.bitsPerPixel, buffer._format, typeof(ImagXpress).Assembly.GetName().Version,
+				ByteSize(buffer._bitmap), record.resolution.x, record.resolution.y, record.resolution.units);
+			MessageBox.Show(Control.FromHandle(found._window), text, "Image Info");
 		}
 
 		#endregion
@@ -1139,7 +1303,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static short PS_GetScrollBars(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? (short)0 : found.ScrollBars;
+			if (found == null)
+			{
+				return (short)0;
+			}
+			return found._scrollBars;
 		}
 
 		internal static Result PS_SetScrollBars(IntPtr view, short scrollBars)
@@ -1149,20 +1317,28 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Result.ErrorInternalFailure;
 			}
-			found.ScrollBars = scrollBars;
+			found._scrollBars = scrollBars;
 			return Result.Ok;
 		}
 
 		internal static int PS_GetScrollX(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? 0 : found.Scroll.X;
+			if (found == null)
+			{
+				return 0;
+			}
+			return found._scroll.X;
 		}
 
 		internal static int PS_GetScrollY(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? 0 : found.Scroll.Y;
+			if (found == null)
+			{
+				return 0;
+			}
+			return found._scroll.Y;
 		}
 
 		internal static void PS_SetScrollX(IntPtr view, int x)
@@ -1170,7 +1346,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				ScrollTo(found, x, found.Scroll.Y);
+				ScrollTo(found, x, found._scroll.Y);
 			}
 		}
 
@@ -1179,14 +1355,18 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				ScrollTo(found, found.Scroll.X, y);
+				ScrollTo(found, found._scroll.X, y);
 			}
 		}
 
 		internal static int PS_GetAspectX(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? 0 : found.AspectX;
+			if (found == null)
+			{
+				return 0;
+			}
+			return found._aspectX;
 		}
 
 		internal static void PS_SetAspectX(IntPtr view, int value)
@@ -1194,7 +1374,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.AspectX = value;
+				found._aspectX = value;
 				LayoutChanged(found);
 			}
 		}
@@ -1202,7 +1382,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static int PS_GetAspectY(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? 0 : found.AspectY;
+			if (found == null)
+			{
+				return 0;
+			}
+			return found._aspectY;
 		}
 
 		internal static void PS_SetAspectY(IntPtr view, int value)
@@ -1210,7 +1394,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.AspectY = value;
+				found._aspectY = value;
 				LayoutChanged(found);
 			}
 		}
@@ -1218,7 +1402,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static short PS_GetAutoSize(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? (short)0 : (short)found.AutoSize;
+			if (found == null)
+			{
+				return (short)0;
+			}
+			return (short)found._autoSize;
 		}
 
 		internal static void PS_SetAutoSize(IntPtr view, short value)
@@ -1226,7 +1414,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.AutoSize = (AutoResizeType)value;
+				found._autoSize = (AutoResizeType)value;
 				LayoutChanged(found);
 			}
 		}
@@ -1237,7 +1425,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static double PS_GetZoomFactor(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? 0 : EffectiveZoom(found);
+			if (found == null)
+			{
+				return 0;
+			}
+			return EffectiveZoom(found);
 		}
 
 		internal static Result PS_SetZoomFactor(IntPtr view, double zoom)
@@ -1249,9 +1441,9 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 			if (zoom <= 0 || double.IsNaN(zoom) || double.IsInfinity(zoom))
 			{
-				return Fail(found.Workspace, Result.ErrorInvalidOption, "PS_SetZoomFactor", "the zoom must be above 0");
+				return Fail(found._workspace, Result.ErrorInvalidOption, "PS_SetZoomFactor", "the zoom must be above 0");
 			}
-			found.Zoom = zoom;
+			found._zoom = zoom;
 			LayoutChanged(found);
 			return Result.Ok;
 		}
@@ -1267,23 +1459,31 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return;
 			}
-			AutoResizeType mode = found.AutoSize;
-			found.AutoSize = (AutoResizeType)(zoomToFitType + (int)AutoResizeType.BestFit);
+			AutoResizeType mode = found._autoSize;
+			found._autoSize = (AutoResizeType)(zoomToFitType + (int)AutoResizeType.BestFit);
 			double zoom = EffectiveZoom(found);
-			found.AutoSize = mode;
+			found._autoSize = mode;
 			SetZoom(found, zoom);
 		}
 
 		internal static int PS_GetMinWidth(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? 0 : found.Minimum.Width;
+			if (found == null)
+			{
+				return 0;
+			}
+			return found._minimum.Width;
 		}
 
 		internal static int PS_GetMinHeight(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? 0 : found.Minimum.Height;
+			if (found == null)
+			{
+				return 0;
+			}
+			return found._minimum.Height;
 		}
 
 		internal static void PS_SetMinWidth(IntPtr view, int value)
@@ -1291,7 +1491,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.Minimum.Width = value;
+				found._minimum.Width = value;
 			}
 		}
 
@@ -1300,20 +1500,28 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.Minimum.Height = value;
+				found._minimum.Height = value;
 			}
 		}
 
 		internal static int PS_GetMaxWidth(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? 0 : found.Maximum.Width;
+			if (found == null)
+			{
+				return 0;
+			}
+			return found._maximum.Width;
 		}
 
 		internal static int PS_GetMaxHeight(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? 0 : found.Maximum.Height;
+			if (found == null)
+			{
+				return 0;
+			}
+			return found._maximum.Height;
 		}
 
 		internal static void PS_SetMaxWidth(IntPtr view, int value)
@@ -1321,7 +1529,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.Maximum.Width = value;
+				found._maximum.Width = value;
 			}
 		}
 
@@ -1330,14 +1538,18 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.Maximum.Height = value;
+				found._maximum.Height = value;
 			}
 		}
 
 		internal static short PS_GetAlignH(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? (short)0 : found.AlignH;
+			if (found == null)
+			{
+				return (short)0;
+			}
+			return found._alignH;
 		}
 
 		internal static void PS_SetAlignH(IntPtr view, short value)
@@ -1345,7 +1557,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.AlignH = value;
+				found._alignH = value;
 				LayoutChanged(found);
 			}
 		}
@@ -1353,7 +1565,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static short PS_GetAlignV(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? (short)0 : found.AlignV;
+			if (found == null)
+			{
+				return (short)0;
+			}
+			return found._alignV;
 		}
 
 		internal static void PS_SetAlignV(IntPtr view, short value)
@@ -1361,7 +1577,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.AlignV = value;
+				found._alignV = value;
 				LayoutChanged(found);
 			}
 		}
@@ -1369,7 +1585,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static short PS_GetBorderType(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? (short)0 : found.BorderType;
+			if (found == null)
+			{
+				return (short)0;
+			}
+			return found._borderType;
 		}
 
 		internal static void PS_SetBorderType(IntPtr view, short value)
@@ -1377,7 +1597,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.BorderType = value;
+				found._borderType = value;
 				ShowBorder(found);
 			}
 		}
@@ -1385,7 +1605,14 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static void PS_GetCropRectangle(IntPtr view, out Rectangle rect)
 		{
 			View found = Find(_views, view);
-			rect = (found == null) ? Rectangle.Empty : found.Crop;
+			if (found == null)
+			{
+				rect = Rectangle.Empty;
+			}
+			else
+			{
+				rect = found._crop;
+			}
 		}
 
 		internal static void PS_SetCropRectangle(IntPtr view, ref Rectangle rect)
@@ -1393,7 +1620,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.Crop = rect;
+				found._crop = rect;
 				LayoutChanged(found);
 			}
 		}
@@ -1414,13 +1641,26 @@ namespace DorreVik.WinForms.ImagXpress9
 			int x = (int)Math.Floor(Translate(found, cursor.X, true, true));
 			int y = (int)Math.Floor(Translate(found, cursor.Y, false, true));
 			bool onImage = bitmap != null && x >= 0 && y >= 0 && x < bitmap.Width && y < bitmap.Height;
-			return ColorTranslator.ToOle(onImage ? bitmap.GetPixel(x, y) : found.BackColor);
+			Color color = found._backColor;
+			if (onImage)
+			{
+				color = bitmap.GetPixel(x, y);
+			}
+			return ColorTranslator.ToOle(color);
 		}
 
 		internal static void PS_GetCursorPos(IntPtr view, out int x, out int y)
 		{
 			View found = Find(_views, view);
-			Point cursor = (found == null) ? Point.Empty : CursorOf(found);
+			Point cursor;
+			if (found == null)
+			{
+				cursor = Point.Empty;
+			}
+			else
+			{
+				cursor = CursorOf(found);
+			}
 			x = cursor.X;
 			y = cursor.Y;
 		}
@@ -1428,21 +1668,39 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static void PS_GetDIBCursorPos(IntPtr view, out int x, out int y)
 		{
 			View found = Find(_views, view);
-			Point cursor = (found == null) ? Point.Empty : CursorOf(found);
-			x = (found == null) ? 0 : (int)Math.Floor(Translate(found, cursor.X, true, true));
-			y = (found == null) ? 0 : (int)Math.Floor(Translate(found, cursor.Y, false, true));
+			Point cursor;
+			if (found == null)
+			{
+				cursor = Point.Empty;
+				x = 0;
+				y = 0;
+			}
+			else
+			{
+				cursor = CursorOf(found);
+				x = (int)Math.Floor(Translate(found, cursor.X, true, true));
+				y = (int)Math.Floor(Translate(found, cursor.Y, false, true));
+			}
 		}
 
 		internal static double PS_TranslateX(IntPtr view, float x, short translateType)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? 0 : Translate(found, x, true, translateType == (short)TranslateType.ControlToImage);
+			if (found == null)
+			{
+				return 0;
+			}
+			return Translate(found, x, true, translateType == (short)TranslateType.ControlToImage);
 		}
 
 		internal static double PS_TranslateY(IntPtr view, float y, short translateType)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? 0 : Translate(found, y, false, translateType == (short)TranslateType.ControlToImage);
+			if (found == null)
+			{
+				return 0;
+			}
+			return Translate(found, y, false, translateType == (short)TranslateType.ControlToImage);
 		}
 
 		#endregion
@@ -1452,7 +1710,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static void PS_GetMouseWheelCapture(IntPtr view, out bool capture)
 		{
 			View found = Find(_views, view);
-			capture = found != null && found.WheelCapture;
+			capture = found != null && found._wheelCapture;
 		}
 
 		internal static void PS_SetMouseWheelCapture(IntPtr view, bool capture)
@@ -1460,7 +1718,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.WheelCapture = capture;
+				found._wheelCapture = capture;
 				Invalidate(found);
 			}
 		}
@@ -1468,7 +1726,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static bool PS_GetUpdate(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return found != null && found.Update;
+			return found != null && found._update;
 		}
 
 		/// <summary>
@@ -1480,9 +1738,17 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.Update = allow;
+				found._update = allow;
 				Invalidate(found);
-				Control control = allow ? Control.FromHandle(found.Window) : null;
+				Control control;
+				if (allow)
+				{
+					control = Control.FromHandle(found._window);
+				}
+				else
+				{
+					control = null;
+				}
 				if (control != null)
 				{
 					control.Refresh();
@@ -1493,7 +1759,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static bool PS_GetViewAntialias(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return found != null && found.Antialias;
+			return found != null && found._antialias;
 		}
 
 		internal static void PS_SetViewAntialias(IntPtr view, bool value)
@@ -1501,7 +1767,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.Antialias = value;
+				found._antialias = value;
 				Invalidate(found);
 			}
 		}
@@ -1509,7 +1775,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static bool PS_GetViewPreserveBlack(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return found != null && found.PreserveBlack;
+			return found != null && found._preserveBlack;
 		}
 
 		internal static void PS_SetViewPreserveBlack(IntPtr view, bool value)
@@ -1517,7 +1783,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.PreserveBlack = value;
+				found._preserveBlack = value;
 				Invalidate(found);
 			}
 		}
@@ -1525,7 +1791,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static bool PS_GetViewAlphaBlend(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return found != null && found.AlphaBlend;
+			return found != null && found._alphaBlend;
 		}
 
 		internal static void PS_SetViewAlphaBlend(IntPtr view, bool value)
@@ -1533,7 +1799,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.AlphaBlend = value;
+				found._alphaBlend = value;
 				Invalidate(found);
 			}
 		}
@@ -1541,7 +1807,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static bool PS_GetViewProgressive(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return found != null && found.Progressive;
+			return found != null && found._progressive;
 		}
 
 		internal static void PS_SetViewProgressive(IntPtr view, bool value)
@@ -1549,7 +1815,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.Progressive = value;
+				found._progressive = value;
 				Invalidate(found);
 			}
 		}
@@ -1557,7 +1823,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static bool PS_GetViewDithered(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return found != null && found.Dithered;
+			return found != null && found._dithered;
 		}
 
 		internal static void PS_SetViewDithered(IntPtr view, bool value)
@@ -1565,7 +1831,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.Dithered = value;
+				found._dithered = value;
 				Invalidate(found);
 			}
 		}
@@ -1573,7 +1839,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static bool PS_GetViewSmoothing(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return found != null && found.Smoothing;
+			return found != null && found._smoothing;
 		}
 
 		internal static void PS_SetViewSmoothing(IntPtr view, bool value)
@@ -1581,7 +1847,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.Smoothing = value;
+				found._smoothing = value;
 				Invalidate(found);
 			}
 		}
@@ -1589,7 +1855,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static int PS_GetViewBrightness(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? 0 : found.Brightness;
+			if (found == null)
+			{
+				return 0;
+			}
+			return found._brightness;
 		}
 
 		internal static void PS_SetViewBrightness(IntPtr view, short value)
@@ -1597,7 +1867,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.Brightness = value;
+				found._brightness = value;
 				Invalidate(found);
 			}
 		}
@@ -1605,7 +1875,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static int PS_GetViewContrast(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? 0 : found.Contrast;
+			if (found == null)
+			{
+				return 0;
+			}
+			return found._contrast;
 		}
 
 		internal static void PS_SetViewContrast(IntPtr view, short value)
@@ -1613,7 +1887,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.Contrast = value;
+				found._contrast = value;
 				Invalidate(found);
 			}
 		}
@@ -1621,7 +1895,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static short PS_GetDisplayMode(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? (short)0 : found.DisplayMode;
+			if (found == null)
+			{
+				return (short)0;
+			}
+			return found._displayMode;
 		}
 
 		internal static void PS_SetDisplayMode(IntPtr view, short value)
@@ -1629,7 +1907,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.DisplayMode = value;
+				found._displayMode = value;
 				Invalidate(found);
 			}
 		}
@@ -1637,7 +1915,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static short PS_GetViewGrayMode(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? (short)0 : (short)found.GrayMode;
+			if (found == null)
+			{
+				return (short)0;
+			}
+			return (short)found._grayMode;
 		}
 
 		internal static void PS_SetViewGrayMode(IntPtr view, GrayMode value)
@@ -1645,7 +1927,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.GrayMode = value;
+				found._grayMode = value;
 				Invalidate(found);
 			}
 		}
@@ -1653,7 +1935,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static short PS_GetPalette(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? (short)0 : found.Palette;
+			if (found == null)
+			{
+				return (short)0;
+			}
+			return found._palette;
 		}
 
 		internal static void PS_SetPalette(IntPtr view, short value)
@@ -1661,7 +1947,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.Palette = value;
+				found._palette = value;
 				Invalidate(found);
 			}
 		}
@@ -1669,7 +1955,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static IntPtr PS_GetPFileName(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? IntPtr.Zero : found.PaletteFile;
+			if (found == null)
+			{
+				return IntPtr.Zero;
+			}
+			return found._paletteFile;
 		}
 
 		internal static void PS_SetPFileName(IntPtr view, string filename)
@@ -1677,7 +1967,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				SetString(ref found.PaletteFile, filename);
+				SetString(ref found._paletteFile, filename);
 				Invalidate(found);
 			}
 		}
@@ -1685,7 +1975,14 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static void PS_GetMonitorProfileName(IntPtr view, out IntPtr nameUni)
 		{
 			View found = Find(_views, view);
-			nameUni = (found == null) ? IntPtr.Zero : found.MonitorProfile;
+			if (found == null)
+			{
+				nameUni = IntPtr.Zero;
+			}
+			else
+			{
+				nameUni = found._monitorProfile;
+			}
 		}
 
 		internal static void PS_SetMonitorProfileName(IntPtr view, string name)
@@ -1693,7 +1990,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				SetString(ref found.MonitorProfile, name);
+				SetString(ref found._monitorProfile, name);
 				Invalidate(found);
 			}
 		}
@@ -1701,7 +1998,14 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static void PS_GetTargetProfileName(IntPtr view, out IntPtr nameUni)
 		{
 			View found = Find(_views, view);
-			nameUni = (found == null) ? IntPtr.Zero : found.TargetProfile;
+			if (found == null)
+			{
+				nameUni = IntPtr.Zero;
+			}
+			else
+			{
+				nameUni = found._targetProfile;
+			}
 		}
 
 		internal static void PS_SetTargetProfileName(IntPtr view, string name)
@@ -1709,7 +2013,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				SetString(ref found.TargetProfile, name);
+				SetString(ref found._targetProfile, name);
 				Invalidate(found);
 			}
 		}
@@ -1717,7 +2021,14 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static void PS_GetPrinterProfileName(IntPtr view, out IntPtr nameUni)
 		{
 			View found = Find(_views, view);
-			nameUni = (found == null) ? IntPtr.Zero : found.PrinterProfile;
+			if (found == null)
+			{
+				nameUni = IntPtr.Zero;
+			}
+			else
+			{
+				nameUni = found._printerProfile;
+			}
 		}
 
 		internal static void PS_SetPrinterProfileName(IntPtr view, string name)
@@ -1725,7 +2036,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				SetString(ref found.PrinterProfile, name);
+				SetString(ref found._printerProfile, name);
 				Invalidate(found);
 			}
 		}
@@ -1733,7 +2044,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static bool PS_GetICMEnabled(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return found != null && found.Icm;
+			return found != null && found._icm;
 		}
 
 		internal static void PS_SetICMEnabled(IntPtr view, bool value)
@@ -1741,7 +2052,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.Icm = value;
+				found._icm = value;
 				Invalidate(found);
 			}
 		}
@@ -1749,7 +2060,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static bool PS_GetICMProofingEnabled(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return found != null && found.IcmProofing;
+			return found != null && found._icmProofing;
 		}
 
 		internal static void PS_SetICMProofingEnabled(IntPtr view, bool value)
@@ -1757,7 +2068,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.IcmProofing = value;
+				found._icmProofing = value;
 				Invalidate(found);
 			}
 		}
@@ -1765,7 +2076,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static RenderIntent PS_GetRenderIntent(IntPtr view)
 		{
 			View found = Find(_views, view);
-			return (found == null) ? default(RenderIntent) : found.RenderIntent;
+			if (found == null)
+			{
+				return default(RenderIntent);
+			}
+			return found._renderIntent;
 		}
 
 		internal static void PS_SetRenderIntent(IntPtr view, RenderIntent value)
@@ -1773,7 +2088,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.RenderIntent = value;
+				found._renderIntent = value;
 				Invalidate(found);
 			}
 		}
@@ -1784,7 +2099,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			int color = 0;
 			if (found != null)
 			{
-				found.PaletteColors.TryGetValue(index, out color);
+				found._paletteColors.TryGetValue(index, out color);
 			}
 			return color;
 		}
@@ -1794,7 +2109,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			View found = Find(_views, view);
 			if (found != null)
 			{
-				found.PaletteColors[index] = win32Color;
+				found._paletteColors[index] = win32Color;
 				Invalidate(found);
 			}
 		}
@@ -1814,7 +2129,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			Tool tool = Tool.None;
 			if (found != null)
 			{
-				found.Tools.TryGetValue(ToolKey(button, modifierKeys), out tool);
+				found._tools.TryGetValue(ToolKey(button, modifierKeys), out tool);
 			}
 			return (int)tool;
 		}
@@ -1832,11 +2147,11 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 			if (Array.IndexOf(new short[] { 0, 1, 2, 4, MouseWheelButton }, button) < 0 || modifierKeys < 0 || modifierKeys > 7)
 			{
-				found.LastError = (int)Fail(found.Workspace, Result.ErrorInvalidOption, "PS_SetTool", "no such button or modifier keys");
+				found._lastError = (int)Fail(found._workspace, Result.ErrorInvalidOption, "PS_SetTool", "no such button or modifier keys");
 				return;
 			}
-			found.Tools[ToolKey(button, modifierKeys)] = tool;
-			found.LastError = 0;
+			found._tools[ToolKey(button, modifierKeys)] = tool;
+			found._lastError = 0;
 			ShowToolCursor(found);
 		}
 
@@ -1850,7 +2165,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return 0;
 			}
-			found.LastError = 0;
+			found._lastError = 0;
 			return ToolAttributeOf(found, tool, attribute);
 		}
 
@@ -1866,11 +2181,11 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 			if (attribute == ToolAttribute.ZoomInFactor && value <= 0)
 			{
-				found.LastError = (int)Fail(found.Workspace, Result.ErrorInvalidOption, "PS_SetToolAttribute", "the zoom factor must be above 0");
+				found._lastError = (int)Fail(found._workspace, Result.ErrorInvalidOption, "PS_SetToolAttribute", "the zoom factor must be above 0");
 				return;
 			}
-			found.ToolAttributes[AttributeKey(tool, attribute)] = value;
-			found.LastError = 0;
+			found._toolAttributes[AttributeKey(tool, attribute)] = value;
+			found._lastError = 0;
 		}
 
 		internal static void PS_SetCustomMousePointer(IntPtr view, MousePointer pointer, IntPtr hCursor)
@@ -1880,10 +2195,10 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return;
 			}
-			found.Cursors.Remove(pointer);
+			found._cursors.Remove(pointer);
 			if (hCursor != IntPtr.Zero)
 			{
-				found.Cursors.Add(pointer, hCursor);
+				found._cursors.Add(pointer, hCursor);
 			}
 			ShowToolCursor(found);
 		}
@@ -1891,7 +2206,7 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static bool PS_IsMousePointerBuiltin(IntPtr view, MousePointer pointer)
 		{
 			View found = Find(_views, view);
-			return found != null && !found.Cursors.ContainsKey(pointer);
+			return found != null && !found._cursors.ContainsKey(pointer);
 		}
 
 		#endregion

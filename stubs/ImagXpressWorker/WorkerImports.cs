@@ -21,8 +21,8 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		internal delegate bool DesignRunProc(int dwID);
 
-		private static readonly object _sync = new object();
-		private static readonly Dictionary<IntPtr, Workspace> _workspaces = new Dictionary<IntPtr, Workspace>();
+		private static object _sync = new object();
+		private static Dictionary<IntPtr, Workspace> _workspaces = new Dictionary<IntPtr, Workspace>();
 		private static long _lastHandle;
 		private static int _loadCount;
 
@@ -38,15 +38,11 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private class Workspace
 		{
-			internal string Name;
-			internal int Flags;
-			internal DesignRunProc DesignRun;
-			internal int DesignRunParam;
-			internal bool Debug;
-			internal IntPtr LogFile;
-			internal DebugErrorLevel ErrorLevel;
-			internal int ProgressPercent = 10;
-			internal bool ProgressEnabled;
+			internal bool _debug;
+			internal IntPtr _logFile;
+			internal DebugErrorLevel _errorLevel;
+			internal int _progressPercent = 10;
+			internal bool _progressEnabled;
 		}
 
 		private static IntPtr NewHandle()
@@ -77,7 +73,14 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				Marshal.FreeHGlobal(slot);
 			}
-			slot = (value == null) ? IntPtr.Zero : Marshal.StringToHGlobalUni(value);
+			if (value == null)
+			{
+				slot = IntPtr.Zero;
+			}
+			else
+			{
+				slot = Marshal.StringToHGlobalUni(value);
+			}
 		}
 
 		/// <summary>
@@ -86,18 +89,18 @@ namespace DorreVik.WinForms.ImagXpress9
 		/// </summary>
 		private static Result Fail(Workspace workspace, Result result, string call, string cause)
 		{
-			if (workspace != null && workspace.Debug && workspace.LogFile != IntPtr.Zero)
+			if (workspace != null && workspace._debug && workspace._logFile != IntPtr.Zero)
 			{
 				string line = String.Format(CultureInfo.InvariantCulture, "{0:o} {1} ({2})", DateTime.Now, result, (int)result);
-				if (workspace.ErrorLevel != DebugErrorLevel.Production)
+				if (workspace._errorLevel != DebugErrorLevel.Production)
 				{
 					line += " in " + call;
 				}
-				if (workspace.ErrorLevel == DebugErrorLevel.Detailed && cause != null)
+				if (workspace._errorLevel == DebugErrorLevel.Detailed && cause != null)
 				{
 					line += ": " + cause;
 				}
-				File.AppendAllText(Marshal.PtrToStringUni(workspace.LogFile), line + Environment.NewLine);
+				File.AppendAllText(Marshal.PtrToStringUni(workspace._logFile), line + Environment.NewLine);
 			}
 			return result;
 		}
@@ -131,14 +134,11 @@ namespace DorreVik.WinForms.ImagXpress9
 			}
 		}
 
+		/// <summary>
+		/// Nothing here asks the workspace whether it runs at design time: the callback is not kept.
+		/// </summary>
 		internal static void SetDesignRun(IntPtr worker, DesignRunProc proc, int param)
 		{
-			Workspace workspace = Find(_workspaces, worker);
-			if (workspace != null)
-			{
-				workspace.DesignRun = proc;
-				workspace.DesignRunParam = param;
-			}
 		}
 
 		#endregion
@@ -150,17 +150,15 @@ namespace DorreVik.WinForms.ImagXpress9
 			worker = NewHandle();
 			lock (_sync)
 			{
-				_workspaces.Add(worker, new Workspace { Name = dllName });
+				_workspaces.Add(worker, new Workspace());
 			}
 		}
 
+		/// <summary>
+		/// The engine has no options for a workspace: the flags are not kept.
+		/// </summary>
 		internal static void IX_WrkrInit2(IntPtr worker, int flags)
 		{
-			Workspace workspace = Find(_workspaces, worker);
-			if (workspace != null)
-			{
-				workspace.Flags = flags;
-			}
 		}
 
 		/// <summary>
@@ -175,7 +173,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			Workspace workspace = Find(_workspaces, worker);
 			if (workspace != null)
 			{
-				SetString(ref workspace.LogFile, null);
+				SetString(ref workspace._logFile, null);
 				lock (_sync)
 				{
 					_workspaces.Remove(worker);
@@ -186,8 +184,12 @@ namespace DorreVik.WinForms.ImagXpress9
 		internal static Result IX_GetDebug(IntPtr worker, out bool debug)
 		{
 			Workspace workspace = Find(_workspaces, worker);
-			debug = workspace != null && workspace.Debug;
-			return (workspace == null) ? Result.ErrorInternalFailure : Result.Ok;
+			debug = workspace != null && workspace._debug;
+			if (workspace == null)
+			{
+				return Result.ErrorInternalFailure;
+			}
+			return Result.Ok;
 		}
 
 		internal static Result IX_SetDebug(IntPtr worker, bool debug)
@@ -197,15 +199,20 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Result.ErrorInternalFailure;
 			}
-			workspace.Debug = debug;
+			workspace._debug = debug;
 			return Result.Ok;
 		}
 
 		internal static Result IX_GetDebugLogFile(IntPtr worker, out IntPtr pathUni)
 		{
 			Workspace workspace = Find(_workspaces, worker);
-			pathUni = (workspace == null) ? IntPtr.Zero : workspace.LogFile;
-			return (workspace == null) ? Result.ErrorInternalFailure : Result.Ok;
+			if (workspace == null)
+			{
+				pathUni = IntPtr.Zero;
+				return Result.ErrorInternalFailure;
+			}
+			pathUni = workspace._logFile;
+			return Result.Ok;
 		}
 
 		internal static Result IX_SetDebugLogFile(IntPtr worker, string path)
@@ -215,15 +222,20 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Result.ErrorInternalFailure;
 			}
-			SetString(ref workspace.LogFile, path);
+			SetString(ref workspace._logFile, path);
 			return Result.Ok;
 		}
 
 		internal static Result IX_GetErrorLevel(IntPtr worker, out DebugErrorLevel level)
 		{
 			Workspace workspace = Find(_workspaces, worker);
-			level = (workspace == null) ? DebugErrorLevel.Production : workspace.ErrorLevel;
-			return (workspace == null) ? Result.ErrorInternalFailure : Result.Ok;
+			if (workspace == null)
+			{
+				level = DebugErrorLevel.Production;
+				return Result.ErrorInternalFailure;
+			}
+			level = workspace._errorLevel;
+			return Result.Ok;
 		}
 
 		internal static Result IX_SetErrorLevel(IntPtr worker, DebugErrorLevel level)
@@ -233,15 +245,20 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
 				return Result.ErrorInternalFailure;
 			}
-			workspace.ErrorLevel = level;
+			workspace._errorLevel = level;
 			return Result.Ok;
 		}
 
 		internal static Result IX_GetProgressPercent(IntPtr worker, out int percent)
 		{
 			Workspace workspace = Find(_workspaces, worker);
-			percent = (workspace == null) ? 0 : workspace.ProgressPercent;
-			return (workspace == null) ? Result.ErrorInternalFailure : Result.Ok;
+			if (workspace == null)
+			{
+				percent = 0;
+				return Result.ErrorInternalFailure;
+			}
+			percent = workspace._progressPercent;
+			return Result.Ok;
 		}
 
 		internal static void IX_SetProgressPercent(IntPtr worker, int percent)
@@ -249,7 +266,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			Workspace workspace = Find(_workspaces, worker);
 			if (workspace != null)
 			{
-				workspace.ProgressPercent = percent;
+				workspace._progressPercent = percent;
 			}
 		}
 
@@ -258,7 +275,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			Workspace workspace = Find(_workspaces, worker);
 			if (workspace != null)
 			{
-				workspace.ProgressEnabled = enabled;
+				workspace._progressEnabled = enabled;
 			}
 		}
 
