@@ -63,6 +63,7 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 			View.MouseWheelSet(MouseWheelAction.Zoom, Keys.Control);
 			View.MouseWheelSetAttribute(MouseWheelAttribute.HorizontalScroll, 20);
 			View.MouseWheelSetAttribute(MouseWheelAttribute.ZoomPercent, 100);
+			Assert.Throws<ImageXViewException>(() => View.MouseWheelSetAttribute(MouseWheelAttribute.ZoomPercent, -100));
 
 			Assert.Equal(MouseWheelAction.HorizontalScroll, View.MouseWheelGet(Keys.Shift));
 			Assert.Equal(MouseWheelAction.None, View.MouseWheelGet(Keys.Alt));
@@ -77,6 +78,24 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 			Xdotool("mousemove 100 50 keydown ctrl click 4 keyup ctrl");
 			Assert.Equal(8, View.ZoomFactor);
 			Assert.Equal(new[] { "Vertical {X=0,Y=40}", "tool 101", "Horizontal {X=20,Y=40}", "tool 102", "tool 103" }, events);
+		}
+
+		[Fact]
+		public void AViewShownWithItsDefaultBorderHasTheFocusForTheWheel()
+		{
+			// Mono makes a new window for the border, given once the first is made: the focus must
+			// follow it, or the wheel and the keys (Escape on the context menu) reach no window.
+			using (Form form = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(300, 40) })
+			{
+				ImageXView framed = new ImageXView(Ix) { Dock = DockStyle.Fill, Image = new ImageX(Ix, 50, 50, 24, Color.Red) };
+				framed.MouseWheelSet(MouseWheelAction.Zoom, Keys.None);
+				form.Controls.Add(framed);
+				form.Show();
+				Pump();
+				Point centre = View.PointToClient(framed.PointToScreen(new Point(50, 50)));
+				Xdotool($"mousemove {centre.X} {centre.Y} click 4");
+				Assert.Equal(1.25, framed.ZoomFactor);
+			}
 		}
 
 		[Fact]

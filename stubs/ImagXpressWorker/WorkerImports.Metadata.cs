@@ -325,10 +325,6 @@ namespace DorreVik.WinForms.ImagXpress9
 							{
 								gray = 255 - gray;
 							}
-							else
-							{
-								gray = gray;
-							}
 							palette.Entries[i] = Color.FromArgb(gray, gray, gray);
 						}
 					}

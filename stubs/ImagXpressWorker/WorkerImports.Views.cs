@@ -459,7 +459,13 @@ namespace DorreVik.WinForms.ImagXpress9
 				{
 					style = BorderStyle.FixedSingle;
 				}
+				// Mono makes a new window for the border: the focus goes to it if the old one had it.
+				bool focused = control.Focused;
 				control.BorderStyle = style;
+				if (focused)
+				{
+					control.Focus();
+				}
 				ClientResized(view);
 			}
 		}
@@ -2182,6 +2188,11 @@ namespace DorreVik.WinForms.ImagXpress9
 			if (attribute == ToolAttribute.ZoomInFactor && value <= 0)
 			{
 				found._lastError = (int)Fail(found._workspace, Result.ErrorInvalidOption, "PS_SetToolAttribute", "the zoom factor must be above 0");
+				return;
+			}
+			if ((int)attribute == TOOL_MouseWheelZoom && value <= -100)
+			{
+				found._lastError = (int)Fail(found._workspace, Result.ErrorInvalidOption, "PS_SetToolAttribute", "the wheel's zoom percent must be above -100");
 				return;
 			}
 			found._toolAttributes[AttributeKey(tool, attribute)] = value;
