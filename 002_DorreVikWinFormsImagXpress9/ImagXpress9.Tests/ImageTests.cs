@@ -206,6 +206,12 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 				Assert.Equal(0, image.ImageXData.Width);
 				Assert.Throws<ImageXException>(() => image.ToHbitmap(false));
 			}
+			// Under Mono a new bitmap has no resolution.
+			using (Bitmap plain = new Bitmap(3, 2, format))
+			using (ImageX image = ImageX.FromBitmap(Ix, plain))
+			{
+				Assert.Equal(bitsPerPixel, image.ImageXData.BitsPerPixel);
+			}
 		}
 
 		[Fact]

@@ -629,7 +629,11 @@ namespace DorreVik.WinForms.ImagXpress9
 					format = PixelFormat.Format32bppArgb;
 				}
 				Bitmap converted = ConvertTo(bitmap, format);
-				converted.SetResolution(bitmap.HorizontalResolution, bitmap.VerticalResolution);
+				// Mono's bitmaps made from an HBITMAP have no resolution, which SetResolution refuses.
+				if (bitmap.HorizontalResolution > 0 && bitmap.VerticalResolution > 0)
+				{
+					converted.SetResolution(bitmap.HorizontalResolution, bitmap.VerticalResolution);
+				}
 				bitmap.Dispose();
 				bitmap = converted;
 			}
