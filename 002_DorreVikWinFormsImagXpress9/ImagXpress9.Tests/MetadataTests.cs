@@ -134,6 +134,13 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 				own.NewAdd(new ImageXTag(270, 0, Encoding.ASCII.GetBytes("described\0"), TagTypes.Ascii));
 				image.Tags = own;
 				image.Save(PathOf("own.tif"), new SaveOptions { Format = ImageXFormat.Tif });
+
+				// The image's tags are read back from its buffer, where only level 1 now holds one.
+				ImageXTagCollection later = new ImageXTagCollection();
+				later.NewAdd(new ImageXTag(65000, 1, new ushort[] { 7 }, TagTypes.Short));
+				image.Tags = later;
+				image.Save(PathOf("later.bmp"));
+				Assert.Equal(new ushort[] { 7 }, Find(image.Tags, 65000).GetUInt16Tag());
 			}
 			Assert.Equal("described\0", Encoding.ASCII.GetString(Find(ImageX.GetTags(Ix, PathOf("own.tif"), 0), 270).GetTagBytes()));
 		}

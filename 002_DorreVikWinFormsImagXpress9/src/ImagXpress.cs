@@ -404,7 +404,13 @@ namespace DorreVik.WinForms.ImagXpress9
             {
                 Result res = Result.Ok;
                 int progressPercent = 10;
-                res = WorkerImports.IX_GetProgressPercent(_worker, out progressPercent);
+                // Reports the default when no workspace is attached.
+                if (IsAttached)
+                {
+                    if ((res = WorkerImports.IX_GetProgressPercent(_worker, out progressPercent)) != Result.Ok)
+                        ErrorHandler.HandleError(this, res);
+                }
+
                 return progressPercent; 
             }
             set
@@ -416,7 +422,10 @@ namespace DorreVik.WinForms.ImagXpress9
                     ErrorHandler.HandleError(this, Result.ErrorInvalidOption , errorMessage, tmpEx);
                 }
 
-                WorkerImports.IX_SetProgressPercent(_worker, value);
+                if (IsAttached)
+                {
+                    WorkerImports.IX_SetProgressPercent(_worker, value);
+                }
             }
         }
 

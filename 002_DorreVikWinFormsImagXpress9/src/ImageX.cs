@@ -1099,9 +1099,15 @@ namespace DorreVik.WinForms.ImagXpress9
                 // we'll need to fall back to loading from an hbitmap
                 IntPtr Hbitmap =  bitmap.GetHbitmap();
                 // GetHbitmap creates a GDI handle that this code owns; it is freed right after the
-                // engine has copied it.
-                imgX = FromHbitmap(imagXpress, Hbitmap, (IntPtr)0);
-                DisposeHbitmap(Hbitmap);
+                // engine has copied it, also when the engine fails.
+                try
+                {
+                    imgX = FromHbitmap(imagXpress, Hbitmap, (IntPtr)0);
+                }
+                finally
+                {
+                    DisposeHbitmap(Hbitmap);
+                }
             }
 
             // Both paths take their DPI from the bitmap, whose resolution GDI+ reports per inch.
@@ -1805,47 +1811,52 @@ namespace DorreVik.WinForms.ImagXpress9
             // Copies the locked block in 64000-byte chunks. Example: 150,000 bytes are written as
             // 64000, 64000 and 22000, and the loop ends when the remaining count reaches 0. A
             // zero-size block writes nothing.
-            if (WorkerImports.IX_LockBuffer(hGlobal, out buffer, out destSize) == Result.Ok)
+            try
             {
-                byte[] outBuffer = new byte[ChunkSize];
+                if (WorkerImports.IX_LockBuffer(hGlobal, out buffer, out destSize) == Result.Ok)
+                {
+                    byte[] outBuffer = new byte[ChunkSize];
                 
-                if (ChunkSize < destSize)
-                {
-                    count = ChunkSize;
-                }
-                else
-                {
-                    count = destSize;
-                }
-
-                leftToWrite = destSize;
-                while (count != 0)
-                {
-                    Marshal.Copy(buffer, outBuffer, 0, count);
-                    stream.Write(outBuffer, 0, count);
-
-                    totalCount = (totalCount + count);
-
-                    // The pointer is advanced through a 64-bit value so the arithmetic holds in
-                    // both 32-bit and 64-bit processes.
-                    temp = buffer.ToInt64() + count;
-                    buffer = new IntPtr(temp);
-                    leftToWrite = destSize - totalCount;
-                    
-                    if (leftToWrite < ChunkSize)
-                    {
-                        count = leftToWrite;
-                    }
-                    else
+                    if (ChunkSize < destSize)
                     {
                         count = ChunkSize;
                     }
+                    else
+                    {
+                        count = destSize;
+                    }
+
+                    leftToWrite = destSize;
+                    while (count != 0)
+                    {
+                        Marshal.Copy(buffer, outBuffer, 0, count);
+                        stream.Write(outBuffer, 0, count);
+
+                        totalCount = (totalCount + count);
+
+                        // The pointer is advanced through a 64-bit value so the arithmetic holds in
+                        // both 32-bit and 64-bit processes.
+                        temp = buffer.ToInt64() + count;
+                        buffer = new IntPtr(temp);
+                        leftToWrite = destSize - totalCount;
+                    
+                        if (leftToWrite < ChunkSize)
+                        {
+                            count = leftToWrite;
+                        }
+                        else
+                        {
+                            count = ChunkSize;
+                        }
+                    }
                 }
             }
-
-            // Unlock and free runs even when the lock failed, so the handle from the save is
-            // released here in every case.
-            WorkerImports.IX_UnlockAndFreeBuffer(hGlobal);
+            finally
+            {
+                // Unlock and free runs even when the lock failed or the stream threw, so the
+                // handle from the save is released here in every case.
+                WorkerImports.IX_UnlockAndFreeBuffer(hGlobal);
+            }
         }
 
 		/// <summary>
@@ -2236,14 +2247,19 @@ namespace DorreVik.WinForms.ImagXpress9
             }
             catch
             {
+                if (imgX != null)
+                {
+                    imgX.Dispose();
+                }
                 throw;
             }
 
             // Tags reads the metadata that MetaGetPicList loaded. Setting Tags to null afterwards
-            // only clears this image's reference and dirty flag; the returned collection stays
-            // intact.
+            // only clears this image's reference and dirty flag, so disposing the temporary image
+            // leaves the returned collection intact.
             ImageXTagCollection tags = imgX.Tags;
             imgX.Tags = null;
+            imgX.Dispose();
 
             return (tags);
         }
@@ -2339,6 +2355,15 @@ namespace DorreVik.WinForms.ImagXpress9
             {
                 throw;
             }
+
+            finally
+            {
+                if (imgX != null)
+                {
+                    imgX.Dispose();
+                }
+                GC.KeepAlive(imgX);
+            }
         }
 
         #endregion ImageX static methods
@@ -2416,6 +2441,11 @@ namespace DorreVik.WinForms.ImagXpress9
                     tagType = (TagTypes)WorkerImports.IX_GetTagType(image._imagePointer);
                     WorkerImports.IX_GetTagDataPtr(image._imagePointer, out t);
                     tag = new ImageXTag((int)tagElementsCount, tagLevel, t, tagType);
+                    // Level 0 may be empty while a later level holds tags.
+                    if (this._tags == null)
+                    {
+                        this._tags = new ImageXTagCollection();
+                    }
                     this._tags.NewAdd(tag);
 
                     result = WorkerImports.IX_NextTag(image._imagePointer);

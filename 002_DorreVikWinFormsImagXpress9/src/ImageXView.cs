@@ -702,7 +702,7 @@ namespace DorreVik.WinForms.ImagXpress9
 					if (paintImageEventHandlerDelegate != null)
 					{
 						// The Graphics wraps the worker's device context for the duration of the
-						// handler.
+						// handler, and is disposed after it.
 						Graphics graphics = Graphics.FromHdc((IntPtr) eventData.paintImage.hDC);
 								
 						Point screenPoint = new Point(eventData.paintImage.viewRect.left, eventData.paintImage.viewRect.top);
@@ -729,6 +729,7 @@ namespace DorreVik.WinForms.ImagXpress9
 						// rectangle and the image rectangle.
 						PaintImageEventArgs eventArgs = new PaintImageEventArgs(graphics, screenRect, imageRect, updateRect, eventData.paintImage.zoomFactor);
 						paintImageEventHandlerDelegate(this, eventArgs);
+						graphics.Dispose();
 					}
 				}
 					break;
@@ -754,6 +755,7 @@ namespace DorreVik.WinForms.ImagXpress9
 						// interpret printRect in those units.
 						PrintImageEventArgs eventArgs = new PrintImageEventArgs(graphics, printRect, eventData.printImage.units, imageRect, eventData.printImage.printType);
 						printImageEventHandlerDelegate(this, eventArgs);
+						graphics.Dispose();
 					}
 				}
 					break;
@@ -2965,13 +2967,15 @@ namespace DorreVik.WinForms.ImagXpress9
 			// Map .NET keys to corresponding DorreVik.WinForms.ImagXpress9 key. DorreVik.WinForms.ImagXpress9 does not yet support
 			//   Meta or Extended masks, yet.
 
-			// .NET Shift == DorreVik.WinForms.ImagXpress9 Shift
-			if ((key & (Keys.Shift | Keys.ShiftKey | Keys.LShiftKey | Keys.RShiftKey)) != 0)
+			// .NET Shift == DorreVik.WinForms.ImagXpress9 Shift. Key codes are compared whole, as
+			// their bits overlap: ControlKey holds the bits of ShiftKey.
+			Keys keyCode = key & Keys.KeyCode;
+			if ((key & Keys.Shift) != 0 || keyCode == Keys.ShiftKey || keyCode == Keys.LShiftKey || keyCode == Keys.RShiftKey)
 			{
 				tempKey |= 1;
 			}
 			// .NET Control == DorreVik.WinForms.ImagXpress9 Control
-			if ((key & (Keys.Control | Keys.ControlKey | Keys.LControlKey | Keys.RControlKey)) != 0)
+			if ((key & Keys.Control) != 0 || keyCode == Keys.ControlKey || keyCode == Keys.LControlKey || keyCode == Keys.RControlKey)
 			{
 				tempKey |= 2;
 			}
