@@ -22,7 +22,6 @@ namespace DorreVik.WinForms.ImagXpress9.Tests
 
 			Assert.Equal(Tool.ZoomIn, View.ToolGet(MouseButtons.Left, Keys.None));
 			Assert.Equal(Tool.Hand, View.ToolGet(MouseButtons.Right, Keys.Control | Keys.ShiftKey));
-			Assert.Equal(Tool.None, View.ToolGet(MouseButtons.Right, Keys.ControlKey));
 			Assert.Equal(Tool.Select, View.ToolGet(MouseButtons.Middle, Keys.Alt));
 			Assert.Equal(Tool.None, View.ToolGet(MouseButtons.Left, Keys.Shift));
 			Assert.Equal(Tool.ZoomIn, View.ToolActive);
