@@ -61,7 +61,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			{
                 #region Initialize Worker Dll
 
-                WorkerImports wri = new WorkerImports(); //ResourceInit
+                new WorkerImports(); //ResourceInit
                 // The worker DLL must be loaded before any IX_ call below can run.
                 WorkerImports.LoadWorkerDllFromResource();
 
@@ -276,19 +276,19 @@ namespace DorreVik.WinForms.ImagXpress9
 			get
 			{
 				// Reports false when no workspace is attached.
-				bool nDebug = false;
+				bool debug = false;
 
 				if (IsAttached)
 				{
 					Result res = Result.Ok;	
-					if ((res	= WorkerImports.IX_GetDebug(_worker, out nDebug)) != Result.Ok)
+					if ((res	= WorkerImports.IX_GetDebug(_worker, out debug)) != Result.Ok)
 						ErrorHandler.HandleError(this, res);
 				}
 
                 // Keeps this instance from being finalized, which frees the workspace, while the
                 // native call that uses _worker is still running.
                 GC.KeepAlive(this);
-				return nDebug;
+				return debug;
 			}
 			set
 			{

@@ -141,10 +141,10 @@ namespace DorreVik.WinForms.ImagXpress9
         {
             MenuItem menuItem = (MenuItem)sender;
             ContextMenu menu = menuItem.GetContextMenu();
-            ImageXView ixvDefault = menu.SourceControl as ImageXView;
-            if (ixvDefault != null)
+            ImageXView imageXViewChild = menu.SourceControl as ImageXView;
+            if (imageXViewChild != null)
             {
-                ixvDefault.ShowImageInfo();
+                imageXViewChild.ShowImageInfo();
             }
         }
 
@@ -159,7 +159,7 @@ namespace DorreVik.WinForms.ImagXpress9
             if (imageXViewChild != null)
             {
                 // set zoom menu items for parent
-                AutoResizeType nResize = imageXViewChild.AutoResize;
+                AutoResizeType autoResize = imageXViewChild.AutoResize;
                 double zoomAsDouble = imageXViewChild.ZoomFactor * 100;
                 // Truncates rather than rounds, so a factor of 0.499 gives 49 and 2.5 gives 250.
                 // Neither matches a preset, and no zoom item is checked.
@@ -179,7 +179,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
                 // An active fit mode takes precedence, so the percentage items are left unchecked
                 // even if the factor happens to equal a preset.
-                switch (nResize)
+                switch (autoResize)
                 {
                     case AutoResizeType.BestFit:
                         menuItemZoomBestFit.Checked = true;
@@ -296,7 +296,7 @@ namespace DorreVik.WinForms.ImagXpress9
                         break;
                     default:
                         // Maps a percentage to a factor, for example 150 becomes 1.5.
-                        imageXViewChild.ZoomFactor = (float)(percent / 100d);
+                        imageXViewChild.ZoomFactor = percent / 100d;
                         break;
                 }
 
