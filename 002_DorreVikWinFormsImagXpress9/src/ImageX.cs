@@ -983,8 +983,8 @@ namespace DorreVik.WinForms.ImagXpress9
             // Works for any element type. Growing pads with default values, and shrinking drops
             // the tail. Example: a 5-element int array redimmed to 3 keeps elements 0 to 2;
             // redimmed to 8 it keeps all 5, followed by 3 zeros.
-            Type tp = origArray.GetType().GetElementType();
-            Array newArray = Array.CreateInstance(tp, desiredSize);
+            Type elementType = origArray.GetType().GetElementType();
+            Array newArray = Array.CreateInstance(elementType, desiredSize);
             Array.Copy(origArray, 0, newArray, 0, Math.Min(origArray.Length, desiredSize));
             return(newArray);
         }
@@ -1102,7 +1102,7 @@ namespace DorreVik.WinForms.ImagXpress9
                 // engine has copied it, also when the engine fails.
                 try
                 {
-                    imgX = FromHbitmap(imagXpress, Hbitmap, (IntPtr)0);
+                    imgX = FromHbitmap(imagXpress, Hbitmap, IntPtr.Zero);
                 }
                 finally
                 {
@@ -1125,7 +1125,7 @@ namespace DorreVik.WinForms.ImagXpress9
         /// <returns><see cref="ImageX"/>
         public static ImageX FromHbitmap(ImagXpress imagXpress, IntPtr Hbitmap)
         {
-            return FromHbitmap(imagXpress, Hbitmap, (IntPtr)0);
+            return FromHbitmap(imagXpress, Hbitmap, IntPtr.Zero);
         }
 
         /// <summary>
@@ -1291,8 +1291,8 @@ namespace DorreVik.WinForms.ImagXpress9
         public static ImageXData QueryFromStream(ImagXpress imagXpress, Stream stream, int pageNumber)
         {
             // Default options are used for the query.
-            LoadOptions d = new LoadOptions();
-            return QueryFromStream(imagXpress, stream, pageNumber, d);
+            LoadOptions loadOptions = new LoadOptions();
+            return QueryFromStream(imagXpress, stream, pageNumber, loadOptions);
         }
 
         /// <summary>
@@ -1382,8 +1382,8 @@ namespace DorreVik.WinForms.ImagXpress9
         /// <exception cref="ImageXException"></exception>
         public static ImageXData QueryBuffer(ImagXpress imagXpress, byte[] buffer, int pageNumber)
         {
-            LoadOptions d = new LoadOptions();
-            return QueryBuffer(imagXpress, buffer, pageNumber, d);
+            LoadOptions loadOptions = new LoadOptions();
+            return QueryBuffer(imagXpress, buffer, pageNumber, loadOptions);
         }
 
         /// <summary>
@@ -1418,15 +1418,15 @@ namespace DorreVik.WinForms.ImagXpress9
         public IntPtr ToHbitmap(bool release)
         {
             Result result;
-            IntPtr hdib = IntPtr.Zero;
+            IntPtr hbitmap = IntPtr.Zero;
 
-            if ((result = WorkerImports.IX_GetHBitmap(this._imagePointer, out hdib, release)) != Result.Ok)
+            if ((result = WorkerImports.IX_GetHBitmap(this._imagePointer, out hbitmap, release)) != Result.Ok)
             {
                 ErrorHandler.HandleError(this, result);
             }
 
             GC.KeepAlive(this);
-            return (hdib);
+            return (hbitmap);
         }
 
         /// <summary>
@@ -1468,8 +1468,7 @@ namespace DorreVik.WinForms.ImagXpress9
         {
             Bitmap bitmap;
             
-            IntPtr hbitmap = IntPtr.Zero;
-            hbitmap = ToHbitmap(release);
+            IntPtr hbitmap = ToHbitmap(release);
             // Image.FromHbitmap copies the pixels into a new Bitmap, so the handle can be freed
             // once the Bitmap exists.
             bitmap = System.Drawing.Image.FromHbitmap(hbitmap);
@@ -1805,7 +1804,6 @@ namespace DorreVik.WinForms.ImagXpress9
             const int ChunkSize = 64000;
             int count = ChunkSize;
             IntPtr buffer = IntPtr.Zero;
-            long temp = 0;
             int destSize = 0;
             int leftToWrite = 0;
             // Copies the locked block in 64000-byte chunks. Example: 150,000 bytes are written as
@@ -1836,8 +1834,7 @@ namespace DorreVik.WinForms.ImagXpress9
 
                         // The pointer is advanced through a 64-bit value so the arithmetic holds in
                         // both 32-bit and 64-bit processes.
-                        temp = buffer.ToInt64() + count;
-                        buffer = new IntPtr(temp);
+                        buffer = new IntPtr(buffer.ToInt64() + count);
                         leftToWrite = destSize - totalCount;
                     
                         if (leftToWrite < ChunkSize)
@@ -2005,15 +2002,15 @@ namespace DorreVik.WinForms.ImagXpress9
             get
             {
                 Result result;
-                bool b;
+                bool autoInvalidate;
 
                 // The engine holds the real setting; the field is only refreshed from it.
-                if ((result = WorkerImports.IX_GetImageAutoInvalidate(this._imagePointer, out b)) != Result.Ok)
+                if ((result = WorkerImports.IX_GetImageAutoInvalidate(this._imagePointer, out autoInvalidate)) != Result.Ok)
                 {
                     ErrorHandler.HandleError(this, result);
                 }
 
-                this._autoInvalidate = b;
+                this._autoInvalidate = autoInvalidate;
                 GC.KeepAlive(this);
                 return(this._autoInvalidate);
             }
@@ -2042,14 +2039,14 @@ namespace DorreVik.WinForms.ImagXpress9
             get
             {
                 Result result;
-                bool b;
+                bool undoEnabled;
 
-                if ((result = WorkerImports.IX_GetUndoEnabled(this._imagePointer, out b)) != Result.Ok)
+                if ((result = WorkerImports.IX_GetUndoEnabled(this._imagePointer, out undoEnabled)) != Result.Ok)
                 {
                     ErrorHandler.HandleError(this, result);
                 }
 
-                this._undoEnabled = b;
+                this._undoEnabled = undoEnabled;
                 GC.KeepAlive(this);
                 return(this._undoEnabled);
             }
@@ -2412,13 +2409,12 @@ namespace DorreVik.WinForms.ImagXpress9
         internal void FetchTagsFromCurrentImage(ImageX image)
         {
             byte tagLevel = 0;
-            UInt32 tagElementsCount;
+            int tagElementsCount;
             TagTypes tagType;
             Result result;
             ImageXTag tag;
             object t;
             bool firstTime = true;
-            t = new System.Runtime.InteropServices.UnknownWrapper(new object());
 
             this._tags = new ImageXTagCollection();
 
@@ -2437,10 +2433,10 @@ namespace DorreVik.WinForms.ImagXpress9
 
                 while (result == Result.Ok)
                 {
-                    tagElementsCount = (uint)WorkerImports.IX_GetTagNumber(image._imagePointer);
+                    tagElementsCount = WorkerImports.IX_GetTagNumber(image._imagePointer);
                     tagType = (TagTypes)WorkerImports.IX_GetTagType(image._imagePointer);
                     WorkerImports.IX_GetTagDataPtr(image._imagePointer, out t);
-                    tag = new ImageXTag((int)tagElementsCount, tagLevel, t, tagType);
+                    tag = new ImageXTag(tagElementsCount, tagLevel, t, tagType);
                     // Level 0 may be empty while a later level holds tags.
                     if (this._tags == null)
                     {
@@ -2475,7 +2471,7 @@ namespace DorreVik.WinForms.ImagXpress9
             {
                 foreach (ImageXIptcData iptcData in this._iptcCol)
                 {
-                    WorkerImports.IX_IPTCAddDataSet(this._imagePointer, iptcData.Record, iptcData.DataSet, (int)iptcData.DataSetType, (int)iptcData.DataSetLength, iptcData.DataField);
+                    WorkerImports.IX_IPTCAddDataSet(this._imagePointer, iptcData.Record, iptcData.DataSet, (int)iptcData.DataSetType, iptcData.DataSetLength, iptcData.DataField);
                 }
 
                 // After writing, the collection is dropped, and the next IptcDataSet read rebuilds
@@ -2693,22 +2689,21 @@ namespace DorreVik.WinForms.ImagXpress9
                     int dsLength;
                     int dataOffset;
                     object pointer;
-                    pointer = new System.Runtime.InteropServices.UnknownWrapper(new object());
 
-                    Result resulttemp = WorkerImports.IX_IPTCFirstDataSet(this._imagePointer);
-                    if (resulttemp == Result.Ok)
+                    Result result = WorkerImports.IX_IPTCFirstDataSet(this._imagePointer);
+                    if (result == Result.Ok)
                     {
                         this._iptcCol = new ImageXIptcCollection();
                     }
 
-                    while (resulttemp == Result.Ok)
+                    while (result == Result.Ok)
                     {
-                        resulttemp = WorkerImports.IX_IPTCGetDataSet(this._imagePointer, out record, out dsNumber, out dsLength, out dataOffset, out pointer);
+                        result = WorkerImports.IX_IPTCGetDataSet(this._imagePointer, out record, out dsNumber, out dsLength, out dataOffset, out pointer);
 
-                        if (resulttemp == Result.Ok)
+                        if (result == Result.Ok)
                         {
                             this._iptcCol.Add(new ImageXIptcData(record, dsNumber, dsLength, dataOffset, pointer));
-                            resulttemp = WorkerImports.IX_IPTCNextDataSet(this._imagePointer);
+                            result = WorkerImports.IX_IPTCNextDataSet(this._imagePointer);
                         }
                     }
                 }
@@ -2884,21 +2879,21 @@ namespace DorreVik.WinForms.ImagXpress9
                     string calsId;
                     string calsData;
 
-                    Result resulttemp = WorkerImports.IX_CALSFirstTag(this._imagePointer);
+                    Result result = WorkerImports.IX_CALSFirstTag(this._imagePointer);
 
-                    if (resulttemp == Result.Ok)
+                    if (result == Result.Ok)
                     {
                         this._calsCol = new ImageCalsCollection();
                     }
 
-                    while (resulttemp == Result.Ok)
+                    while (result == Result.Ok)
                     {
-                        resulttemp = WorkerImports.IX_CALSGetCurrentTag(this._imagePointer, out calsId, out calsData);
+                        result = WorkerImports.IX_CALSGetCurrentTag(this._imagePointer, out calsId, out calsData);
 
-                        if (resulttemp == Result.Ok)
+                        if (result == Result.Ok)
                         {
                             this._calsCol.Add(new ImageCalsTag(calsId, calsData));
-                            resulttemp = WorkerImports.IX_CALSNextTag(this._imagePointer);
+                            result = WorkerImports.IX_CALSNextTag(this._imagePointer);
                         }
                     }
                 }
