@@ -202,13 +202,12 @@ namespace DorreVik.WinForms.ImagXpress9
 						if (base.Site != null)
 						{
 
-							Type theType = null;
-							theType = base.Site.GetType();
+							Type siteType = base.Site.GetType();
 
 							// The designer is detected by the runtime type name of the site. Only
 							// then is the message box shown, so code that builds the control at
 							// run time gets the exception alone.
-							if (theType.FullName == "System.ComponentModel.Design.DesignerHost+Site")
+							if (siteType.FullName == "System.ComponentModel.Design.DesignerHost+Site")
 							{
 								isDesigner = true;
 							}
@@ -635,8 +634,7 @@ namespace DorreVik.WinForms.ImagXpress9
 			EventData eventData = new EventData();
 			// For WM_IXEVENT, the LParam carries a worker pointer from which the event record is
 			// read.
-			IntPtr retptr = m.LParam;
-			WorkerImports.IX_GetEventData(retptr, out eventData);
+			WorkerImports.IX_GetEventData(m.LParam, out eventData);
 			// Messages and direct worker callbacks both end up in the same dispatcher.
 			OnImageXViewWorkerEvent(ref eventData);
 		}
@@ -703,7 +701,7 @@ namespace DorreVik.WinForms.ImagXpress9
 					{
 						// The Graphics wraps the worker's device context for the duration of the
 						// handler, and is disposed after it.
-						Graphics graphics = Graphics.FromHdc((IntPtr) eventData.paintImage.hDC);
+						Graphics graphics = Graphics.FromHdc(eventData.paintImage.hDC);
 								
 						Point screenPoint = new Point(eventData.paintImage.viewRect.left, eventData.paintImage.viewRect.top);
 						// Win32 rectangles hold edges, Rectangle holds a size. For example, left
@@ -737,7 +735,7 @@ namespace DorreVik.WinForms.ImagXpress9
 				{
 					if (printImageEventHandlerDelegate != null)
 					{
-						Graphics graphics = Graphics.FromHdc((IntPtr) eventData.printImage.hDC);
+						Graphics graphics = Graphics.FromHdc(eventData.printImage.hDC);
 								
 						Point printPoint = new Point(eventData.printImage.printRect.left, eventData.printImage.printRect.top);
 						Size  printSize  = new Size (eventData.printImage.printRect.right    - eventData.printImage.printRect.left, 
@@ -855,7 +853,7 @@ namespace DorreVik.WinForms.ImagXpress9
 				{
 					// The paint event is switched on under the WM_PAINT id, unlike the other
 					// events, which use IxEventId values.
-					Int32 retVal = WorkerImports.PS_SetEventEnabled(_viewPointer, WM_PAINT, enabled);
+					WorkerImports.PS_SetEventEnabled(_viewPointer, WM_PAINT, enabled);
 				}
 			}
 
@@ -1251,16 +1249,15 @@ namespace DorreVik.WinForms.ImagXpress9
 		{
 			set
 			{
-				Color backgroundColor = value;
 				if (IsAttached)
 				{
 					// The worker takes an OLE colour value, so system colours are passed in their
 					// OLE encoding.
-					Int32 newBackgroundColor = ColorTranslator.ToOle(backgroundColor);
+					Int32 newBackgroundColor = ColorTranslator.ToOle(value);
 					WorkerImports.PS_SetBackColor(_viewPointer, newBackgroundColor);
 				}
 				// .NET will change the appearance of the control based on the value
-				base.BackColor = backgroundColor;
+				base.BackColor = value;
 			}
 		}
 
@@ -1405,8 +1402,8 @@ namespace DorreVik.WinForms.ImagXpress9
 				// field is refreshed from the worker. When not, the last value set is returned.
 				if (IsAttached)
 				{
-					short zoominfo = WorkerImports.PS_GetScrollBars(_viewPointer);
-					_scrollBars = (System.Windows.Forms.ScrollBars)zoominfo;
+					short scrollBars = WorkerImports.PS_GetScrollBars(_viewPointer);
+					_scrollBars = (System.Windows.Forms.ScrollBars)scrollBars;
 				}
 				return _scrollBars;
 			}
