@@ -3195,7 +3195,7 @@ namespace DorreVik.WinForms.ImagXpress9
 				}
 			}
 		}
-		#region EVENT HANDLING
+		#region UNIT CONVERSION
 
 			// Convert from a horizontal position in page units to pixels
 			//
